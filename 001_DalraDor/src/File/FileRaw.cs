@@ -121,16 +121,16 @@ namespace DalraDor.File
 			string url = "";
 			switch( Platform.Get() )
 			{
-			case Platform.platform.win:
-			case Platform.platform.osx:
-			case Platform.platform.linux:
+			case Platform.platform.UnityWin:
+			case Platform.platform.UnityOSX:
+			case Platform.platform.UnityLinux:
 				{
 					// Desktop platforms use three slashes after "file:", and the others use two.
 					url = "file:///" + BaseFolder + "/" + Filename;
 				}
 				break;
-			case Platform.platform.ios:
-			case Platform.platform.android:
+			case Platform.platform.UnityIOS:
+			case Platform.platform.UnityAndroid:
 			default:
 				{
 					url = "file://" + BaseFolder + "/" + Filename;

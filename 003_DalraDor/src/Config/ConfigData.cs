@@ -4,8 +4,6 @@ using UnityEngine;
 using DalraDor.File;
 using DalraDor.Sound;
 using DalraDor.Devision;
-using DalraDor.Platform;
-using DalraDor.Services;
 
 
 namespace DalraDor.Config

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using DalraDor.Devision;
-using DalraDor.Platform;
 
 
 namespace DalraDor.Config

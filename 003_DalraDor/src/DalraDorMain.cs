@@ -1,0 +1,89 @@
+using System.IO;
+using UnityEngine;
+using DalraDor.File;
+using DalraDor.Config;
+using DalraDor.Devision;
+
+namespace DalraDor
+{
+	//	エンジン本体 シーンの GameObject "DalraDor" に付けて起動する
+	public class DalraDorMain : SingletonMonoBehaviour<DalraDorMain>
+	{
+		//	フォルダ情報テーブル
+		public const string FolderInfoFile = "folderinfo.json";
+		//	パッケージ（.dat / AssetBundle）を置くフォルダ
+		public const string PackageFolder = "package";
+
+		//	SystemData.Instance と同じもの
+		public SystemData SystemData => SystemData.Instance;
+
+		//	フレーム数
+		public int FrameCount { get; private set; }
+
+		//	メインカメラ
+		public Camera MainCamera { get; private set; }
+
+		//	起動
+		private void Awake()
+		{
+			Platform.Set( ToPlatform( Application.platform ) );
+
+			//	パッケージ
+			var dataPath = Application.streamingAssetsPath;
+			PackageManager.InitializeInstance( dataPath );
+			if( Directory.Exists( dataPath + "/" + PackageFolder ) )
+			{
+				PackageManager.Instance.OpenPackages( PackageFolder, dataPath );
+			}
+
+			//	フォルダ情報と設定
+			if( !FileManager.Instance.ReadInfoTable( FolderInfoFile ) )
+			{
+				Debug.LogError( "DalraDor : " + FolderInfoFile + " can not read." );
+			}
+			ConfigData.Instance.Initialize();
+			SystemData.SetResolution( ConfigData.Instance.systemSetting.ScreenSize );
+
+			MainCamera = CreateMainCamera();
+		}
+
+		//	毎フレーム
+		private void Update()
+		{
+			FrameCount++;
+		}
+
+		Camera CreateMainCamera()
+		{
+			var go = new GameObject( "Main Camera" );
+			go.tag = "MainCamera";
+			go.transform.SetParent( transform, false );
+			var camera = go.AddComponent<Camera>();
+			go.AddComponent<AspectCamera>();
+			return camera;
+		}
+
+		static Platform.platform ToPlatform( RuntimePlatform platform )
+		{
+			switch( platform )
+			{
+			case RuntimePlatform.WindowsPlayer:
+				return Platform.platform.UnityWin;
+			case RuntimePlatform.OSXPlayer:
+				return Platform.platform.UnityOSX;
+			case RuntimePlatform.IPhonePlayer:
+				return Platform.platform.UnityIOS;
+			case RuntimePlatform.Android:
+				return Platform.platform.UnityAndroid;
+			case RuntimePlatform.WebGLPlayer:
+				return Platform.platform.UnityWebGL;
+			case RuntimePlatform.WindowsEditor:
+			case RuntimePlatform.OSXEditor:
+			case RuntimePlatform.LinuxEditor:
+				return Platform.platform.UnityEditor;
+			default:
+				return Platform.platform.UnityLinux;
+			}
+		}
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for the Unity engine: Bounds (an axis-aligned box, kept by its centre and size).
+
+namespace UnityEngine
+{
+	public struct Bounds
+	{
+		public Bounds( Vector3 center, Vector3 size )
+		{
+			this.center = center;
+			this.size = size;
+		}
+
+		public Vector3 center { get; set; }
+
+		public Vector3 size { get; set; }
+	}
+}

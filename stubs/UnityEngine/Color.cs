@@ -1,0 +1,41 @@
+// Stand-in for the Unity engine: Color (an RGBA colour with float channels, 0..1).
+
+namespace UnityEngine
+{
+	public struct Color
+	{
+		public float r;
+		public float g;
+		public float b;
+		public float a;
+
+		public Color( float r, float g, float b, float a )
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		public static Color black
+		{
+			get { return new Color( 0f, 0f, 0f, 1f ); }
+		}
+
+		public static Color clear
+		{
+			get { return new Color( 0f, 0f, 0f, 0f ); }
+		}
+
+		public static Color white
+		{
+			get { return new Color( 1f, 1f, 1f, 1f ); }
+		}
+
+		// x, y, z, w become r, g, b, a
+		public static implicit operator Color( Vector4 v )
+		{
+			return new Color( v.x, v.y, v.z, v.w );
+		}
+	}
+}

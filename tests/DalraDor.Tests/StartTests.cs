@@ -1,0 +1,42 @@
+using System.IO;
+using DalraDor.Config;
+using DalraDor.File;
+using UnityEngine;
+using Xunit;
+
+namespace DalraDor.Tests
+{
+	public class StartTests
+	{
+		[Fact]
+		public void PlayerStartsOnSampleRunsItsFramesAndPrintsTheScene()
+		{
+			var (code, output) = Game.Player( Game.Sample, 5, Game.SaveFolder );
+			Assert.Equal( 0, code );
+			Assert.Contains( "DalraDor (0, 0, 0)", output );
+			Assert.Contains( "  Main Camera", output );
+		}
+
+		[Fact]
+		public void StartReadsPackagesFolderTableAndSettings()
+		{
+			Game.Run( 3 );
+			Assert.True( DalraDorMain.Instance.FrameCount >= 3 );
+			Assert.Same( SystemData.Instance, DalraDorMain.Instance.SystemData );
+			Assert.True( FileManager.Instance.IsEnable );
+			Assert.Equal( "SampleGame", ConfigData.Instance.gameInformation.Title );
+			Assert.Equal( new Vector2( 1280, 720 ), SystemData.Instance.ScreenResolution );
+			Assert.Equal( 5000, ConfigData.Instance.SaveInfo.QuickSaveNo );
+			Assert.Equal( Game.SaveFolder, ConfigData.Instance.SaveFolder );
+		}
+
+		[Fact]
+		public void MissingOptionalConfigFilesLeaveTheDefaults()
+		{
+			string game = Game.CopySample( "config/GraphicConfig.json", "config/TextConfig.json", "config/EffectConfig.json", "config/GameInfo.json" );
+			var (code, output) = Game.Player( game, 2, Path.Combine( game, "save" ) );
+			Assert.Equal( 0, code );
+			Assert.Contains( "DalraDor (0, 0, 0)", output );
+		}
+	}
+}
