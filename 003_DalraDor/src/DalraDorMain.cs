@@ -3,6 +3,10 @@ using UnityEngine;
 using DalraDor.File;
 using DalraDor.Config;
 using DalraDor.Devision;
+using DalraDor.Develop;
+using DalraDor.Module;
+using DalraDor.Script;
+using DalraDor.Script.Load;
 
 namespace DalraDor
 {
@@ -22,6 +26,9 @@ namespace DalraDor
 
 		//	メインカメラ
 		public Camera MainCamera { get; private set; }
+
+		//	開発ログ
+		public DevelopLog Develop { get; } = new DevelopLog();
 
 		//	起動
 		private void Awake()
@@ -45,12 +52,20 @@ namespace DalraDor
 			SystemData.SetResolution( ConfigData.Instance.systemSetting.ScreenSize );
 
 			MainCamera = CreateMainCamera();
+
+			//	スクリプトとモジュール
+			TextLoader.Current = new TextLoaderUnity();
+			new ScriptSetup();
+			ModuleManager.Instance.Initialize();
 		}
 
-		//	毎フレーム
+		//	毎フレーム: モジュールの前処理、スクリプトのタスク、モジュールの更新
 		private void Update()
 		{
 			FrameCount++;
+			ModuleManager.Instance.BeforeUpdate();
+			ScriptModel.UpdateTasks( Time.deltaTime );
+			ModuleManager.Instance.Update( Time.deltaTime );
 		}
 
 		Camera CreateMainCamera()

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+namespace DalraDor.Value
+{
+	/// <summary>
+	/// 番号で引く変数. 書いていない番号は既定値.
+	/// </summary>
+	public class Variable<T>
+	{
+		private Dictionary<int, T> values = new Dictionary<int, T>();
+
+		public T this[int no]
+		{
+			get
+			{
+				values.TryGetValue( no, out T value );
+				return value;
+			}
+			set
+			{
+				values[no] = value;
+			}
+		}
+	}
+}
