@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using DalraDor.Status;
+
+namespace DalraDor.Motion
+{
+	/// <summary>
+	/// Makes a motion from a motion line: param[0] names the motion, the rest are its
+	/// parameters. Planes and relative statuses take the graphic motions and those that turn
+	/// and scale; sounds have their own. An unknown name makes no motion.
+	/// </summary>
+	public class MotionTable
+	{
+		private delegate CsMotion VisualMotion(CommonVisualStatusSet status, string[] param);
+		private delegate CsMotion SoundMotion(SoundStatusSet status, string[] param);
+
+		private readonly Dictionary<string, VisualMotion> graphicTable;
+		private readonly Dictionary<string, VisualMotion> planeTable;
+		private readonly Dictionary<string, SoundMotion> soundTable;
+
+		public MotionTable()
+		{
+			graphicTable = new Dictionary<string, VisualMotion>
+			{
+				// Lines that set a value at once are the timed motion with a time of 0.
+				{ "pos", (s, p) => new Motion_move(s, AtOnce(p)) },
+				{ "base", (s, p) => new Motion_mbase(s, AtOnce(p)) },
+				{ "pri", (s, p) => new Motion_mbase(s, AtOnce("", "", p.Length > 0 ? p[0] : "")) },
+				{ "scale", (s, p) => new Motion_mscale(s, AtOnce(p)) },
+				{ "blend", (s, p) => new Motion_fade(s, AtOnce(p)) },
+				{ "color", (s, p) => new Motion_cfade(s, AtOnce(p)) },
+				{ "move", (s, p) => new Motion_move(s, p) },
+				{ "fade", (s, p) => new Motion_fade(s, p) },
+				{ "cfade", (s, p) => new Motion_cfade(s, p) },
+				{ "amove1", (s, p) => new Motion_amovefs(s, p) },
+				{ "amove2", (s, p) => new Motion_amovesf(s, p) },
+				{ "amove3", (s, p) => new Motion_amovess(s, p) },
+				{ "arc", (s, p) => new Motion_arc(s, p) },
+				{ "quake", (s, p) => new Motion_quake(s, p) },
+				{ "shake", (s, p) => new Motion_shake(s, p) },
+				{ "spline", (s, p) => new Motion_spline(s, p) },
+				{ "mcquake", (s, p) => new Motion_mcquake(s, p) },
+				{ "mcshake", (s, p) => new Motion_mcshake(s, p) },
+				{ "mcspline", (s, p) => new Motion_mcspline(s, p) },
+				{ "mcmovest", (s, p) => new Motion_mcmovest(s, p) },
+				{ "m2arc", (s, p) => new Motion_m2arc(s, p) },
+				{ "m2quake", (s, p) => new Motion_m2quake(s, p) },
+				{ "m2spline", (s, p) => new Motion_m2spline(s, p) },
+				{ "m2shake", (s, p) => new Motion_m2shake(s, p) },
+				{ "m2amove1", (s, p) => new Motion_m2amovefs(s, p) },
+				{ "m2amove2", (s, p) => new Motion_m2amovesf(s, p) },
+				{ "m2amove3", (s, p) => new Motion_m2amovess(s, p) },
+				{ "m2amove1p", (s, p) => new Motion_m2amovefsp(s, p) },
+				{ "m2amove2p", (s, p) => new Motion_m2amovesfp(s, p) },
+				{ "m2amove3p", (s, p) => new Motion_m2amovessp(s, p) },
+			};
+
+			planeTable = new Dictionary<string, VisualMotion>(graphicTable)
+			{
+				{ "rot", (s, p) => new Motion_mrot(s, AtOnce(p)) },
+				{ "mscale", (s, p) => new Motion_mscale(s, p) },
+				{ "mrot", (s, p) => new Motion_mrot(s, p) },
+				{ "spline_s", (s, p) => new Motion_spline_s(s, p) },
+				{ "spline_r", (s, p) => new Motion_spline_r(s, p) },
+				{ "pend", (s, p) => new Motion_pend(s, p) },
+				{ "ascale1", (s, p) => new Motion_ascalefs(s, p) },
+				{ "ascale2", (s, p) => new Motion_ascalesf(s, p) },
+				{ "ascale3", (s, p) => new Motion_ascaless(s, p) },
+				{ "arot1", (s, p) => new Motion_arotfs(s, p) },
+				{ "arot2", (s, p) => new Motion_arotsf(s, p) },
+				{ "arot3", (s, p) => new Motion_arotss(s, p) },
+				{ "mcrot", (s, p) => new Motion_mcrot(s, p) },
+				{ "mcscalecos", (s, p) => new Motion_mcscalecos(s, p) },
+				{ "mcscalesin", (s, p) => new Motion_mcscalesin(s, p) },
+				{ "mcspline_r", (s, p) => new Motion_mcspline_r(s, p) },
+				{ "mcspline_s", (s, p) => new Motion_mcspline_s(s, p) },
+				{ "mcpend", (s, p) => new Motion_mcpend(s, p) },
+				{ "m2spline_s", (s, p) => new Motion_m2spline_s(s, p) },
+				{ "m2spline_r", (s, p) => new Motion_m2spline_r(s, p) },
+				{ "m2pend", (s, p) => new Motion_m2pend(s, p) },
+			};
+
+			soundTable = new Dictionary<string, SoundMotion>
+			{
+				{ "vol", (s, p) => new SoundMotion_blend(s, p) },
+				{ "fade", (s, p) => new SoundMotion_fade(s, p) },
+				{ "end", (s, p) => new SoundMotion_end(s, p) },
+			};
+		}
+
+		public CsMotion CreateGraphicMotion(CommonVisualStatusSet status, string[] param)
+		{
+			VisualMotion create;
+			return param != null && param.Length > 0 && graphicTable.TryGetValue(param[0], out create) ? create(status, Parameters(param)) : null;
+		}
+
+		public CsMotion CreatePlaneMotion(CommonVisualStatusSet status, string[] param)
+		{
+			VisualMotion create;
+			return param != null && param.Length > 0 && planeTable.TryGetValue(param[0], out create) ? create(status, Parameters(param)) : null;
+		}
+
+		public CsMotion CreateSoundMotion(SoundStatusSet status, string[] param)
+		{
+			SoundMotion create;
+			return param != null && param.Length > 0 && soundTable.TryGetValue(param[0], out create) ? create(status, Parameters(param)) : null;
+		}
+
+		/// <summary>
+		/// The parameters after the motion name.
+		/// </summary>
+		private static string[] Parameters(string[] param)
+		{
+			var rest = new string[param.Length - 1];
+			Array.Copy(param, 1, rest, 0, rest.Length);
+			return rest;
+		}
+
+		/// <summary>
+		/// The parameters of a timed motion with a time of 0.
+		/// </summary>
+		private static string[] AtOnce(params string[] param)
+		{
+			var timed = new string[param.Length + 1];
+			timed[0] = "0";
+			param.CopyTo(timed, 1);
+			return timed;
+		}
+	}
+}
