@@ -2,6 +2,7 @@ using System.IO;
 using UnityEngine;
 using DalraDor.File;
 using DalraDor.Config;
+using DalraDor.Controller;
 using DalraDor.Devision;
 
 namespace DalraDor
@@ -51,6 +52,7 @@ namespace DalraDor
 		private void Update()
 		{
 			FrameCount++;
+			RelativeStatusController.Instance.Update( Time.deltaTime );
 		}
 
 		Camera CreateMainCamera()

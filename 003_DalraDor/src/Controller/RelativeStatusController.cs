@@ -18,6 +18,18 @@ namespace DalraDor.Controller
 		}
 
 
+		// 更新
+		public void Update(float deltaTime)
+		{
+			// Each camera runs its motions, then moves what is linked to it.
+			foreach(var camera in relativeStatusManager.Values)
+			{
+				camera.UpdateMotion(deltaTime);
+				camera.UpdateStatus();
+			}
+		}
+
+
 		//--- private
 		// クリア
 		private void ClearCamera(RelativeStatus camera)

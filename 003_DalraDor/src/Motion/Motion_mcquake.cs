@@ -94,7 +94,7 @@ namespace DalraDor.Motion
 				var pp = param[i].Split(new char[] { ',' });
 				if (1 <= pp.Length)
 				{
-					this.CalculateParamTime(pp[0], out node.time);
+					node.time = this.CalculateParamFloatAt(0f, pp[0]);
 					// The cast truncates toward zero, so only values of -1 or less are clamped. A
 					// time between -1 and 0 passes unchanged.
 					if ((int)node.time < 0)

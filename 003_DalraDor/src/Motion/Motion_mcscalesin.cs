@@ -21,9 +21,6 @@ namespace DalraDor.Motion
 		public Motion_mcscalesin(CommonVisualStatusSet status, string[] param) :
 		base(status, param)
 		{
-			// Param is created here. The parameterless constructor leaves Param to
-			// deserialization.
-			this.Param = new ParamTimeMinMax[3];
 		}
 
 		/// <summary>モーション状態を更新する.</summary>
@@ -32,7 +29,7 @@ namespace DalraDor.Motion
 		{
 			nowTime = CsMotion.Modulo(nowTime, this.loopTime);
 
-			var siz = this.TargetStatus.Scale;
+			var siz = this.EndScale;
 			for (var i = 0; i < 3; i++)
 			{
 				if (0 != this.Param[i].time)
