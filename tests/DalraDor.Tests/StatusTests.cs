@@ -25,9 +25,16 @@ namespace DalraDor.Tests
 			Game.Run( 16 );
 			Assert.Equal( "(110.0, 50.0, 0.0)", plane.Now.Position.ToString() );
 			Assert.False( controller.IsTerminateOneshotMotion() );
-			Game.Run( 16 );
+			controller.TerminateOneshotMotion();
+			Game.Run( 1 );
 			Assert.True( controller.IsTerminateOneshotMotion() );
 			Assert.Equal( 1.57f, plane.Now.Rotate.z, 3 );
+
+			// a motion set after the others were cut short still takes its time
+			controller.CommandMotion( key, "move 30 200 50" );
+			Game.Run( 16 );
+			Assert.False( controller.IsTerminateOneshotMotion() );
+			Assert.InRange( plane.Now.Position.x, 111f, 209f );
 
 			controller.CommandClear( key );
 			Game.Run( 1 );

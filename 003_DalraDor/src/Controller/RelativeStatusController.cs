@@ -59,9 +59,10 @@ namespace DalraDor.Controller
 				if(false == camera.IsIncludeContinuation)
 				{
 					// Unlike the plane version, there is no zero-time update before
-					// TerminateMotion, and the motion list is not cleared.
+					// TerminateMotion.
 					camera.TerminateMotion();
 					camera.UpdateMotion(0f);
+					camera.ClearMotion();
 				}
 			}
 		}
