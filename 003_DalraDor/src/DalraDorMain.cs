@@ -2,6 +2,7 @@ using System.IO;
 using UnityEngine;
 using DalraDor.File;
 using DalraDor.Config;
+using DalraDor.Controller;
 using DalraDor.Devision;
 using DalraDor.Develop;
 using DalraDor.Module;
@@ -66,6 +67,7 @@ namespace DalraDor
 			ModuleManager.Instance.BeforeUpdate();
 			ScriptModel.UpdateTasks( Time.deltaTime );
 			ModuleManager.Instance.Update( Time.deltaTime );
+			RelativeStatusController.Instance.Update( Time.deltaTime );
 		}
 
 		Camera CreateMainCamera()

@@ -18,6 +18,18 @@ namespace DalraDor.Controller
 		}
 
 
+		// 更新
+		public void Update(float deltaTime)
+		{
+			// Each camera runs its motions, then moves what is linked to it.
+			foreach(var camera in relativeStatusManager.Values)
+			{
+				camera.UpdateMotion(deltaTime);
+				camera.UpdateStatus();
+			}
+		}
+
+
 		//--- private
 		// クリア
 		private void ClearCamera(RelativeStatus camera)
@@ -47,9 +59,10 @@ namespace DalraDor.Controller
 				if(false == camera.IsIncludeContinuation)
 				{
 					// Unlike the plane version, there is no zero-time update before
-					// TerminateMotion, and the motion list is not cleared.
+					// TerminateMotion.
 					camera.TerminateMotion();
 					camera.UpdateMotion(0f);
+					camera.ClearMotion();
 				}
 			}
 		}
