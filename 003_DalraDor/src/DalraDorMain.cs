@@ -4,6 +4,10 @@ using DalraDor.File;
 using DalraDor.Config;
 using DalraDor.Controller;
 using DalraDor.Devision;
+using DalraDor.Develop;
+using DalraDor.Module;
+using DalraDor.Script;
+using DalraDor.Script.Load;
 
 namespace DalraDor
 {
@@ -23,6 +27,9 @@ namespace DalraDor
 
 		//	メインカメラ
 		public Camera MainCamera { get; private set; }
+
+		//	開発ログ
+		public DevelopLog Develop { get; } = new DevelopLog();
 
 		//	起動
 		private void Awake()
@@ -46,12 +53,20 @@ namespace DalraDor
 			SystemData.SetResolution( ConfigData.Instance.systemSetting.ScreenSize );
 
 			MainCamera = CreateMainCamera();
+
+			//	スクリプトとモジュール
+			TextLoader.Current = new TextLoaderUnity();
+			new ScriptSetup();
+			ModuleManager.Instance.Initialize();
 		}
 
-		//	毎フレーム
+		//	毎フレーム: モジュールの前処理、スクリプトのタスク、モジュールの更新
 		private void Update()
 		{
 			FrameCount++;
+			ModuleManager.Instance.BeforeUpdate();
+			ScriptModel.UpdateTasks( Time.deltaTime );
+			ModuleManager.Instance.Update( Time.deltaTime );
 			RelativeStatusController.Instance.Update( Time.deltaTime );
 		}
 
