@@ -445,7 +445,8 @@ namespace DalraDor
 					continue;
 				}
 
-				float vol = soundConfig.GetVolume(tag);
+				// A muted category goes down to the mixer floor.
+				float vol = soundConfig.GetMute(tag) ? 0f : soundConfig.GetVolume(tag);
 				float decibel = VolumeToDecibel(vol);
 				audioMixer.SetFloat(info.node.mixer, decibel);
 			}

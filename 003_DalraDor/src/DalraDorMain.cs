@@ -54,6 +54,9 @@ namespace DalraDor
 
 			MainCamera = CreateMainCamera();
 
+			//	サウンド（sound/LoopPoint.json はパッケージが開いてから読む）
+			AudioManager.Instance.Initialize();
+
 			//	スクリプトとモジュール
 			TextLoader.Current = new TextLoaderUnity();
 			new ScriptSetup();
@@ -68,6 +71,8 @@ namespace DalraDor
 			ScriptModel.UpdateTasks( Time.deltaTime );
 			ModuleManager.Instance.Update( Time.deltaTime );
 			RelativeStatusController.Instance.Update( Time.deltaTime );
+			SoundController.Instance.Update( Time.deltaTime );
+			SoundController.Instance.CheckAutoClose();
 		}
 
 		Camera CreateMainCamera()

@@ -137,6 +137,13 @@ namespace DalraDorPlayer
 			}
 		}
 
+		// The mixer group's volume parameter (of the same name), in decibels
+		static string Mixer( UnityEngine.Audio.AudioMixerGroup group )
+		{
+			if( group == null || !group.audioMixer.GetFloat( group.name, out float db ) ) return "";
+			return string.Format( CultureInfo.InvariantCulture, " mixer {0} {1:0.##} dB", group.name, db );
+		}
+
 		static string Holds( Component c )
 		{
 			switch( c )
@@ -146,7 +153,9 @@ namespace DalraDorPlayer
 			case TMPro.TMP_Text text when !string.IsNullOrEmpty( text.text ):
 				return "[text \"" + text.text.Replace( "\n", "\\n" ) + "\"]";
 			case AudioSource audio when audio.isPlaying && audio.clip != null:
-				return string.Format( CultureInfo.InvariantCulture, "[audio {0} volume {1:0.##}]", audio.clip.name, audio.volume );
+				return string.Format( CultureInfo.InvariantCulture, "[audio {0} volume {1:0.##}{2}]", audio.clip.name, audio.volume, Mixer( audio.outputAudioMixerGroup ) );
+			case E7.Introloop.IntroloopPlayer intro when intro.playing != null && intro.playing.audioClip[0] != null:
+				return string.Format( CultureInfo.InvariantCulture, "[introloop {0} volume {1:0.##}{2}]", intro.playing.audioClip[0].name, intro.playing.Volume, Mixer( intro.mixerGroup ) );
 			case UnityEngine.Video.VideoPlayer video when video.isPlaying:
 				return "[video " + video.url + "]";
 			default:

@@ -142,7 +142,7 @@ namespace DalraDor.Controller
 					sound.TerminateMotion();
 					sound.UpdateMotion(0f);
 					sound.ClearMotion();
-					sound.UpdateStatus();
+					UpdateStatus(sound);
 				}
 			}
 		}

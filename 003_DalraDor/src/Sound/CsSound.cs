@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using UnityEngine;
 using DalraDor.Status;
-using DalraDor.Script.Motion;
+using DalraDor.Motion;
 using DalraDor.File;
 
 namespace DalraDor.Sound
@@ -132,6 +132,18 @@ namespace DalraDor.Sound
 		public override bool SetMotion( string[] param )
 		{
 			return MotionPlayer.SetSoundMotion( SoundStatusSet, param );
+		}
+
+		/// <summary>
+		/// Motions taken over (from a save) run on this sound's status.
+		/// </summary>
+		public override void InsertMotionList( List<CsMotion> list )
+		{
+			foreach( var motion in list )
+			{
+				( motion as CsSoundMotion )?.ChangeTargetStatus( SoundStatusSet );
+			}
+			base.InsertMotionList( list );
 		}
 
 		/// <summary>

@@ -18,7 +18,10 @@ namespace E7.Introloop
 		}
 
 		// Held only: no sound comes out
-		AudioMixerGroup mixerGroup;
+		public AudioMixerGroup mixerGroup { get; private set; }
+
+		// The audio playing now, or null
+		public IntroloopAudio playing { get { return IsPlaying() ? playingAudio : null; } }
 
 		public void SetMixerGroup( AudioMixerGroup audioMixerGroup )
 		{

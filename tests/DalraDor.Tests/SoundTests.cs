@@ -1,0 +1,179 @@
+using System;
+using System.Linq;
+using DalraDor.Config;
+using DalraDor.Controller;
+using DalraDor.File;
+using DalraDor.Sound;
+using E7.Introloop;
+using UnityEngine;
+using Xunit;
+
+namespace DalraDor.Tests
+{
+	public class SoundTests
+	{
+		static SoundController Sound => SoundController.Instance;
+		static AudioManager Audio => AudioManager.Instance;
+
+		// Clears every sound, then opens and plays file under key, as the scene player does
+		static CsSound Play( string key, string file, bool loop )
+		{
+			Game.Run( 1 );
+			Sound.CommandClearAll();
+			Game.Run( 1 );
+			Sound.CommandCreate( key );
+			Sound.CommandLoad( key, file, loop );
+			Sound.CommandPlay( key );
+			return Sound.GetSoundFromKey( key );
+		}
+
+		static float Db( string mixer )
+		{
+			Assert.True( Audio.audioMixer.GetFloat( mixer, out float db ) );
+			return db;
+		}
+
+		static T Live<T>() where T : Component
+		{
+			return Engine.Objects.Select( o => o.GetComponent<T>() ).FirstOrDefault( c => c != null );
+		}
+
+		[Fact]
+		public void BgmWithALoopPointPlaysThroughIntroloopAndLoopsUntilTurnedOff()
+		{
+			var bgm = Play( "bgm 0", "bgm01", true );
+			var player = Live<IntroloopPlayerWrapper>();
+			Assert.Equal( 0.5f, player.playing.introBoundary );
+			Assert.Equal( 1.5f, player.playing.loopingBoundary );
+			Assert.Equal( 0.5, Audio.GetIntroTime( bgm.soundID ) );
+			AudioClip intro = player.playing.audioClip[0], loop = player.playing.audioClip[1];
+			Assert.NotSame( intro, loop );
+			Assert.Equal( (22050, 1, 11025), (loop.samples, loop.channels, loop.frequency) );
+			Assert.Contains( "IntroloopPlayerLapper (0, 0, 0) [introloop bgm01 volume 1 mixer bgm 0 dB]", DalraDorPlayer.Program.DescribeScene() );
+
+			Game.Run( 180 );
+			Assert.True( Audio.IsPlay( bgm.soundID ) );
+			Audio.Loop( bgm.soundID, false );
+			Game.Run( 120 );
+			Assert.False( bgm.IsPlay() );
+			Assert.Null( Live<IntroloopPlayerWrapper>() );
+		}
+
+		[Fact]
+		public void OneShotSoundEndsAndClosesAndAFailedOpenTakesNoId()
+		{
+			var se = Play( "se 0", "se01", false );
+			Assert.Contains( "AudioSource (0, 0, 0) [audio se01 volume 1 mixer se 0 dB]", DalraDorPlayer.Program.DescribeScene() );
+			int id = se.soundID;
+			Assert.Equal( 0, Audio.Open( "nosuch", null, false ) );
+			Game.Run( 40 );
+			Assert.False( se.IsPlay() );
+			Assert.False( Audio.IsPlay( id ) );
+			Assert.Null( Live<AudioSource>() );
+			Assert.Equal( id + 1, Audio.Open( "se01", null, false ) );
+			Audio.Close( id + 1 );
+		}
+
+		[Fact]
+		public void VolumesFollowTheSettingsTreeAndTheMixerInDecibels()
+		{
+			var config = ConfigData.Instance.Sound;
+			Audio.ApplyConfigVolume();
+			Assert.Equal( 20f * Mathf.Log( 0.8f ), Db( "bgm" ), 3 );
+			config.SetMute( "se", true );
+			Audio.ApplyConfigVolume();
+			config.SetMute( "se", false );
+			Assert.Equal( -80f, Db( "se" ) );
+
+			var bgm = Play( "bgm 0", "bgm01", true );
+			Sound.CommandVol( "bgm 0", 0.5f );
+			Assert.Equal( 20f * Mathf.Log( 0.5f ), Db( "bgm" ), 3 );
+
+			config.SetPlay( "voice", false );
+			Sound.CommandCreate( "pcm 0" );
+			Sound.CommandLoad( "pcm 0", "v01", false );
+			Sound.CommandPlay( "pcm 0" );
+			config.SetPlay( "voice", true );
+			Game.Run( 2 );
+			Assert.False( Sound.CommandIsPlay( "pcm 0" ) );
+			Assert.True( bgm.IsPlay() );
+		}
+
+		[Fact]
+		public void VoiceLowersTheOtherSoundsWhilePlaying()
+		{
+			Play( "bgm 0", "bgm01", true );
+			Sound.CommandCreate( "pcm 0" );
+			Sound.CommandLoad( "pcm 0", "v01", false );
+			Sound.CommandPlay( "pcm 0" );
+			Game.Run( 20 );
+			Assert.True( Sound.CommandIsPlay( SoundType.Pcm ) );
+			Assert.Equal( 20f * Mathf.Log( 1f * 0.8f * 0.5f ), Db( "bgm" ), 3 );
+			Game.Run( 60 );
+			Assert.False( Sound.CommandIsPlay( SoundType.Pcm ) );
+			Assert.Equal( 20f * Mathf.Log( 0.8f ), Db( "bgm" ), 3 );
+		}
+
+		[Fact]
+		public void FadeAndEndMotionsRunOverTimeAndEndClosesTheSound()
+		{
+			var bgm = Play( "bgm 0", "bgm01", true );
+			Sound.CommandMotion( "bgm 0", "fade 60 100 20" );
+			Game.Run( 30 );
+			Assert.InRange( bgm.Status.Volume, 0.55f, 0.65f );
+			Assert.Equal( 20f * Mathf.Log( bgm.Status.Volume ), Db( "bgm" ), 3 );
+			Game.Run( 40 );
+			Assert.Equal( 0.2f, bgm.Status.Volume, 3 );
+
+			// Cut short, a fade still reaches the audio at its end value
+			Sound.CommandMotion( "bgm 0", "fade 60 20 70" );
+			Game.Run( 10 );
+			Sound.TerminateOneshotMotion();
+			Assert.Equal( 20f * Mathf.Log( 0.7f ), Db( "bgm" ), 3 );
+
+			Sound.CommandMotion( "bgm 0", "end 30" );
+			Game.Run( 32 );
+			Assert.False( bgm.IsPlay() );
+			Assert.Null( Live<IntroloopPlayerWrapper>() );
+		}
+
+		[Fact]
+		public void SoundTagsComeFromTheSoundtagFileOfTheSound()
+		{
+			var tag = new SoundTag();
+			tag.LoadTag( "bgm 0", "bgm01" );
+			Assert.Equal( 0.5f, tag.FindTag( "beat", 0f ) );
+			Assert.Equal( 1.25f, tag.FindTag( "chorus", 0f ), 3 );
+			Assert.Equal( 2f, tag.FindTag( "none", 120 ) );
+
+			Play( "bgm 0", "bgm01", true );
+			Sound.SetTag( "bgm 0", tag );
+			Game.Run( 60 );
+			Assert.InRange( Sound.GetElapsedTime(), 0.95f, 1.05f );
+		}
+
+		[Fact]
+		public void OpenLoopingSoundsAreSavedAndComeBackOnLoadWithTheirMotions()
+		{
+			var bgm = Play( "bgm 0", "bgm01", true );
+			Sound.CommandVol( "bgm 0", 0.5f );
+			Sound.CommandCreate( "se 0" );
+			Sound.CommandLoad( "se 0", "se01", false );
+			Sound.CommandPlay( "se 0" );
+			Sound.CommandMotion( "bgm 0", "end 60" );
+			Game.Run( 30 );
+			var save = new SaveBuffer();
+			SoundManager.Instance.OnSaveData( save );
+			Assert.Equal( new[] { "bgm 0" }, save.Keys.ToArray() );
+
+			Sound.CommandClearAll();
+			Game.Run( 1 );
+			Assert.True( SoundManager.Instance.OnLoadData( SaveBuffer.FromByteArray( save.ToByteArray() ) ) );
+			Assert.True( Audio.IsPlay( bgm.soundID ) );
+			Assert.Equal( "bgm01", bgm.soundFile );
+			Assert.InRange( bgm.Status.Volume, 0.2f, 0.3f );
+			Game.Run( 35 );
+			Assert.False( bgm.IsPlay() );
+		}
+	}
+}
