@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 
 using RenderTextureFormat = UnityEngine.RenderTextureFormat;
-using RenderingUtility;
 using DalraDor.Motion;
 using DalraDor.Status;
 using DalraDor.File;
@@ -327,7 +326,7 @@ namespace DalraDor
 
 		public override void UpdateStatus()
 		{
-			if(VisualStatusSet.IsForcedUpdate && KeyName == "bg 0") Debug.Log($"[{KeyName}] : ForcedUpdate ({DalraDor.Instance.FrameCount})");
+			if(VisualStatusSet.IsForcedUpdate && KeyName == "bg 0") Debug.Log($"[{KeyName}] : ForcedUpdate ({DalraDorMain.Instance.FrameCount})");
 
 			// A disposed graphic has no game objects left, so no update is done.
 			if (isDispose)

@@ -24,6 +24,7 @@ namespace DalraDor
             {
                 DestroyObject();
             }
+            base.Dispose();
         }
 
         ~CsVram()
@@ -84,7 +85,7 @@ namespace DalraDor
         /// </summary>
         public void Initialize()
         {
-            var root = SingletonMonoBehaviour<DalraDor>.Instance.VramGameObject;
+            var root = SingletonMonoBehaviour<DalraDorMain>.Instance.VramGameObject;
             BaseGameObject = root.CreateChild();
             VramGameObject = BaseGameObject.AddComponent<VramGameObject>();
             VramGameObject.Initialize(this);

@@ -18,6 +18,9 @@ namespace DalraDor
 		public const string FolderInfoFile = "folderinfo.json";
 		//	パッケージ（.dat / AssetBundle）を置くフォルダ
 		public const string PackageFolder = "package";
+		//	VRAM を置くワールドの範囲（画面の下、y は下向き）
+		public const float WorldMapTop = 4096;
+		public const float WorldMapSize = 8192;
 
 		//	SystemData.Instance と同じもの
 		public SystemData SystemData => SystemData.Instance;
@@ -27,6 +30,12 @@ namespace DalraDor
 
 		//	メインカメラ
 		public Camera MainCamera { get; private set; }
+
+		//	VRAM のルート（CsVram はこの下に作られる）
+		public GameObject VramGameObject { get; private set; }
+
+		//	組み込みリソース
+		public DalraDorResource Resource { get; private set; }
 
 		//	開発ログ
 		public DevelopLog Develop { get; } = new DevelopLog();
@@ -54,6 +63,14 @@ namespace DalraDor
 
 			MainCamera = CreateMainCamera();
 
+			//	描画と入力: VRAM のルートとワールドマップ、既定のレイヤーセット、入力
+			Resource = new DalraDorResource();
+			VramGameObject = gameObject.CreateChild();
+			VramGameObject.name = "VRAM";
+			WorldMapManager.Instance.SetArea( new WorldMapArea( new Vector2( 0, WorldMapTop ), new Vector2( WorldMapSize, WorldMapTop + WorldMapSize ) ) );
+			KeyManager<LayerSetManager, CsLayerSet>.Instance.Initialize( transform );
+			gameObject.CreateChild().AddComponent<Cs2InputManager>().name = "Input";
+
 			//	スクリプトとモジュール
 			TextLoader.Current = new TextLoaderUnity();
 			new ScriptSetup();
@@ -64,10 +81,13 @@ namespace DalraDor
 		private void Update()
 		{
 			FrameCount++;
+			LayerInputManager.Instance.Update();
 			ModuleManager.Instance.BeforeUpdate();
 			ScriptModel.UpdateTasks( Time.deltaTime );
 			ModuleManager.Instance.Update( Time.deltaTime );
 			RelativeStatusController.Instance.Update( Time.deltaTime );
+			KeyManager<LayerSetManager, CsLayerSet>.Instance.Update( Time.deltaTime );
+			KeyManager<VramManager, CsVram>.Instance.Update();
 		}
 
 		Camera CreateMainCamera()
@@ -76,6 +96,8 @@ namespace DalraDor
 			go.tag = "MainCamera";
 			go.transform.SetParent( transform, false );
 			var camera = go.AddComponent<Camera>();
+			camera.orthographic = true;
+			camera.orthographicSize = SystemData.ScreenResolution.y / 2;
 			go.AddComponent<AspectCamera>();
 			return camera;
 		}

@@ -4,7 +4,6 @@ namespace DalraDor
     using Status;
     using System.Collections.Generic;
     using System.Linq;
-    using Utility;
 
     /// <summary>
     /// PlaneBase管理クラス

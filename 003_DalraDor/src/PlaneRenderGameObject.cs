@@ -152,6 +152,9 @@ namespace DalraDor
 
                 SetTriangles(triangles, i);
             }
+
+            // The materials are new instances, so the blend mode is applied to them again.
+            SetBlendMode(blendMode);
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace DalraDor
 
             SetHierarchy();
             spriteMask = this.gameObject.AddComponent<SpriteMask>();
-            spriteMask.sprite = SingletonMonoBehaviour<DalraDor>.Instance.Resource.whiteSprite;
+            spriteMask.sprite = SingletonMonoBehaviour<DalraDorMain>.Instance.Resource.whiteSprite;
         }
 
         public void SetName()

@@ -19,6 +19,10 @@ namespace DalraDor
 		//	スクリプト座標（左上原点）から画面中心原点への補正
 		public Vector2 ResolutionOffset { get; private set; } = new Vector2( -640, 360 );
 
+		//	ゲーム時に参照する VRAM とシステム用の VRAM（VramManager の "game" と "system"）
+		public CsVram CurrentVram { get; set; }
+		public CsVram SystemVram { get; set; }
+
 		//	設定から解像度を決める
 		public void SetResolution( Vector2 resolution )
 		{

@@ -15,6 +15,11 @@ namespace DalraDor
 			return new Vector3(v.x, -v.y, v.z);
 		}
 
+		public static Vector2Int FlipY(this Vector2Int v)
+		{
+			return new Vector2Int(v.x, -v.y);
+		}
+
 		public static float[] ToArray(this Vector3 v)
 		{
 			return new[] { v.x, v.y, v.z };

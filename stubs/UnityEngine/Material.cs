@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		Dictionary<string, float> floats = new Dictionary<string, float>();
+		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
 		internal Material()
 		{
@@ -50,6 +51,18 @@ namespace UnityEngine
 		public float GetFloat( string name )
 		{
 			return floats.TryGetValue( name, out var value ) ? value : 0f;
+		}
+
+		public void SetTexture( string name, Texture value )
+		{
+			var copy = new Dictionary<string, Texture>( textures );
+			copy[name] = value;
+			textures = copy;
+		}
+
+		public Texture GetTexture( string name )
+		{
+			return textures.TryGetValue( name, out var value ) ? value : null;
 		}
 	}
 }

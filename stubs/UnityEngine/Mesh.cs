@@ -8,6 +8,7 @@ namespace UnityEngine
 	{
 		Vector3[] vertexList = new Vector3[0];
 		Vector2[] uvList = new Vector2[0];
+		Color32[] colorList = new Color32[0];
 		List<int[]> subMeshes = new List<int[]> { new int[0] };
 
 		public Mesh()
@@ -24,6 +25,13 @@ namespace UnityEngine
 		{
 			get { return (Vector2[])uvList.Clone(); }
 			set { uvList = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
+		}
+
+		// One colour per vertex
+		public Color32[] colors32
+		{
+			get { return (Color32[])colorList.Clone(); }
+			set { colorList = value != null ? (Color32[])value.Clone() : new Color32[0]; }
 		}
 
 		// Setting the triangles makes them the only submesh
@@ -58,6 +66,7 @@ namespace UnityEngine
 		{
 			vertexList = new Vector3[0];
 			uvList = new Vector2[0];
+			colorList = new Color32[0];
 			for( int i = 0; i < subMeshes.Count; i++ ) subMeshes[i] = new int[0];
 			bounds = new Bounds( Vector3.zero, Vector3.zero );
 		}

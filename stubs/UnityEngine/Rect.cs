@@ -107,6 +107,12 @@ namespace UnityEngine
 			}
 		}
 
+		// The left and bottom edges are inside, the right and top ones are not
+		public bool Contains( Vector2 point )
+		{
+			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		}
+
 		// Exact comparison of corner and size
 		public static bool operator ==( Rect lhs, Rect rhs )
 		{

@@ -536,7 +536,7 @@ namespace DalraDor.Controller
 		// VRAM設定
 		public void CommandVram(string key, Vector2Int vramPosition, Vector2Int? vramSize = null)
 		{
-			if(null == SingletonMonoBehaviour<DalraDor>.Instance.SystemData.CurrentVram)
+			if(null == SingletonMonoBehaviour<DalraDorMain>.Instance.SystemData.CurrentVram)
 			{
 				return;
 			}

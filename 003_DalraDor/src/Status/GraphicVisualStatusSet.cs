@@ -23,6 +23,11 @@ namespace DalraDor.Status
 		public Color32 Color;
 		public Vector2 BoxSize;
 
+		/// <summary>
+		/// Flip and mask flags of the file.
+		/// </summary>
+		public ImageFlipAttribute Attribute;
+
 		public GraphicVisualStatus newGraphicStatus
 		{
 			get { return (GraphicVisualStatus)Now; }

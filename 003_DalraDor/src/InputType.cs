@@ -1,0 +1,13 @@
+namespace DalraDor
+{
+	/// <summary>
+	/// Kind of an input status.
+	/// </summary>
+	public enum InputType
+	{
+		Touch,
+		Key,
+		TouchMove,
+		MouseMove,
+	}
+}
