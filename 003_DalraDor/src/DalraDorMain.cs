@@ -18,6 +18,9 @@ namespace DalraDor
 		public const string FolderInfoFile = "folderinfo.json";
 		//	パッケージ（.dat / AssetBundle）を置くフォルダ
 		public const string PackageFolder = "package";
+		//	VRAM を置くワールドの範囲（画面の下、y は下向き）
+		public const float WorldMapTop = 4096;
+		public const float WorldMapSize = 8192;
 
 		//	SystemData.Instance と同じもの
 		public SystemData SystemData => SystemData.Instance;
@@ -27,6 +30,12 @@ namespace DalraDor
 
 		//	メインカメラ
 		public Camera MainCamera { get; private set; }
+
+		//	VRAM のルート（CsVram はこの下に作られる）
+		public GameObject VramGameObject { get; private set; }
+
+		//	組み込みリソース
+		public DalraDorResource Resource { get; private set; }
 
 		//	開発ログ
 		public DevelopLog Develop { get; } = new DevelopLog();
@@ -56,6 +65,13 @@ namespace DalraDor
 
 			//	サウンド（sound/LoopPoint.json はパッケージが開いてから読む）
 			AudioManager.Instance.Initialize();
+			//	描画と入力: VRAM のルートとワールドマップ、既定のレイヤーセット、入力
+			Resource = new DalraDorResource();
+			VramGameObject = gameObject.CreateChild();
+			VramGameObject.name = "VRAM";
+			WorldMapManager.Instance.SetArea( new WorldMapArea( new Vector2( 0, WorldMapTop ), new Vector2( WorldMapSize, WorldMapTop + WorldMapSize ) ) );
+			KeyManager<LayerSetManager, CsLayerSet>.Instance.Initialize( transform );
+			gameObject.CreateChild().AddComponent<Cs2InputManager>().name = "Input";
 
 			//	スクリプトとモジュール
 			TextLoader.Current = new TextLoaderUnity();
@@ -67,12 +83,15 @@ namespace DalraDor
 		private void Update()
 		{
 			FrameCount++;
+			LayerInputManager.Instance.Update();
 			ModuleManager.Instance.BeforeUpdate();
 			ScriptModel.UpdateTasks( Time.deltaTime );
 			ModuleManager.Instance.Update( Time.deltaTime );
 			RelativeStatusController.Instance.Update( Time.deltaTime );
 			SoundController.Instance.Update( Time.deltaTime );
 			SoundController.Instance.CheckAutoClose();
+			KeyManager<LayerSetManager, CsLayerSet>.Instance.Update( Time.deltaTime );
+			KeyManager<VramManager, CsVram>.Instance.Update();
 		}
 
 		Camera CreateMainCamera()
@@ -81,6 +100,8 @@ namespace DalraDor
 			go.tag = "MainCamera";
 			go.transform.SetParent( transform, false );
 			var camera = go.AddComponent<Camera>();
+			camera.orthographic = true;
+			camera.orthographicSize = SystemData.ScreenResolution.y / 2;
 			go.AddComponent<AspectCamera>();
 			return camera;
 		}
