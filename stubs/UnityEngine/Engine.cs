@@ -11,6 +11,15 @@ namespace UnityEngine
 		static readonly List<Component> behaviours = new List<Component>();
 		static readonly HashSet<Component> awoken = new HashSet<Component>();
 		static readonly HashSet<Component> started = new HashSet<Component>();
+		static readonly List<Object> destroyLater = new List<Object>();
+
+		// True while a frame's updates run: Object.Destroy then waits for their end
+		internal static bool InFrame { get; private set; }
+
+		internal static void DestroyLater( Object obj )
+		{
+			if( !destroyLater.Contains( obj ) ) destroyLater.Add( obj );
+		}
 
 		// Every GameObject that has not been destroyed, in creation order
 		public static IReadOnlyList<GameObject> Objects { get { return objects; } }
@@ -69,6 +78,7 @@ namespace UnityEngine
 		public static void RunFrame()
 		{
 			Time.Advance();
+			InFrame = true;
 			var list = behaviours.ToArray();
 			foreach( var c in list )
 			{
@@ -82,6 +92,9 @@ namespace UnityEngine
 			{
 				if( Runs( c ) && started.Contains( c ) ) Object.CallMessage( c, "LateUpdate" );
 			}
+			InFrame = false;
+			foreach( var obj in destroyLater.ToArray() ) Object.DestroyImmediate( obj );
+			destroyLater.Clear();
 			foreach( var c in behaviours.ToArray() )
 			{
 				if( c is Camera camera && Runs( c ) && ( camera.targetTexture != null || camera == Camera.main ) ) camera.Render();
@@ -97,6 +110,8 @@ namespace UnityEngine
 				if( go.transform.parent == null ) Object.Destroy( go );
 			}
 			objects.Clear();
+			destroyLater.Clear();
+			InFrame = false;
 			behaviours.Clear();
 			awoken.Clear();
 			started.Clear();

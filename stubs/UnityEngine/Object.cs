@@ -15,15 +15,18 @@ namespace UnityEngine
 			set { objectName = value; }
 		}
 
+		// As in Unity, inside a frame the object goes at the end of the frame's updates
 		public static void Destroy( Object obj )
 		{
 			if( (object)obj == null || obj.destroyed ) return;
-			obj.DestroyImmediateInternal();
+			if( Engine.InFrame ) Engine.DestroyLater( obj );
+			else obj.DestroyImmediateInternal();
 		}
 
 		public static void DestroyImmediate( Object obj )
 		{
-			Destroy( obj );
+			if( (object)obj == null || obj.destroyed ) return;
+			obj.DestroyImmediateInternal();
 		}
 
 		internal virtual void DestroyImmediateInternal()
