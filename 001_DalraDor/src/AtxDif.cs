@@ -102,7 +102,7 @@ namespace DalraDor
 					boundingBox = rect;
 				}
 				else {
-					boundingBox.Union(rect);
+					boundingBox = boundingBox.Union(rect);
 				}
 			}
 			return boundingBox;

@@ -21,7 +21,6 @@ namespace DalraDor
 		/// <param name="data">Data.</param>
 		protected override bool AddImage(string textureName, byte[] data)
 		{
-			DataSize = 0;
 			using (File.FileMem fileMem = new File.FileMem(textureName, data))
 			{
 				var tex = fileMem.ReadTexture2D(!IsTextureReadable);

@@ -194,6 +194,40 @@ namespace DalraDor
 		}
 
 		/// <summary>
+		/// Reads a plain PNG as a picture of one page and one block "0" that covers it, with its
+		/// anchor at the top-left. False when the data is not a PNG.
+		/// </summary>
+		public bool LoadPng(byte[] data, string name)
+		{
+			Pages.Clear();
+			layoutInfo = new LayoutInfo();
+			if (data == null || !IsPng(data))
+			{
+				return false;
+			}
+			var info = new PageInfo();
+			info.name = name + ":0";
+			info.width = ReadBigEndian(data, 16);
+			info.height = ReadBigEndian(data, 20);
+			if (info.width <= 0 || info.height <= 0 || !AddImage(info.name, data))
+			{
+				return false;
+			}
+			Pages.Add(info);
+
+			var piece = new LayoutInfo.PieceInfo();
+			piece.width = info.width;
+			piece.height = info.height;
+			var block = new LayoutInfo.BlockInfo();
+			block.name = "0";
+			block.Piece.Add(piece);
+			layoutInfo.Canvas.Width = info.width;
+			layoutInfo.Canvas.Height = info.height;
+			layoutInfo.Block.Add(block);
+			return true;
+		}
+
+		/// <summary>
 		/// Gets the block that the id picks (the block named by the id in decimal), or null.
 		/// The file is the name the picture was asked for; the block depends on the id only.
 		/// </summary>

@@ -8,6 +8,7 @@ using DalraDor.Develop;
 using DalraDor.Module;
 using DalraDor.Script;
 using DalraDor.Script.Load;
+using DalraDor.Text;
 
 namespace DalraDor
 {
@@ -53,6 +54,7 @@ namespace DalraDor
 			SystemData.SetResolution( ConfigData.Instance.systemSetting.ScreenSize );
 
 			MainCamera = CreateMainCamera();
+			CreateDefaultFont();
 
 			//	スクリプトとモジュール
 			TextLoader.Current = new TextLoaderUnity();
@@ -78,6 +80,16 @@ namespace DalraDor
 			var camera = go.AddComponent<Camera>();
 			go.AddComponent<AspectCamera>();
 			return camera;
+		}
+
+		//	シーンに置く TextMeshPro の既定フォント
+		void CreateDefaultFont()
+		{
+			var go = new GameObject( "Font" );
+			go.transform.SetParent( transform, false );
+			var font = go.AddComponent<TextMeshProFont>();
+			font.Asset = Resources.Load<TMPro.TMP_FontAsset>( "Fonts/Default" );
+			font.FontName = font.Asset.name;
 		}
 
 		static Platform.platform ToPlatform( RuntimePlatform platform )

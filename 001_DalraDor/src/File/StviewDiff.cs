@@ -300,6 +300,7 @@ namespace DalraDor.File
 		{
 			// For example, "ab,1,x" gives base "ab", key list ["1","x"] and BaseDiffName "ab,1".
 			var names = name.Split( ',' );
+			BaseName = GetBaseName( name );
 			diffBaseName = names[0];
 			baseKey = names[1];
 			diffName = name;
