@@ -535,7 +535,7 @@ namespace DalraDor
                 return flg;
             }
 
-            SetStatusFileName(FileName);
+            SetStatusFileName(FileName, null);
             SetPreTone(Status.Tone);
             UpdateStatus();
             return flg;

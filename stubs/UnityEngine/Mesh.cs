@@ -82,6 +82,11 @@ namespace UnityEngine
 			if( channel == 0 ) uvList = uvs != null ? uvs.ToArray() : new Vector2[0];
 		}
 
+		public int[] GetTriangles( int submesh )
+		{
+			return (int[])subMeshes[submesh].Clone();
+		}
+
 		public void SetTriangles( List<int> triangles, int submesh )
 		{
 			if( submesh < 0 || submesh >= subMeshes.Count )

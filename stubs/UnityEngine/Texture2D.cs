@@ -80,6 +80,15 @@ namespace UnityEngine
 			return true;
 		}
 
+		// The pixel at x, y (row 0 at the bottom), clamped to the edges
+		public Color GetPixel( int x, int y )
+		{
+			CheckReadable();
+			x = Math.Clamp( x, 0, pixelWidth - 1 );
+			y = Math.Clamp( y, 0, pixelHeight - 1 );
+			return pixels[y * pixelWidth + x];
+		}
+
 		public void SetPixels32( Color32[] colors )
 		{
 			CheckReadable();

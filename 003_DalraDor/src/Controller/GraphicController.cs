@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CatMgsModels;
-using CatMgsRecordWordModels;
 using UnityEngine;
 using DalraDor.Script;
 using DalraDor.Status;
