@@ -149,11 +149,7 @@ namespace DalraDor
 		public override void Update()
 		{
 			base.Update();
-			if (textSpeed <= 0)
-			{
-				shownCount = int.MaxValue;
-			}
-			else if (shownCount < int.MaxValue && ++frameCount >= textSpeed)
+			if (textSpeed > 0 && shownCount < int.MaxValue && ++frameCount >= textSpeed)
 			{
 				frameCount = 0;
 				shownCount++;
@@ -249,7 +245,7 @@ namespace DalraDor
 		// Each row shows its share of the characters shown
 		private void ShowRows()
 		{
-			int left = shownCount;
+			int left = textSpeed > 0 ? shownCount : int.MaxValue;
 			for (int i = 0; i < rows.Count; i++)
 			{
 				var shown = new StringBuilder();
