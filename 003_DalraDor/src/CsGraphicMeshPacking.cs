@@ -168,7 +168,7 @@ namespace DalraDor
         private void UnionBoundingBox(CsGraphicMeshContainer mesh)
         {
             Rect meshBoundingBox = mesh.GetBoundingBox();
-            boundingBox.Union(meshBoundingBox);
+            boundingBox = boundingBox.Union(meshBoundingBox);
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace DalraDor
     /// its matrix, lowest priority first, one submesh and material per container texture. The
     /// mesh is built again, at most once a frame, after a container changed.
     /// </summary>
-    public class PackingImageGameObject : MonoBehaviour
+    public class PackingImageGameObject : CsMeshRenderer
     {
         private class Entry
         {
@@ -27,8 +27,6 @@ namespace DalraDor
         /// </summary>
         public List<LayoutInfo.AttributeInfo> Attribute { get; } = new List<LayoutInfo.AttributeInfo>();
 
-        public Mesh Mesh { get; private set; }
-        public Material[] Materials { get; private set; } = new Material[0];
         public CsPlane Plane { get; private set; }
         public int RenderingOrder { get; private set; }
 
@@ -37,8 +35,9 @@ namespace DalraDor
             this.name = "Packing";
         }
 
-        private void LateUpdate()
+        protected override void Update()
         {
+            base.Update();
             RenderingNow();
         }
 
@@ -64,9 +63,8 @@ namespace DalraDor
         public void ClearObject()
         {
             entries.Clear();
-            Mesh = null;
-            Materials = new Material[0];
-            isUpdate = false;
+            isUpdate = true;
+            RenderingNow();
         }
 
         public void ChangePlane(CsPlane plane)
@@ -107,20 +105,20 @@ namespace DalraDor
             foreach (var entry in entries.Values.OrderBy(e => e.priority))
             {
                 var container = entry.container;
-                var mesh = container.modelMesh;
-                if (mesh == null || container.Textures == null)
+                var model = container.modelMesh;
+                if (model == null || container.Textures == null)
                 {
                     continue;
                 }
                 int start = vertices.Count;
-                foreach (var v in mesh.vertices)
+                foreach (var v in model.vertices)
                 {
                     vertices.Add(container.matrix.MultiplyPoint(v));
                 }
-                uvs.AddRange(mesh.uv);
-                for (int sub = 0; sub < mesh.subMeshCount && sub < container.Textures.Length; sub++)
+                uvs.AddRange(model.uv);
+                for (int sub = 0; sub < model.subMeshCount && sub < container.Textures.Length; sub++)
                 {
-                    triangles.Add(mesh.GetTriangles(sub).Select(i => i + start).ToArray());
+                    triangles.Add(model.GetTriangles(sub).Select(i => i + start).ToArray());
                     var source = container.enableStencil ? stencilMaterial : nonStencilMaterial;
                     var material = source != null ? Object.Instantiate(source) : new Material(Resources.Load<Shader>("Materials/Shader/AtxNormal"));
                     material.mainTexture = container.Textures[sub];
@@ -130,17 +128,13 @@ namespace DalraDor
                 }
             }
 
-            var packed = new Mesh();
-            packed.subMeshCount = triangles.Count;
-            packed.SetVertices(vertices);
-            packed.SetUVs(0, uvs);
+            SetMaterials(materials.ToArray());
+            SetVertices(vertices.ToArray());
+            SetUVs(uvs.ToArray());
             for (int i = 0; i < triangles.Count; i++)
             {
-                packed.SetTriangles(triangles[i].ToList(), i);
+                SetTriangles(triangles[i], i);
             }
-            packed.RecalculateBounds();
-            Mesh = packed;
-            Materials = materials.ToArray();
         }
     }
 }
