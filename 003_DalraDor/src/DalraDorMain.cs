@@ -8,6 +8,7 @@ using DalraDor.Develop;
 using DalraDor.Module;
 using DalraDor.Script;
 using DalraDor.Script.Load;
+using DalraDor.Text;
 
 namespace DalraDor
 {
@@ -62,6 +63,7 @@ namespace DalraDor
 			SystemData.SetResolution( ConfigData.Instance.systemSetting.ScreenSize );
 
 			MainCamera = CreateMainCamera();
+			CreateDefaultFont();
 
 			//	サウンド（sound/LoopPoint.json はパッケージが開いてから読む）
 			AudioManager.Instance.Initialize();
@@ -104,6 +106,16 @@ namespace DalraDor
 			camera.orthographicSize = SystemData.ScreenResolution.y / 2;
 			go.AddComponent<AspectCamera>();
 			return camera;
+		}
+
+		//	シーンに置く TextMeshPro の既定フォント
+		void CreateDefaultFont()
+		{
+			var go = new GameObject( "Font" );
+			go.transform.SetParent( transform, false );
+			var font = go.AddComponent<TextMeshProFont>();
+			font.Asset = Resources.Load<TMPro.TMP_FontAsset>( "Fonts/Default" );
+			font.FontName = font.Asset.name;
 		}
 
 		static Platform.platform ToPlatform( RuntimePlatform platform )
