@@ -217,7 +217,7 @@ namespace DalraDor
         /// </summary>
         public void SetColor(Color color)
         {
-            SetColor((Color32)color);
+            base.SetColor((Color32)color);
         }
 
         public void ChangeBlur()

@@ -6,6 +6,7 @@ using DalraDor.Controller;
 using DalraDor.Devision;
 using DalraDor.Develop;
 using DalraDor.Module;
+using DalraDor.Module.DalraDor2;
 using DalraDor.Script;
 using DalraDor.Script.Load;
 using DalraDor.Text;
@@ -40,6 +41,17 @@ namespace DalraDor
 
 		//	開発ログ
 		public DevelopLog Develop { get; } = new DevelopLog();
+
+		//	最初に流すシーンのラベル (null なら流さない)
+		public static string FirstScene { get; set; } = "start";
+
+		//	今のスクリプトモデル
+		public ScriptModel SelectScriptModel { get; private set; }
+
+		public void SetSelectScriptModel( ScriptModel model )
+		{
+			SelectScriptModel = model;
+		}
 
 		//	起動
 		private void Awake()
@@ -79,7 +91,19 @@ namespace DalraDor
 			//	スクリプトとモジュール
 			TextLoader.Current = new TextLoaderUnity();
 			new ScriptSetup();
+			ModuleManager.Instance.Add( new ModuleDalraDor2() );
+			ModuleManager.Instance.Add( new ModuleFeScript() );
 			ModuleManager.Instance.Initialize();
+		}
+
+		//	最初のシーンを流す
+		private void Start()
+		{
+			if( FirstScene != null )
+			{
+				var task = ModuleDalraDor2.DalraDor2.LoadScene( FirstScene ) as TaskCs2Scene;
+				task?.GetPlayer().StartScript( null );
+			}
 		}
 
 		//	毎フレーム: モジュールの前処理、スクリプトのタスク、モジュールの更新

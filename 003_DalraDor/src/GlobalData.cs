@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DalraDor.Value;
 
 namespace DalraDor
@@ -16,5 +17,20 @@ namespace DalraDor
 		/// グローバル整数変数.
 		/// </summary>
 		public VariableSet globalVariableSet { get; } = new VariableSet();
+
+		/// <summary>
+		/// 既読: ブロック名と、そのブロックで読んだ一番先の行.
+		/// </summary>
+		public Dictionary<string, int> readInformation { get; } = new Dictionary<string, int>();
+
+		/// <summary>
+		/// 見た画像.
+		/// </summary>
+		public ViewedImageList alreadyViewedImageList { get; } = new ViewedImageList();
+
+		/// <summary>
+		/// ベース画像 (baseimg).
+		/// </summary>
+		public BaseImage baseImage { get; } = new BaseImage();
 	}
 }

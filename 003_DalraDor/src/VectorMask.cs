@@ -10,12 +10,14 @@ namespace DalraDor
 		public float? x;
 		public float? y;
 		public float? z;
+		public float? w;
 
-		public VectorMask(float? x = null, float? y = null, float? z = null)
+		public VectorMask(float? x = null, float? y = null, float? z = null, float? w = null)
 		{
 			this.x = x;
 			this.y = y;
 			this.z = z;
+			this.w = w;
 		}
 
 		/// <summary>
@@ -26,6 +28,14 @@ namespace DalraDor
 			target.x = x ?? target.x;
 			target.y = y ?? target.y;
 			target.z = z ?? target.z;
+		}
+
+		public void Copy(ref Vector4 target)
+		{
+			target.x = x ?? target.x;
+			target.y = y ?? target.y;
+			target.z = z ?? target.z;
+			target.w = w ?? target.w;
 		}
 	}
 }

@@ -25,6 +25,18 @@ namespace UnityEngine
 			m_Height = size.y;
 		}
 
+		public int x
+		{
+			get { return m_XMin; }
+			set { m_XMin = value; }
+		}
+
+		public int y
+		{
+			get { return m_YMin; }
+			set { m_YMin = value; }
+		}
+
 		public int width
 		{
 			get { return m_Width; }

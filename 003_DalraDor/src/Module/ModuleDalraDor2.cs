@@ -290,7 +290,7 @@ namespace DalraDor.Module {
             //  Add game VRAM
             //==============================================================
             if (vram.ContainsKey ("game")) {
-                DalraDor.Instance.SystemData.CurrentVram = vram["game"];
+                DalraDorMain.Instance.SystemData.CurrentVram = vram["game"];
             } else {
                 // Fallback when the config has no "game" area: 3072x2560 at the origin.
                 var currentVram = new CsVram();
@@ -298,14 +298,14 @@ namespace DalraDor.Module {
                 currentVram.SetVramSize(new Vector2Int(3072, 2560) );
                 currentVram.Initialize();
                 vram.Add("game", currentVram);
-                DalraDor.Instance.SystemData.CurrentVram = currentVram;
+                DalraDorMain.Instance.SystemData.CurrentVram = currentVram;
             }
 
             //==============================================================
             // Add System VRAM
             //==============================================================
             if (vram.ContainsKey("system")) {
-                DalraDor.Instance.SystemData.SystemVram = vram["system"];
+                DalraDorMain.Instance.SystemData.SystemVram = vram["system"];
             } else {
                 // Fallback "system" area starts at y 2560, directly below the default game area,
                 // and is 2048x2048.
@@ -314,7 +314,7 @@ namespace DalraDor.Module {
                 systemVram.SetVramSize(new Vector2Int(2048, 2048));
                 systemVram.Initialize();
                 vram.Add("system", systemVram);
-                DalraDor.Instance.SystemData.SystemVram = systemVram;
+                DalraDorMain.Instance.SystemData.SystemVram = systemVram;
             }
         }
 
@@ -329,7 +329,7 @@ namespace DalraDor.Module {
             ScriptModelScene = new ScriptModelCs2Scene();
             ScriptModelScene.SetModelTask(new TaskCs2Scene());
             //現在のスクリプトモデルはCS2に設定
-            DalraDor.Instance.SetSelectScriptModel(ScriptModelScene);
+            DalraDorMain.Instance.SetSelectScriptModel(ScriptModelScene);
         }
 
         private void InitializeInput() {

@@ -211,6 +211,7 @@ namespace DalraDor.Module.DalraDor2
             planeTopMask = Module.ModuleDalraDor2.DalraDor2.planeTopMask;
 
             routePathInfo = new SceneRoutePathInformation();
+            logInfo = new Cs2LogInfo();
 
             Cs2InputManager.Instance.EnableSceneButton(true);
 
@@ -298,7 +299,7 @@ namespace DalraDor.Module.DalraDor2
                 cont.CommandDisp(key, no < 6);
                 var p = manager[key] as CsPlane;
                 p.SetParentLayer(layer);
-                p.SetVram(SingletonMonoBehaviour<global::DalraDor.DalraDor>.Instance.SystemData.CurrentVram, e.VramPosition, e.VramSize);
+                p.SetVram(SingletonMonoBehaviour<global::DalraDor.DalraDorMain>.Instance.SystemData.CurrentVram, e.VramPosition, e.VramSize);
                 p.SetStatusDefault();
                 p.LinkRelativeStatus(cs2Camera);
                 layerGroup.Add(p);
@@ -391,7 +392,7 @@ namespace DalraDor.Module.DalraDor2
                 if (isNew)
                 {
                     p.SetParentLayer(layer);
-                    p.SetVram(SingletonMonoBehaviour<global::DalraDor.DalraDor>.Instance.SystemData.CurrentVram, e.VramPosition, e.VramSize);
+                    p.SetVram(SingletonMonoBehaviour<global::DalraDor.DalraDorMain>.Instance.SystemData.CurrentVram, e.VramPosition, e.VramSize);
                 }
                 else
                 {

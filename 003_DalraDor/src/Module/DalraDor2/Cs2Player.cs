@@ -6,16 +6,11 @@ using UnityEngine;
 using DalraDor.Config;
 using System;
 using DalraDor.Value;
-using DalraDor.FileUtility;
 using DalraDor.Module.FeScript;
-using DalraDor.Module.ModuleDalraDor2;
 using DalraDor.Status;
 using DalraDor.File;
-using DalraDor.Module.ModuleFilter;
-using DalraDor.Module.Movie;
 using DalraDor.Develop;
 using System.Collections.Generic;
-using DalraDor.Utility;
 
 namespace DalraDor.Module.DalraDor2 {
 

@@ -1,7 +1,5 @@
 using DalraDor.Script;
 using DalraDor.Module;
-using DalraDor.Module.ModuleFilter.Frames;
-using DalraDor.Module.ModuleWindow;
 using DalraDor.Module.FeScript;
 using DalraDor.Develop;
 
@@ -84,7 +82,7 @@ namespace DalraDor.Module.DalraDor2
 			}
 
 			//失敗
-			SingletonMonoBehaviour<DalraDor>.Instance.Develop.WriteLine("DesyncFes起動エラー : "+script, LogMessageType.Error);
+			SingletonMonoBehaviour<DalraDorMain>.Instance.Develop.WriteLine("DesyncFes起動エラー : "+script, LogMessageType.Error);
 			return false;
 		}
 

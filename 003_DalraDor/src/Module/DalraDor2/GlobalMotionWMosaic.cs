@@ -1,0 +1,24 @@
+namespace DalraDor.Module.DalraDor2
+{
+	/// <summary>
+	/// ウインドウのモザイク (rwmos) の切り替え: size の升目で frame フレーム. mode は升目の増え方.
+	/// </summary>
+	public class GlobalMotionWMosaic : GlobalMotion
+	{
+		public float Size { get; private set; }
+		public int Mode { get; private set; }
+		public float Near { get; private set; }
+
+		public GlobalMotionWMosaic(Cs2Data data) : base(data)
+		{
+		}
+
+		public void Start(int frame, float size, int mode, float near)
+		{
+			Size = size;
+			Mode = mode;
+			Near = near;
+			StartFrames(frame);
+		}
+	}
+}
