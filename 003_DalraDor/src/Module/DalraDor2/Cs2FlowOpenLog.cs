@@ -40,7 +40,7 @@ namespace DalraDor.Module.DalraDor2
 			}
 			window.EnableButton(Cs2MessageWindow.BUTTON.VOICE, Node.pcmlist != null);
 			window.SetState();
-			if (window.GetClickedButton(out Cs2MessageWindow.BUTTON button))
+			if (window.GetClickedButton(out Cs2MessageWindow.BUTTON button) && button == Cs2MessageWindow.BUTTON.VOICE)
 			{
 				cs2Player.PlayLogVoice(index);
 			}

@@ -56,7 +56,6 @@ namespace DalraDor.Module.DalraDor2
 
 		private bool paused;
 		private bool preShow;
-		private int alpha = 255;
 
 		public bool isDisplay { get; private set; }
 
@@ -141,11 +140,10 @@ namespace DalraDor.Module.DalraDor2
 		/// </summary>
 		public void SetAlpha(int a)
 		{
-			alpha = Math.Max(0, Math.Min(a, 255));
 			foreach (var text in root.GetComponentsInChildren<TMPro.TextMeshPro>(true))
 			{
 				Color c = text.color;
-				c.a = alpha / 255f;
+				c.a = Math.Max(0, Math.Min(a, 255)) / 255f;
 				text.color = c;
 			}
 		}

@@ -281,6 +281,8 @@ namespace DalraDor.Module.DalraDor2
 				return;
 			}
 			inputUsed = false;
+			// コマンドがフロー (ムービー、選択肢など) を積んだら、そちらが終わるまで読まない
+			Cs2FlowManager.Flow flow = cs2Player.flowManager.GetCurrentFlow();
 			int limit = modeJump ? LinesPerJumpFrame : LinesPerFrame;
 			for (int i = 0; i < limit; i++)
 			{
@@ -304,7 +306,7 @@ namespace DalraDor.Module.DalraDor2
 					StartBlock(labelBlocks);
 					continue;
 				}
-				if (!PlayLine(currentText))
+				if (!PlayLine(currentText) || cs2Player.flowManager.GetCurrentFlow() != flow)
 				{
 					return;
 				}
