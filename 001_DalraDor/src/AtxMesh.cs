@@ -10,6 +10,10 @@ namespace DalraDor
 	/// </summary>
 	public class AtxMesh
 	{
+		// Flip bits of a part (the file's flips are added)
+		public const int FlipHorizontal = 1;
+		public const int FlipVertical = 2;
+
 		/// <summary>
 		/// The part's origin in picture pixels.
 		/// </summary>
@@ -33,11 +37,15 @@ namespace DalraDor
 			{
 				return;
 			}
-			flip = flipAttr | (fileFlip != null ? fileFlip.Flip : 0);
+			flip = flipAttr;
+			if (fileFlip != null)
+			{
+				flip |= (fileFlip.FlipHorizontal ? FlipHorizontal : 0) | (fileFlip.FlipVertical ? FlipVertical : 0);
+			}
 			priority = block.priority;
 			var canvas = image.GetCanvasInfo();
-			bool flipX = (flip & ImageFlipAttribute.FlipHorizontal) != 0;
-			bool flipY = (flip & ImageFlipAttribute.FlipVertical) != 0;
+			bool flipX = (flip & FlipHorizontal) != 0;
+			bool flipY = (flip & FlipVertical) != 0;
 			anchorX = flipX ? canvas.Width - block.anchorX : block.anchorX;
 			anchorY = flipY ? canvas.Height - block.anchorY : block.anchorY;
 			foreach (var piece in block.Piece)
@@ -103,11 +111,11 @@ namespace DalraDor
 				float u2 = (piece.srcX + piece.width) / pageWidth;
 				float v1 = 1f - piece.srcY / pageHeight;
 				float v2 = 1f - (piece.srcY + piece.height) / pageHeight;
-				if ((flip & ImageFlipAttribute.FlipHorizontal) != 0)
+				if ((flip & FlipHorizontal) != 0)
 				{
 					(u1, u2) = (u2, u1);
 				}
-				if ((flip & ImageFlipAttribute.FlipVertical) != 0)
+				if ((flip & FlipVertical) != 0)
 				{
 					(v1, v2) = (v2, v1);
 				}
