@@ -6,7 +6,7 @@ using DalraDor.Controller;
 using DalraDor.Devision;
 using DalraDor.Develop;
 using DalraDor.Module;
-using DalraDor.Module.DalraDor2;
+using DalraDor.Module.FeScript;
 using DalraDor.Script;
 using DalraDor.Script.Load;
 using DalraDor.Text;
@@ -23,6 +23,8 @@ namespace DalraDor
 		//	VRAM を置くワールドの範囲（画面の下、y は下向き）
 		public const float WorldMapTop = 4096;
 		public const float WorldMapSize = 8192;
+		//	最初に実行する FeScript（タイトル）
+		public const string TitleScript = "title";
 
 		//	SystemData.Instance と同じもの
 		public SystemData SystemData => SystemData.Instance;
@@ -42,9 +44,6 @@ namespace DalraDor
 		//	開発ログ
 		public DevelopLog Develop { get; } = new DevelopLog();
 
-		//	最初に流すシーンのラベル (null なら流さない)
-		public static string FirstScene { get; set; } = "start";
-
 		//	今のスクリプトモデル
 		public ScriptModel SelectScriptModel { get; private set; }
 
@@ -52,6 +51,12 @@ namespace DalraDor
 		{
 			SelectScriptModel = model;
 		}
+
+		//	タイトルへ戻る（FeScript の rettitle）
+		public bool returnTitle;
+
+		//	タイトルの FeScript のタスク
+		public ScriptTask TitleTask { get; private set; }
 
 		//	起動
 		private void Awake()
@@ -93,16 +98,8 @@ namespace DalraDor
 			ModuleManager.Instance.Add( new ModuleDalraDor2() );
 			ModuleManager.Instance.Add( new ModuleFeScript() );
 			ModuleManager.Instance.Initialize();
-		}
 
-		//	最初のシーンを流す
-		private void Start()
-		{
-			if( FirstScene != null )
-			{
-				var task = ModuleDalraDor2.DalraDor2.LoadScene( FirstScene ) as TaskCs2Scene;
-				task?.GetPlayer().StartScript( null );
-			}
+			StartTitle();
 		}
 
 		//	毎フレーム: モジュールの前処理、スクリプトのタスク、モジュールの更新
@@ -118,6 +115,35 @@ namespace DalraDor
 			SoundController.Instance.CheckAutoClose();
 			KeyManager<LayerSetManager, CsLayerSet>.Instance.Update( Time.deltaTime );
 			KeyManager<VramManager, CsVram>.Instance.Update();
+
+			//	タイトルへ戻る: タイトル（とその子のシーン）を終えてやり直す. タイトルが終われば終了
+			if( returnTitle )
+			{
+				returnTitle = false;
+				TitleTask?.EndTask();
+				StartTitle();
+			}
+			else if( TitleTask != null && TitleTask.ExitCode != -1 )
+			{
+				TitleTask.EndTask();
+				TitleTask = null;
+				Application.Quit();
+			}
+		}
+
+		//	タイトルの FeScript を始める. シーンはそこから execkcs で始まる
+		void StartTitle()
+		{
+			TitleTask = ModuleFeScript.FeScript.LoadScript( TitleScript );
+			if( TitleTask is TaskFeScript task )
+			{
+				task.fesPlayer.Initialize( SystemData.ReferenceVram.Game, 1000 );
+				task.fesPlayer.Start();
+			}
+			else
+			{
+				Develop.WriteLine( "DalraDor : no title FeScript " + TitleScript, LogMessageType.Error );
+			}
 		}
 
 		Camera CreateMainCamera()

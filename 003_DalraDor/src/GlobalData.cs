@@ -32,5 +32,10 @@ namespace DalraDor
 		/// ベース画像 (baseimg).
 		/// </summary>
 		public BaseImage baseImage { get; } = new BaseImage();
+
+		/// <summary>
+		/// 最後に名前で始めたシーン (FeScript の execkcs).
+		/// </summary>
+		public string sceneSelectFile;
 	}
 }

@@ -30,9 +30,6 @@ namespace DalraDor.Tests
 			if( !started )
 			{
 				started = true;
-				// The in-process engine plays no first scene, so clicks and sounds of the tests meet a
-				// quiet engine; the scene jobs run in the Player's process
-				DalraDorMain.FirstScene = null;
 				Program.Run( Sample, frames, input, SaveFolder );
 			}
 			else

@@ -7,11 +7,12 @@ using Xunit;
 
 namespace DalraDor.Tests
 {
-	// The scene player runs from the start on sample/ (scene/start.txt) in the Player's process; clicks
+	// The scene player runs from the title on sample/ (scene/start.txt) in the Player's process; clicks
 	// on the page, the window's buttons (meswnd.xml) and the choices drive it.
 	public class ScenePlayerTests
 	{
 		const string Page = "click 100 600";
+		const string Title = "1 click 640 320";   // the title's start button
 		static readonly string[] ToChoice = { "50 " + Page, "100 " + Page, "160 " + Page };
 
 		static string Button( int frame, string id )
@@ -27,7 +28,7 @@ namespace DalraDor.Tests
 
 		static string Play( int frames, string save, params string[] input )
 		{
-			var (code, output) = Game.Player( Game.Sample, frames, save, input );
+			var (code, output) = Game.Player( Game.Sample, frames, save, input.Prepend( Title ).ToArray() );
 			Assert.Equal( 0, code );
 			Assert.DoesNotContain( "Exception", output );
 			return output;

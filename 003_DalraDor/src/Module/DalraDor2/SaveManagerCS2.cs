@@ -37,6 +37,47 @@ namespace DalraDor.Module.DalraDor2
 		}
 
 		/// <summary>
+		/// 一番新しく書いたスロット. 無ければ -1.
+		/// </summary>
+		public int GetNewestSaveFileNo(int start, int end)
+		{
+			int[] slots = SortTimeStump(start, end);
+			return slots.Length > 0 ? slots[0] : -1;
+		}
+
+		public void DeleteSaveFile(int no)
+		{
+			System.IO.File.Delete(SlotPath(no));
+		}
+
+		/// <summary>
+		/// 二つのスロットを入れ換える (片方が無ければ移すだけ).
+		/// </summary>
+		public void MoveSaveFile(int from, int to)
+		{
+			string temp = SlotPath(from) + ".tmp";
+			MoveIfExists(SlotPath(from), temp);
+			MoveIfExists(SlotPath(to), SlotPath(from));
+			MoveIfExists(temp, SlotPath(to));
+		}
+
+		public void CopySaveFile(int from, int to)
+		{
+			if (IsExistSaveFile(from))
+			{
+				System.IO.File.Copy(SlotPath(from), SlotPath(to), true);
+			}
+		}
+
+		static void MoveIfExists(string from, string to)
+		{
+			if (System.IO.File.Exists(from))
+			{
+				System.IO.File.Move(from, to);
+			}
+		}
+
+		/// <summary>
 		/// 今のシーンの位置とページをスロットに書く. シーンが無ければ false.
 		/// </summary>
 		public bool Save(int no)

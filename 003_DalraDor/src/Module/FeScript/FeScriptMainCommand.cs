@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using DalraDor.FileUtility;
 using DalraDor.File;
 using DalraDor.Script;
 using DalraDor.Value;
 using DalraDor.Config;
-using DalraDor.Module.ModuleDalraDor2;
-using DalraDor.Module.ModuleFeScript;
 using DalraDor.Module.DalraDor2;
-using m2dx8FeScriptLanguageGenerater;
 
 namespace DalraDor.Module.FeScript
 {
@@ -376,10 +372,11 @@ namespace DalraDor.Module.FeScript
 						// Linking the parent lets the child be reached through
 						// scriptTask.ParentScriptTask, which datasave and send rely on.
 						fesCommand.childScriptTask.SetParent(fesCommand.scriptTask);
+						fesCommand.StartChild((TaskFeScript)fesCommand.childScriptTask);
 					}
 					else
 					{
-						SingletonMonoBehaviour<global::DalraDor.DalraDor>.Instance.Develop.WriteLine("execfesエラー : " + param.GetString(1));
+						SingletonMonoBehaviour<DalraDorMain>.Instance.Develop.WriteLine("execfesエラー : " + param.GetString(1));
 					}
 				}
 			}
@@ -472,6 +469,7 @@ namespace DalraDor.Module.FeScript
                         {
                             return emptyWaitStatus;
                         }
+						GlobalData.Instance.sceneSelectFile = fileName;
 						fesCommand.childScriptTask = ModuleDalraDor2.DalraDor2.LoadScene(fileName);
 						if (fesCommand.childScriptTask == null)
 						{
@@ -1225,7 +1223,7 @@ namespace DalraDor.Module.FeScript
 		{
 			// The flag asks the engine to return to the title. Break stops this script for the
 			// current pass.
-			SingletonMonoBehaviour<global::DalraDor.DalraDor>.Instance.returnTitle = true;
+			SingletonMonoBehaviour<DalraDorMain>.Instance.returnTitle = true;
 			return new WaitStatus(WaitStatus.StatusType.Break);
 		}
 

@@ -71,7 +71,7 @@ namespace DalraDor.Module.FeScript
 			table.Add("m2splinep", SubCommand_Motion);
 			table.Add("mscale", SubCommand_Motion);
 			table.Add("spline_s", SubCommand_Motion);
-			table.Add("mrot", SubCommand_Motion);
+			table.Add("mrot", SubCommand_mrot);
 			table.Add("spline_r", SubCommand_Motion);
 			table.Add("pend", SubCommand_Motion);
 
@@ -832,7 +832,7 @@ namespace DalraDor.Module.FeScript
 					}
 					break;
 				case FeScriptObjectPanel.PanelType.IMAGEOBJ:
-					FeScriptObject _panelObject;
+					string _panelObject;
 					int _panelSaveCount;
 					string panelObjectName = param.GetString(3);
 					fesCommand.objectManager.GetObjectName(panelObjectName, out _panelObject, out _panelSaveCount);
@@ -877,7 +877,7 @@ namespace DalraDor.Module.FeScript
 					prop.face = param.GetString(11); 
 					break;
 				case FeScriptObjectPanel.PanelType.NUMBER_O:
-					FeScriptObject _panelObject2;
+					string _panelObject2;
 					int _panelSaveCount2;
 					string panelObjectName2 = param.GetString(3);
 					fesCommand.objectManager.GetObjectName(panelObjectName2, out _panelObject2, out _panelSaveCount2);

@@ -175,6 +175,7 @@ namespace DalraDor.Module.FeScript
             saveData = new SaveData();
             saveData.Open(no);
             bool force = currentDataNo != no;
+            currentDataNo = no;
             return DrawPanel(force);
         }
 

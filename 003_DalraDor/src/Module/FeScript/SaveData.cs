@@ -1,13 +1,64 @@
+using System;
+using UnityEngine;
+using DalraDor.Module.DalraDor2;
+
 namespace DalraDor.Module.FeScript
 {
 	/// <summary>
-	/// セーブスロットを読む側 (FeScript の画面). スロットのファイルは SaveManagerCS2 が持つ.
+	/// セーブスロットを読む側 (FeScript の画面). スロットのファイルは SaveManagerCS2 が持ち、
+	/// Open で見出し (SaveDataCS2) を読む. 無いスロットの値は空.
 	/// </summary>
 	public class SaveData
 	{
+		private SaveDataCS2 data;
+
 		public static bool IsExistSaveData(int no)
 		{
 			return ModuleDalraDor2.DalraDor2.SaveManager.IsExistSaveFile(no);
+		}
+
+		public void Open(int no)
+		{
+			data = ModuleDalraDor2.DalraDor2.SaveManager.PreviewLoad(no);
+		}
+
+		public DateTime GetFileTime()
+		{
+			return data?.time ?? DateTime.MinValue;
+		}
+
+		public string GetMessage()
+		{
+			return data?.message ?? "";
+		}
+
+		//	シーンの名前 (セーブした位置のラベル)
+		public string GetSceneTitle()
+		{
+			return data?.label ?? "";
+		}
+
+		/// <summary>
+		/// サムネイルの絵. dx, dy が 0 でなければその大きさに縮める. 無ければ null.
+		/// </summary>
+		public CsGraphic GetThumbnail(int dx, int dy)
+		{
+			if (data?.thumbnail == null)
+			{
+				return null;
+			}
+			var texture = new Texture2D(2, 2, TextureFormat.ARGB32, false);
+			if (!texture.LoadImage(data.thumbnail))
+			{
+				return null;
+			}
+			var graphic = new CsGraphicMeshContainer();
+			graphic.CreateFromTexture(texture, new Rect(0, 0, texture.width, texture.height));
+			if (dx != 0 && dy != 0)
+			{
+				graphic.Status.Scale = new Vector3((float)dx / texture.width, (float)dy / texture.height, 1f);
+			}
+			return graphic;
 		}
 	}
 }
