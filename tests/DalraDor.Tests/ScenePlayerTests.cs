@@ -104,13 +104,13 @@ namespace DalraDor.Tests
 		{
 			string save = NewSave();
 			string choice = Play( 190, save, ToChoice );
-			Assert.Contains( "Select0 (340, -200, 0) " + Text( "Left" ), choice );
+			Assert.Contains( Text( "Left" ), choice );   // the select FeScript
 			Assert.Contains( Text( "Right" ), choice );
 			Assert.DoesNotContain( "Never", choice );   // "if $20!=0" choice left out
 			Assert.Contains( "Alice\nsame\n0\n", choice.Replace( "\r", "" ) );   // str, if, strcmp
 			string left = Play( 300, save, ToChoice.Concat( new[] { "200 click 400 220", "260 " + Page } ).ToArray() );
 			Assert.Contains( Text( "This is scene02." ), left );
-			Assert.DoesNotContain( "Select0", left );
+			Assert.DoesNotContain( "sel[0]", left );
 		}
 
 		[Fact]

@@ -1,16 +1,21 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DalraDor.Config;
+using DalraDor.Module.FeScript;
+using DalraDor.Script;
 
 namespace DalraDor.Module.DalraDor2
 {
 	/// <summary>
-	/// 選択肢 (fselect): Cs2Data.selectParam の文字を並べ、クリックした選択肢の行き先のラベルへ移る.
+	/// 選択肢 (fselect): 選択肢の FeScript (Cs2Data.playFesFileName) に数を変数 0 で、選択肢 i の文字を
+	/// 文字列変数 SelectText + i で渡し、その終了コード (選んだ番号) の行き先のラベルへ移る.
 	/// 選んだあとのオートとスキップは TextConfig の Continue*AfterSelected に従う.
 	/// </summary>
 	internal class Cs2FlowSelect : Cs2FlowBase
 	{
-		private bool shown;
+		public const int SelectText = 100;
+
+		private ScriptTask childScriptTask;
 
 		public Cs2FlowSelect(Cs2FlowManager manager, Cs2FlowManager.Flow flow, TaskCs2Scene task) : base(manager, flow, task)
 		{
@@ -18,29 +23,42 @@ namespace DalraDor.Module.DalraDor2
 
 		public override void Dispose()
 		{
-			cs2Data.messageWindow.ClearSelect();
+			childScriptTask?.EndTask();
+			childScriptTask = null;
 		}
 
 		public override void Exec(float deltaTime)
 		{
 			List<Cs2Data.SelectParam> list = cs2Data.selectParam;
-			if (!shown)
+			if (childScriptTask == null)
 			{
-				if (list == null || list.Count == 0)
+				if (list != null && list.Count > 0)
+				{
+					for (int i = 0; i < list.Count; i++)
+					{
+						GlobalData.Instance.stringVariable.SetVariable(SelectText + i, list[i].str);
+					}
+					childScriptTask = ModuleFeScript.FeScript.LoadScript(cs2Data.playFesFileName, new[] { list.Count });
+				}
+				if (childScriptTask is TaskFeScript fes)
+				{
+					fes.SetParent(cs2Task);
+					fes.fesPlayer.Initialize(SystemData.ReferenceVram.Game, cs2Data.parentBgButtonPriority + 100);
+					fes.fesPlayer.Start();
+				}
+				else
 				{
 					flowManager.PopFlow();
-					return;
 				}
-				shown = true;
-				cs2Data.messageWindow.ShowSelect(list.ConvertAll(p => p.str));
+				return;
 			}
 			if (cs2Data.messageWindow.CheckClick())
 			{
 				return;
 			}
 			cs2Player.InputAction();
-			int no = flowManager.GetCurrentFlow() == Flow ? cs2Data.messageWindow.GetClickedSelect() : -1;
-			if (no < 0)
+			int no = flowManager.GetCurrentFlow() == Flow ? childScriptTask.ExitCode : -1;
+			if (no < 0 || no >= list.Count)
 			{
 				return;
 			}

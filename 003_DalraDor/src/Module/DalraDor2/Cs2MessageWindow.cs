@@ -7,7 +7,7 @@ using DalraDor.Module.Setting;
 namespace DalraDor.Module.DalraDor2
 {
 	/// <summary>
-	/// シーンのメッセージウインドウ: 名前、本文、モードの表示、ボタン、選択肢. 配置は meswnd.xml の
+	/// シーンのメッセージウインドウ: 名前、本文、モードの表示、ボタン. 配置は meswnd.xml の
 	/// 今の組 (WndInfo). GameObject "MessageWindow" の下に TextMeshPro で持つ.
 	/// </summary>
 	public class Cs2MessageWindow
@@ -46,7 +46,6 @@ namespace DalraDor.Module.DalraDor2
 		private TMPro.TextMeshPro messageText;
 		private TMPro.TextMeshPro modeText;
 		private Dictionary<BUTTON, TMPro.TextMeshPro> buttons = new Dictionary<BUTTON, TMPro.TextMeshPro>();
-		private List<TMPro.TextMeshPro> selects = new List<TMPro.TextMeshPro>();
 
 		//! 押せるボタン (SetState で表示に写す)
 		private HashSet<BUTTON> enableButtons = new HashSet<BUTTON>();
@@ -282,52 +281,8 @@ namespace DalraDor.Module.DalraDor2
 		}
 
 		//================================================================================
-		// 選択肢とログ
+		// ログ
 		//================================================================================
-
-		/// <summary>
-		/// 選択肢を一行ずつ出す (今の組の select から下へ).
-		/// </summary>
-		public void ShowSelect(List<string> texts)
-		{
-			ClearSelect();
-			Rect row = cs2Data.wndInfo.GetCurrentSet()?.Select ?? Rect.zero;
-			for (int i = 0; i < texts.Count; i++)
-			{
-				var go = new GameObject("Select" + i);
-				go.transform.SetParent(DalraDorMain.Instance.transform, false);
-				go.transform.localPosition = new Vector3(row.x, -(row.y + row.height * i), 0f);
-				var text = go.AddComponent<TMPro.TextMeshPro>();
-				text.text = texts[i];
-				text.fontSize = (int)row.height;
-				selects.Add(text);
-			}
-		}
-
-		/// <summary>
-		/// このフレームにクリックした選択肢の番号. 無ければ -1.
-		/// </summary>
-		public int GetClickedSelect()
-		{
-			Rect row = cs2Data.wndInfo.GetCurrentSet()?.Select ?? Rect.zero;
-			for (int i = 0; i < selects.Count; i++)
-			{
-				if (Input.GetMouseButtonDown(0) && IsClicked(new Rect(row.x, row.y + row.height * i, row.width, row.height)))
-				{
-					return i;
-				}
-			}
-			return -1;
-		}
-
-		public void ClearSelect()
-		{
-			foreach (var text in selects)
-			{
-				UnityEngine.Object.Destroy(text.gameObject);
-			}
-			selects.Clear();
-		}
 
 		/// <summary>
 		/// ログを一つ見せる. null ならページの表示に戻す.
