@@ -151,19 +151,61 @@ namespace DalraDor.Tests
 			fes.scriptTask.EndTask();
 		}
 
-		[Fact]
-		public void ConfigScreenChangesAndSavesSettingsAndItsQuitEndsTheProgram()
+		const string Title = "1 click 640 320";   // the title's start button
+		const string Config = "60 click 1190 700";   // the scene's CONFIG button
+
+		static string Play( int frames, string save, params string[] input )
 		{
-			string save = Path.Combine( Path.GetTempPath(), "dalrador-config-" + System.Guid.NewGuid().ToString( "N" ) );
-			// title: settings; config: slider at half, text speed, close
-			var (code, output) = Game.Player( Game.Sample, 40, save, "3 click 600 380", "10 click 640 108", "20 click 600 320", "30 click 600 380" );
+			var (code, output) = Game.Player( Game.Sample, frames, save ?? Path.Combine( Game.SaveFolder, System.Guid.NewGuid().ToString( "N" ) ), input );
 			Assert.Equal( 0, code );
+			Assert.DoesNotContain( "Exception", output );
+			return output;
+		}
+
+		[Fact]
+		public void TheTitlesStartButtonStartsTheScene()
+		{
+			string output = Play( 50, null, Title );
+			Assert.Contains( "Good morning.", output );
+			Assert.DoesNotContain( "SampleGame", output );   // the title hides while the scene runs
+		}
+
+		[Fact]
+		public void AChoiceGoesThroughTheSelectScreen()
+		{
+			string output = Play( 300, null, Title, "50 click 100 600", "100 click 100 600", "160 click 100 600", "199 click 400 200", "200 click 400 220", "260 click 100 600" );
+			Assert.Contains( "This is scene02.", output );
+			Assert.DoesNotContain( "sel[0]", output );
+		}
+
+		[Fact]
+		public void TheScenesConfigScreenChangesAndSavesSettingsAndItsQuitEndsTheProgram()
+		{
+			string save = Path.Combine( Game.SaveFolder, System.Guid.NewGuid().ToString( "N" ) );
+			// slider at half, text speed, close
+			string output = Play( 170, save, Title, Config, "100 click 640 108", "110 click 600 320", "120 click 600 380" );
 			Assert.Contains( "\"volume\":0.5,\"id\":1", System.IO.File.ReadAllText( Path.Combine( save, "SoundConfig.json" ) ) );
 			Assert.Contains( "\"MessageScrollSpeed\":12", System.IO.File.ReadAllText( Path.Combine( save, "TextConfig.json" ) ) );
-			Assert.DoesNotContain( "vol[0]", output );   // closed
-			Assert.Contains( "btn[2]", output );
-			(code, output) = Game.Player( Game.Sample, 40, save, "3 click 600 380", "10 click 600 500" );
-			Assert.DoesNotContain( "btn[2]", output );   // the title ended with the program
+			Assert.DoesNotContain( "vol[0]", output );
+			// quit; the config opened again at 200 never comes
+			Assert.DoesNotContain( "vol[0]", Play( 300, save, Title, Config, "100 click 600 500", "200 click 1190 700" ) );
+		}
+
+		[Fact]
+		public void ScenesRunFeScriptsBesideThemAndLogStringsShowTheirPages()
+		{
+			string game = Game.CopySample();
+			void Write( string file, string text ) => System.IO.File.WriteAllText( Path.Combine( game, file ), text );
+			Write( "scene/start.txt", "*start\nfesds 1 0 0 t_bg 7\nfes t_menu 3\nfesds 2 0 0 t_after 1\n@1\n>Hello.\n\nfes t_log\n" );
+			Write( "fescript/t_bg.fes", "Command_to_number 360 $0\nnext loop\n*loop\ndebug 1000+$360\nCommand_to_number 360 $360+1\nwait 20\nnext loop\n" );
+			Write( "fescript/t_menu.fes", "debug 2000+$0\nexit 0\n" );
+			Write( "fescript/t_after.fes", "debug 3000+$0\nexit 0\n" );
+			Write( "fescript/t_log.fes", "LOGSTRING log[1] POS2 SIZE2 COUNT PRI\n=log[0] sys.atx:1 sys.atx:1 2 60000\nwait 100000\n" );
+			var (code, output) = Game.Player( game, 120, Path.Combine( game, "save" ), Title, "60 click 100 600", "80 click 100 600" );
+			Assert.Equal( 0, code );
+			Assert.Matches( "1007[^$]*2003[^$]*3001[^$]*1010", output );   // fes waits, fesds goes on beside the scene
+			string row = output.Substring( output.IndexOf( "log[0]:0 (" ) );
+			Assert.StartsWith( "[text \"Hello.\"]", row.Substring( row.IndexOf( "[text" ) ) );   // its first row shows the page
 		}
 	}
 }

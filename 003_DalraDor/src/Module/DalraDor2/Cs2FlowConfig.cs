@@ -174,6 +174,7 @@ namespace DalraDor.Module.DalraDor2 {
 
             childScriptTask = ModuleFeScript.FeScript.LoadScript(Cs2Data.scriptConfig, null);
             if (childScriptTask is TaskFeScript task) {
+                task.SetParent(cs2Task);
                 task.fesPlayer.Initialize(
                     SystemData.ReferenceVram.Game,
                     cs2Data.parentBgButtonPriority + 100
@@ -296,6 +297,7 @@ namespace DalraDor.Module.DalraDor2 {
 
             childScriptTask = ModuleFeScript.FeScript.LoadScript(cs2Data.playFesFileName, null);
             if (childScriptTask is TaskFeScript task) {
+                task.SetParent(cs2Task);
                 task.fesPlayer.Initialize(
                     SystemData.ReferenceVram.Game,
                     cs2Data.parentBgButtonPriority + 100
