@@ -100,7 +100,8 @@ namespace DalraDor.Tests
 		public void ObjectsHoldTextSoundTablesCharacterTablesAndRanges()
 		{
 			var fes = Start( "t_objects", Plane + "STRING s[1] POS SIZE PRI\n=s[0] 10,10 200,50 60000\nSNDTABLE snd[1] SIZE\n=snd[0] 3,0\n"
-				+ "CHTABLE3 ch[1] TABLE PL\n=ch[0] chtable.txt pl[0]\nSLIDER sl[1] PL SIZE\n=sl[0] pl[0] 100,10\nSCROLL2 sc[1] PL SIZE\n=sc[0] pl[0] 10,100\nwait 100000\n" );
+				+ "CHTABLE3 ch[1] TABLE PL\n=ch[0] chtable.txt pl[0]\nSLIDER sl[1] PL SIZE\n=sl[0] pl[0] 100,10\nSCROLL2 sc[1] PL SIZE\n=sc[0] pl[0] 10,100\n"
+				+ "IMAGE im[1] FILE PL\n=im[0] sys.atx pl[0]\nSAVEPANEL pn[1] FILE PL\n=pn[0] sys.atx pl[0]\nwait 100000\n" );
 			fes.PlayCommand( "s layout frame 2" );
 			fes.PlayCommand( "s str Hello world" );
 			fes.PlayCommand( "s draw" );
@@ -112,11 +113,13 @@ namespace DalraDor.Tests
 
 			foreach( var line in new[] { "snd sndtbl 0 bgm01 1", "snd sndtbl 1 se01 0", "snd sndtbl 2 v01 1", "snd setid 1", "snd getid p$330", "snd next", "snd getid p$331",
 				"snd repeat 1", "snd next", "snd getid p$332", "ch max p$333", "ch max p$334 0", "ch max p$335 5",
-				"sl page 0 10", "sl pos 15", "sl getpos p$336", "sc page 0 100 30", "sc pos 90", "sc getpos p$337" } )
+				"sl page 0 10", "sl pos 15", "sl getpos p$336", "sc page 0 100 30", "sc pos 90", "sc getpos p$337", "im setid 2", "im getid p$338",
+				"pn ptype NORM 1", "pn dispid 1 1", "pn setsave 0 0 0" } )
 			{
 				fes.PlayCommand( line );
 			}
-			Assert.Equal( new[] { 2, 2, 0, 1, 2, 0, 10, 70 }, new[] { 330, 331, 332, 333, 334, 335, 336, 337 }.Select( fes.GetGlobalVariable ) );
+			Assert.Equal( new[] { 2, 2, 0, 1, 2, 0, 10, 70, 2 }, new[] { 330, 331, 332, 333, 334, 335, 336, 337, 338 }.Select( fes.GetGlobalVariable ) );
+			Assert.True( fes.objectManager.GetObject( "pn[0]:1", 0 ).Status.IsDisplay );   // the panel's cell 1, shown
 			fes.PlayCommand( "snd stop" );
 			fes.scriptTask.EndTask();
 		}
@@ -138,19 +141,6 @@ namespace DalraDor.Tests
 			fes.scriptTask.EndTask();
 		}
 
-		[Fact]
-		public void RettitleStartsTheTitleAgain()
-		{
-			Game.Run( 1 );
-			var title = DalraDorMain.Instance.TitleTask;
-			var fes = Start( "t_rettitle", "rettitle\n" );
-			Game.Run( 2 );
-			Assert.True( title.IsEnd );
-			Assert.NotSame( title, DalraDorMain.Instance.TitleTask );
-			Assert.Equal( -1, DalraDorMain.Instance.TitleTask.ExitCode );
-			fes.scriptTask.EndTask();
-		}
-
 		const string Title = "1 click 640 320";   // the title's start button
 		const string Config = "60 click 1190 700";   // the scene's CONFIG button
 
@@ -168,6 +158,14 @@ namespace DalraDor.Tests
 			string output = Play( 50, null, Title );
 			Assert.Contains( "Good morning.", output );
 			Assert.DoesNotContain( "SampleGame", output );   // the title hides while the scene runs
+		}
+
+		[Fact]
+		public void RettitleFromTheConfigScreenEndsTheSceneAndShowsTheTitle()
+		{
+			string output = Play( 160, null, Title, Config, "100 click 600 440" );
+			Assert.Contains( "[text \"SampleGame\"]", output );
+			Assert.DoesNotContain( "MessageWindow", output );
 		}
 
 		[Fact]
