@@ -71,7 +71,7 @@ namespace DalraDor.Module.FeScript
 			table.Add("m2splinep", SubCommand_Motion);
 			table.Add("mscale", SubCommand_Motion);
 			table.Add("spline_s", SubCommand_Motion);
-			table.Add("mrot", SubCommand_mrot);
+			table.Add("mrot", SubCommand_Motion);
 			table.Add("spline_r", SubCommand_Motion);
 			table.Add("pend", SubCommand_Motion);
 
