@@ -7,11 +7,12 @@ using Xunit;
 
 namespace DalraDor.Tests
 {
-	// The scene player runs from the start on sample/ (scene/start.txt) in the Player's process; clicks
+	// The scene player runs from the title on sample/ (scene/start.txt) in the Player's process; clicks
 	// on the page, the window's buttons (meswnd.xml) and the choices drive it.
 	public class ScenePlayerTests
 	{
 		const string Page = "click 100 600";
+		const string Title = "1 click 640 320";   // the title's start button
 		static readonly string[] ToChoice = { "50 " + Page, "100 " + Page, "160 " + Page };
 
 		static string Button( int frame, string id )
@@ -27,7 +28,7 @@ namespace DalraDor.Tests
 
 		static string Play( int frames, string save, params string[] input )
 		{
-			var (code, output) = Game.Player( Game.Sample, frames, save, input );
+			var (code, output) = Game.Player( Game.Sample, frames, save, input.Prepend( Title ).ToArray() );
 			Assert.Equal( 0, code );
 			Assert.DoesNotContain( "Exception", output );
 			return output;
@@ -103,13 +104,13 @@ namespace DalraDor.Tests
 		{
 			string save = NewSave();
 			string choice = Play( 190, save, ToChoice );
-			Assert.Contains( "Select0 (340, -200, 0) " + Text( "Left" ), choice );
+			Assert.Contains( Text( "Left" ), choice );   // the select FeScript
 			Assert.Contains( Text( "Right" ), choice );
 			Assert.DoesNotContain( "Never", choice );   // "if $20!=0" choice left out
 			Assert.Contains( "Alice\nsame\n0\n", choice.Replace( "\r", "" ) );   // str, if, strcmp
 			string left = Play( 300, save, ToChoice.Concat( new[] { "200 click 400 220", "260 " + Page } ).ToArray() );
 			Assert.Contains( Text( "This is scene02." ), left );
-			Assert.DoesNotContain( "Select0", left );
+			Assert.DoesNotContain( "sel[0]", left );
 		}
 
 		[Fact]
