@@ -58,6 +58,7 @@ namespace DalraDorPlayer
 
 			var events = ParseInput( inputLines );
 			new GameObject( "DalraDor" ).AddComponent<DalraDor.DalraDorMain>();
+			Scene.Build();
 			var release = new List<KeyCode>();
 			for( int frame = 1; frame <= frames && !Application.isQuitting; frame++ )
 			{
@@ -147,6 +148,8 @@ namespace DalraDorPlayer
 				return "[text \"" + text.text.Replace( "\n", "\\n" ) + "\"]";
 			case AudioSource audio when audio.isPlaying && audio.clip != null:
 				return string.Format( CultureInfo.InvariantCulture, "[audio {0} volume {1:0.##}]", audio.clip.name, audio.volume );
+			case UnityEngine.UI.InputField field:
+				return "[input " + field.text + "]";
 			case UnityEngine.Video.VideoPlayer video when video.isPlaying:
 				return "[video " + video.url + "]";
 			default:

@@ -153,14 +153,15 @@ namespace DalraDor.Script
 			Source = Engine.CreateScriptSourceFromString( sourceCode,
 				Microsoft.Scripting.SourceCodeKind.Statements );
 
-			// Compile errors are swallowed. CompiledCode becomes null, which also drops any code
+			// Compile errors are logged. CompiledCode becomes null, which also drops any code
 			// compiled by an earlier call.
 			try
 			{
 				CompiledCode = Source.Compile();
 			}
-			catch
+			catch( Exception e )
 			{
+				Report( e );
 				CompiledCode = null;
 			}
 
@@ -174,8 +175,16 @@ namespace DalraDor.Script
 		{
 			if( CompiledCode == null ) return false;
 
-			// Exceptions raised while the script runs are not caught here and reach the caller.
-			CompiledCode.Execute( Scope );
+			// Exceptions raised while the script runs are logged; the caller gets false.
+			try
+			{
+				CompiledCode.Execute( Scope );
+			}
+			catch( Exception e )
+			{
+				Report( e );
+				return false;
+			}
 
 			return true;
 		}
@@ -192,7 +201,14 @@ namespace DalraDor.Script
 				Debug.Log( "Python Action [" + functionName + "] is null" );
 				return;
 			}
-			action();
+			try
+			{
+				action();
+			}
+			catch( Exception e )
+			{
+				Report( e );
+			}
 		}
 		
 		/// <summary>
@@ -209,7 +225,33 @@ namespace DalraDor.Script
 				// default result.
 				return default(T);
 			}
-			return func();
+			try
+			{
+				return func();
+			}
+			catch( Exception e )
+			{
+				Report( e );
+				return default(T);
+			}
+		}
+
+		/// <summary>
+		/// Pythonのエラーをログに出す (Pythonのトレースバック).
+		/// </summary>
+		private void Report( Exception e )
+		{
+			Debug.LogError( "Python : " + Engine.GetService<ExceptionOperations>().FormatException( e ) );
+		}
+
+		/// <summary>
+		/// スコープの関数を指定の型で取得 (無い名前は null).
+		/// </summary>
+		private T GetMember<T>( string functionName ) where T : class
+		{
+			object member;
+			if( !Engine.Operations.TryGetMember( Scope, functionName, out member ) ) return null;
+			return Engine.Operations.ConvertTo<T>( member );
 		}
 
 #region 引数1つ
@@ -255,52 +297,52 @@ namespace DalraDor.Script
 		{
 			// The Python object is converted to the requested delegate type, so arguments and
 			// results are converted on each call.
-			return Engine.Operations.GetMember<Action>( Scope, functionName );
+			return GetMember<Action>( functionName );
 		}
 
 		public Action<T1> GetAction<T1>( string functionName )
 		{
-			return Engine.Operations.GetMember<Action<T1>>( Scope, functionName );
+			return GetMember<Action<T1>>( functionName );
 		}
 
 		public Action<T1, T2> GetAction<T1, T2>( string functionName )
 		{
-			return Engine.Operations.GetMember<Action<T1, T2>>( Scope, functionName );
+			return GetMember<Action<T1, T2>>( functionName );
 		}
 
 		public Action<T1, T2, T3> GetAction<T1, T2, T3>( string functionName )
 		{
-			return Engine.Operations.GetMember<Action<T1, T2, T3>>( Scope, functionName );
+			return GetMember<Action<T1, T2, T3>>( functionName );
 		}
 
 		public Action<T1, T2, T3, T4> GetAction<T1, T2, T3, T4>( string functionName )
 		{
-			return Engine.Operations.GetMember<Action<T1, T2, T3, T4>>( Scope, functionName );
+			return GetMember<Action<T1, T2, T3, T4>>( functionName );
 		}
 		
 		public Func<T0> GetFunction<T0>( string functionName )
 		{
-			return Engine.Operations.GetMember<Func<T0>>( Scope, functionName );
+			return GetMember<Func<T0>>( functionName );
 		}
 
 		public Func<T0, T1> GetFunction<T0, T1>( string functionName )
 		{
-			return Engine.Operations.GetMember<Func<T0, T1>>( Scope, functionName );
+			return GetMember<Func<T0, T1>>( functionName );
 		}
 
 		public Func<T0, T1, T2> GetFunction<T0, T1, T2>( string functionName )
 		{
-			return Engine.Operations.GetMember<Func<T0, T1, T2>>( Scope, functionName );
+			return GetMember<Func<T0, T1, T2>>( functionName );
 		}
 
 		public Func<T0, T1, T2, T3> GetFunction<T0, T1, T2, T3>( string functionName )
 		{
-			return Engine.Operations.GetMember<Func<T0, T1, T2, T3>>( Scope, functionName );
+			return GetMember<Func<T0, T1, T2, T3>>( functionName );
 		}
 		
 		public Func<T0, T1, T2, T3, T4> GetFunction<T0, T1, T2, T3, T4>( string functionName )
 		{
-			return Engine.Operations.GetMember<Func<T0, T1, T2, T3, T4>>( Scope, functionName );
+			return GetMember<Func<T0, T1, T2, T3, T4>>( functionName );
 		}
 #endregion
 	}

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using DalraDor.Script;
+using Xunit;
+
+namespace DalraDor.Tests
+{
+	public class PythonTests
+	{
+		static string Logged( Action action )
+		{
+			var output = new StringWriter();
+			var console = Console.Out;
+			Console.SetOut( output );
+			try { action(); }
+			finally { Console.SetOut( console ); }
+			return output.ToString();
+		}
+
+		[Fact]
+		public void PythonSourceRunsItsFunctionsTakeArgumentsAndValuesGoBothWays()
+		{
+			var python = new PythonInstance();
+			string log = Logged( () => Assert.True( python.LoadWithExecute(
+				"base = 1\ndef add(a, b):\n    return a + b + base\nroll = cs.rand(1, 6)\ncs.Log('ready %d' % roll)" ) ) );
+			Assert.True( python.TryGetValue( "roll", out int roll ) );
+			Assert.InRange( roll, 1, 6 );
+			Assert.Contains( "ready " + roll, log );
+			python.SetValue( "base", 10 );
+			Assert.Equal( 15, python.GetFunction<int, int, int>( "add" )( 2, 3 ) );
+			Assert.False( python.TryGetValue( "missing", out int missing ) );
+		}
+
+		[Fact]
+		public void PythonErrorsAreLoggedNotThrown()
+		{
+			var python = new PythonInstance();
+			Assert.Contains( "Error", Logged( () => Assert.False( python.LoadWithExecute( "def broken(:" ) ) ) );
+			Assert.Contains( "ZeroDivision", Logged( () => Assert.False( python.LoadWithExecute( "x = 1 / 0" ) ) ) );
+			Assert.Contains( "nothing", Logged( () => python.CallAction( "nothing" ) ) );
+			python.LoadWithExecute( "def fail():\n    raise ValueError('bad')" );
+			Assert.Contains( "bad", Logged( () => python.CallAction( "fail" ) ) );
+		}
+	}
+}
