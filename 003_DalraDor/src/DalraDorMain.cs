@@ -6,8 +6,10 @@ using DalraDor.Controller;
 using DalraDor.Devision;
 using DalraDor.Develop;
 using DalraDor.Module;
+using DalraDor.Module.DalraDor2;
 using DalraDor.Script;
 using DalraDor.Script.Load;
+using DalraDor.Text;
 
 namespace DalraDor
 {
@@ -18,6 +20,9 @@ namespace DalraDor
 		public const string FolderInfoFile = "folderinfo.json";
 		//	パッケージ（.dat / AssetBundle）を置くフォルダ
 		public const string PackageFolder = "package";
+		//	VRAM を置くワールドの範囲（画面の下、y は下向き）
+		public const float WorldMapTop = 4096;
+		public const float WorldMapSize = 8192;
 
 		//	SystemData.Instance と同じもの
 		public SystemData SystemData => SystemData.Instance;
@@ -28,8 +33,25 @@ namespace DalraDor
 		//	メインカメラ
 		public Camera MainCamera { get; private set; }
 
+		//	VRAM のルート（CsVram はこの下に作られる）
+		public GameObject VramGameObject { get; private set; }
+
+		//	組み込みリソース
+		public DalraDorResource Resource { get; private set; }
+
 		//	開発ログ
 		public DevelopLog Develop { get; } = new DevelopLog();
+
+		//	最初に流すシーンのラベル (null なら流さない)
+		public static string FirstScene { get; set; } = "start";
+
+		//	今のスクリプトモデル
+		public ScriptModel SelectScriptModel { get; private set; }
+
+		public void SetSelectScriptModel( ScriptModel model )
+		{
+			SelectScriptModel = model;
+		}
 
 		//	起動
 		private void Awake()
@@ -53,21 +75,50 @@ namespace DalraDor
 			SystemData.SetResolution( ConfigData.Instance.systemSetting.ScreenSize );
 
 			MainCamera = CreateMainCamera();
+			CreateDefaultFont();
+
+			//	サウンド（sound/LoopPoint.json はパッケージが開いてから読む）
+			AudioManager.Instance.Initialize();
+
+			//	描画と入力: VRAM のルートとワールドマップ、既定のレイヤーセット、入力
+			Resource = new DalraDorResource();
+			VramGameObject = gameObject.CreateChild();
+			VramGameObject.name = "VRAM";
+			WorldMapManager.Instance.SetArea( new WorldMapArea( new Vector2( 0, WorldMapTop ), new Vector2( WorldMapSize, WorldMapTop + WorldMapSize ) ) );
+			KeyManager<LayerSetManager, CsLayerSet>.Instance.Initialize( transform );
+			gameObject.CreateChild().AddComponent<Cs2InputManager>().name = "Input";
 
 			//	スクリプトとモジュール
 			TextLoader.Current = new TextLoaderUnity();
 			new ScriptSetup();
+			ModuleManager.Instance.Add( new ModuleDalraDor2() );
+			ModuleManager.Instance.Add( new ModuleFeScript() );
 			ModuleManager.Instance.Initialize();
+		}
+
+		//	最初のシーンを流す
+		private void Start()
+		{
+			if( FirstScene != null )
+			{
+				var task = ModuleDalraDor2.DalraDor2.LoadScene( FirstScene ) as TaskCs2Scene;
+				task?.GetPlayer().StartScript( null );
+			}
 		}
 
 		//	毎フレーム: モジュールの前処理、スクリプトのタスク、モジュールの更新
 		private void Update()
 		{
 			FrameCount++;
+			LayerInputManager.Instance.Update();
 			ModuleManager.Instance.BeforeUpdate();
 			ScriptModel.UpdateTasks( Time.deltaTime );
 			ModuleManager.Instance.Update( Time.deltaTime );
 			RelativeStatusController.Instance.Update( Time.deltaTime );
+			SoundController.Instance.Update( Time.deltaTime );
+			SoundController.Instance.CheckAutoClose();
+			KeyManager<LayerSetManager, CsLayerSet>.Instance.Update( Time.deltaTime );
+			KeyManager<VramManager, CsVram>.Instance.Update();
 		}
 
 		Camera CreateMainCamera()
@@ -76,8 +127,20 @@ namespace DalraDor
 			go.tag = "MainCamera";
 			go.transform.SetParent( transform, false );
 			var camera = go.AddComponent<Camera>();
+			camera.orthographic = true;
+			camera.orthographicSize = SystemData.ScreenResolution.y / 2;
 			go.AddComponent<AspectCamera>();
 			return camera;
+		}
+
+		//	シーンに置く TextMeshPro の既定フォント
+		void CreateDefaultFont()
+		{
+			var go = new GameObject( "Font" );
+			go.transform.SetParent( transform, false );
+			var font = go.AddComponent<TextMeshProFont>();
+			font.Asset = Resources.Load<TMPro.TMP_FontAsset>( "Fonts/Default" );
+			font.FontName = font.Asset.name;
 		}
 
 		static Platform.platform ToPlatform( RuntimePlatform platform )
