@@ -24,6 +24,19 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void TheViewPausesTheSceneFromTheStartAndShowsBackground0()
+		{
+			string Save() => System.IO.Path.Combine( Game.SaveFolder, System.Guid.NewGuid().ToString( "N" ) );
+			var (_, paused) = Game.Player( Game.Sample, 90, Save(), "40 key F12", "50 click 100 600" );
+			Assert.Contains( "Good morning.", paused );
+			Assert.DoesNotContain( "Hello, Alice.", paused );
+			Assert.Contains( "Position (0, 0, 0)\n      x (0, 0, 0) [input 640]", paused.Replace( "\r", "" ) );
+			var (_, resumed) = Game.Player( Game.Sample, 150, Save(), "40 key F12", "50 click 100 600", "60 key F12", "70 click 100 600" );
+			Assert.Contains( "Hello, Alice.", resumed );
+			Assert.DoesNotContain( "Panel", resumed );
+		}
+
+		[Fact]
 		public void F12ShowsTheViewWhoseFieldsShowAndChangeTheChosenStatus()
 		{
 			Game.Run( 1 );

@@ -7,6 +7,7 @@ namespace DalraDor.UnityUI
     /// <summary>
     /// 開発ビュー: F12 で Panel を出し入れし、出している間はシーンを止める.
     /// 選んだオブジェクト (ターゲットの種類とバンク番号) の状態を Vectors に出し、入力で書き換える.
+    /// ターゲット: 0-3 画像 (bg, cg, eg, fg), 4 プレーン (pl), 5 カメラ (cam). バンクはその番号.
     /// Vectors の InputID: 0 位置, 1 拡大率 (%), 2 回転 (ラジアンの%).
     /// </summary>
     public class VisualStatusView : MonoBehaviour, IParentInputVector
@@ -104,11 +105,15 @@ namespace DalraDor.UnityUI
         {
             switch (target)
             {
+                case 4:
+                    var planes = KeyManager<PlaneManager, CsPlaneBase>.Instance;
+                    return planes[planes.GetKeyString(bank)]?.Status;
                 case 5:
                     var cameras = KeyManager<RelativeStatusManager, RelativeStatus>.Instance;
                     return cameras[cameras.GetKeyString(bank)]?.VisualStatusSet.Now;
             }
-            return null;
+            var graphics = KeyManager<GraphicManager, CsGraphic>.Instance;
+            return graphics[graphics.GetKeyString((GraphicType)target, bank)]?.Status;
         }
     }
 }
