@@ -4,10 +4,10 @@ using Xunit;
 
 namespace DalraDor.Tests
 {
-	// sample/scene/scene02.txt (after the left choice) plays "movie op", then "op" on plane 2
+	// From the title, sample/scene/scene02.txt (after the left choice) plays "movie op", then "op" on plane 2
 	public class MovieTests
 	{
-		static readonly string[] ToScene02 = { "50 click 100 600", "100 click 100 600", "160 click 100 600", "200 click 400 220", "260 click 100 600" };
+		static readonly string[] ToScene02 = { "1 click 640 320", "50 click 100 600", "100 click 100 600", "160 click 100 600", "200 click 400 220", "260 click 100 600" };
 
 		static string Play( int frames )
 		{
