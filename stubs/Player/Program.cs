@@ -58,6 +58,7 @@ namespace DalraDorPlayer
 
 			var events = ParseInput( inputLines );
 			new GameObject( "DalraDor" ).AddComponent<DalraDor.DalraDorMain>();
+			Scene.Build();
 			var release = new List<KeyCode>();
 			for( int frame = 1; frame <= frames && !Application.isQuitting; frame++ )
 			{
@@ -156,6 +157,8 @@ namespace DalraDorPlayer
 				return string.Format( CultureInfo.InvariantCulture, "[audio {0} volume {1:0.##}{2}]", audio.clip.name, audio.volume, Mixer( audio.outputAudioMixerGroup ) );
 			case E7.Introloop.IntroloopPlayer intro when intro.playing != null && intro.playing.audioClip[0] != null:
 				return string.Format( CultureInfo.InvariantCulture, "[introloop {0} volume {1:0.##}{2}]", intro.playing.audioClip[0].name, intro.playing.Volume, Mixer( intro.mixerGroup ) );
+			case UnityEngine.UI.InputField field:
+				return "[input " + field.text + "]";
 			case UnityEngine.Video.VideoPlayer video when video.isPlaying:
 				return "[video " + video.url + "]";
 			default:
