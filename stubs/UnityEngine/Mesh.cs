@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: a mesh holds its vertices, uvs, triangles per submesh and bounds;
+// Stand-in for the Unity engine: a mesh holds its vertices, vertex colours, uvs, triangles per submesh and bounds;
 // nothing is drawn.
 using System.Collections.Generic;
 
@@ -53,6 +53,8 @@ namespace UnityEngine
 		}
 
 		public Bounds bounds { get; set; }
+
+		public Color32[] colors32 { get; set; }
 
 		public void Clear()
 		{

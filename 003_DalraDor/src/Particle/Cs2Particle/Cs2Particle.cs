@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DalraDor.Utility;
 using DalraDor.File;
 using DalraDor.Particle.Cs2Particle.Detail;
 
@@ -223,7 +222,7 @@ namespace DalraDor.Particle.Cs2Particle
 			
 			// The origin is the main camera plus the resolution offset, with depth taken from the
 			// priority.
-			Vector3 pos = DalraDor.Instance.MainCamera.transform.position;
+			Vector3 pos = DalraDorMain.Instance.MainCamera.transform.position;
 			pos.x += SystemData.Instance.ResolutionOffset.x;
 			pos.y += SystemData.Instance.ResolutionOffset.y;
 
@@ -294,6 +293,11 @@ namespace DalraDor.Particle.Cs2Particle
 		/// </summary>
 		bool isActive = true;
 		
+		/// <summary>
+		/// パーティクルが全て消えて、もう生まれないか.
+		/// </summary>
+		public bool IsEnd { get { return particleBase == null || particleBase.IsEnd; } }
+
 		/// <summary>
 		/// 再生開始.
 		/// </summary>
