@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using DalraDor.Particle.Cs2Particle;
 using DalraDor.Particle.Cs2Particle.Detail;
@@ -8,6 +10,45 @@ namespace DalraDor.Tests
 {
 	public class ParticleTests
 	{
+		// sample/ with a first scene that goes straight to scene/effects.txt, run in the Player
+		static readonly Lazy<string> EffectsGame = new Lazy<string>( () =>
+		{
+			string game = Game.CopySample( "scene/start.txt" );
+			System.IO.File.WriteAllText( Path.Combine( game, "scene", "start.txt" ), "*start\nnext effects\n" );
+			return game;
+		} );
+
+		public static string Effects( int frames )
+		{
+			var (code, output) = Game.Player( EffectsGame.Value, frames, Path.Combine( EffectsGame.Value, "save" + frames ) );
+			Assert.Equal( 0, code );
+			Assert.DoesNotContain( "Exception", output );
+			return output;
+		}
+
+		[Fact]
+		public void Particle3StartsEffectsWaitPtWaitsForThemAndUnknownEffectsAreRefused()
+		{
+			string mark = Effects( 60 );
+			Assert.Contains( "Cs2Particle : em_question", mark );
+			Assert.DoesNotContain( "marks-done", mark );   // wait pt: the mark lives 90 frames
+			Assert.Contains( "unknown effect snow", mark );
+			Assert.DoesNotContain( "Cs2Particle : snow", mark );
+			Assert.DoesNotContain( "New Game Object", mark );
+			string petals = Effects( 100 );
+			Assert.Contains( "marks-done", petals );
+			Assert.DoesNotContain( "em_question", petals );
+			Assert.Contains( "Cs2Particle : sakura", petals );
+			Assert.DoesNotContain( "Cs2Particle", Effects( 270 ) );   // fade, wait pt 20, stop
+		}
+
+		[Fact]
+		public void EmotesArePlacedByEmodefAtTheCharacter()
+		{
+			// em_question size 1 (0, -300) from (640, 400), then character 1 at position 1 shifts (20, 10)
+			Assert.Contains( "660\n110\n", Effects( 10 ).Replace( "\r", "" ) );
+		}
+
 		// Runs an effect as Cs2Particle does: its particles, Init, then Exec frame by frame
 		static Cs2ParticleBase.PARTICLE[] Start( Cs2ParticleBase fx, int count, params float[] param )
 		{
@@ -49,8 +90,8 @@ namespace DalraDor.Tests
 			Assert.Equal( 5, ps.Count( p => p.bExist ) );
 			Assert.False( sakura.IsEnd );
 
-			var kira = new kirakira();
-			param = new float[] { 0, 0, 0, 20 };
+			var kira = new kirakira { nEmitFrame = 20 };
+			param = new float[] { 0, 0 };
 			ps = Start( kira, 10, param );
 			Exec( kira, param, 0, 20 );
 			Assert.Equal( 5, ps.Count( p => p.bExist ) );

@@ -2,12 +2,12 @@ namespace DalraDor.Module.DalraDor2
 {
 	/// <summary>
 	/// 画面全体のモザイク (rfmos) の切り替え: size の升目で frame フレーム. mode は升目の増え方.
+	/// The whole old screen breaks into squares growing to size (mode 0; another mode blurs it
+	/// instead) as it fades away.
 	/// </summary>
 	public class GlobalMotionFMosaic : GlobalMotion
 	{
-		public float Size { get; private set; }
-		public int Mode { get; private set; }
-		public float Near { get; private set; }
+		private float size;
 
 		public GlobalMotionFMosaic(Cs2Data data) : base(data)
 		{
@@ -15,10 +15,23 @@ namespace DalraDor.Module.DalraDor2
 
 		public void Start(int frame, float size, int mode, float near)
 		{
-			Size = size;
-			Mode = mode;
-			Near = near;
+			this.size = size;
+			StartCapture(mode == 0 ? CsCapturePlane.RenderMode.RfmosMosaic : CsCapturePlane.RenderMode.RfmosBlur, near);
 			StartFrames(frame);
+			Apply();
+		}
+
+		public override bool Update(float deltaTime)
+		{
+			bool play = base.Update(deltaTime);
+			Apply();
+			return play;
+		}
+
+		void Apply()
+		{
+			capturePlane?.SetBlurLevel(size * Rate);
+			capturePlane?.SetAlpha(1f - Rate);
 		}
 	}
 }

@@ -72,6 +72,14 @@ namespace DalraDor.Module.DalraDor2
 			return motions.Keys.Any(key => key.Key != MotionType.PARTICLE);
 		}
 
+		/// <summary>
+		/// パーティクルが動いているか. wait pt が見る.
+		/// </summary>
+		public bool IsPlayingParticle()
+		{
+			return motions.Keys.Any(key => key.Key == MotionType.PARTICLE);
+		}
+
 		public void Active(bool active)
 		{
 			this.active = active;
@@ -96,11 +104,20 @@ namespace DalraDor.Module.DalraDor2
 
 		void Terminate(MotionType type, int index)
 		{
-			motions.Remove(new KeyValuePair<MotionType, int>(type, index));
+			var key = new KeyValuePair<MotionType, int>(type, index);
+			if (motions.TryGetValue(key, out GlobalMotion motion))
+			{
+				motion.Dispose();
+				motions.Remove(key);
+			}
 		}
 
 		public void Dispose()
 		{
+			foreach (var motion in motions.Values)
+			{
+				motion.Dispose();
+			}
 			motions.Clear();
 		}
 	}

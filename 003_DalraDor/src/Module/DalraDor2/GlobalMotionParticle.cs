@@ -1,21 +1,19 @@
 using UnityEngine;
+using DalraDor.Particle.Cs2Particle;
 
 namespace DalraDor.Module.DalraDor2
 {
 	/// <summary>
-	/// パーティクル一つ (particle3): 効果名、スクリプト、フレーム数 (0 以下は止めるまで)、数、
-	/// 出す点、効果の値. 透明度は SetAlpha と FadeAlpha で変える.
+	/// パーティクル一つ (particle3): 効果名、テクスチャ、生まれるフレーム数 (0 以下は効果の既定)、数、
+	/// 1回に生まれる数 (0 以下は効果の既定)、効果の値. 透明度は SetAlpha と FadeAlpha で変える.
+	/// It runs until its effect has ended (every particle dead and no more to be born) or is stopped.
 	/// </summary>
 	public class GlobalMotionParticle : GlobalMotion
 	{
-		public string Effect { get; private set; }
-		public string Script { get; private set; }
-		public int MaxParticle { get; private set; }
-		public int EmitPoints { get; private set; }
-		public float[] Param { get; private set; }
-		public byte Alpha { get; private set; } = 255;
+		//! 場面のパーティクルの優先度 (画面の切り替えと同じ手前)
+		const int Priority = 45000;
 
-		private bool endless;
+		private Cs2Particle particle;
 		private float fadeTime, fadePass;
 		private byte fadeFrom, fadeTo;
 
@@ -23,22 +21,27 @@ namespace DalraDor.Module.DalraDor2
 		{
 		}
 
-		public bool Start(string effect, string script, int frame, int maxParticle, int emitPoints, float[] param)
+		/// <summary>
+		/// 効果名が無ければ false.
+		/// </summary>
+		public bool Start(string effect, string texture, int frame, int maxParticle, int emitPoints, float[] param)
 		{
-			Effect = effect;
-			Script = script;
-			MaxParticle = maxParticle;
-			EmitPoints = emitPoints;
-			Param = param;
-			endless = frame <= 0;
-			StartFrames(frame);
-			return !string.IsNullOrEmpty(effect);
+			particle = Cs2Particle.Create();
+			if (!particle.Initialize(effect, texture, maxParticle, Priority, 0, param))
+			{
+				Debug.LogWarning("particle3: unknown effect " + effect);
+				return false;
+			}
+			particle.SetEmit(frame, emitPoints);
+			particle.Active(active);
+			particle.Play();
+			return true;
 		}
 
 		public void SetAlpha(byte alpha)
 		{
-			Alpha = alpha;
 			fadeTime = 0f;
+			particle?.SetAlpha(alpha);
 		}
 
 		/// <summary>
@@ -50,7 +53,7 @@ namespace DalraDor.Module.DalraDor2
 			fadePass = 0f;
 			fadeFrom = from;
 			fadeTo = to;
-			Alpha = from;
+			particle?.SetAlpha(from);
 		}
 
 		public override bool Update(float deltaTime)
@@ -58,9 +61,21 @@ namespace DalraDor.Module.DalraDor2
 			if (active && fadeTime > 0f)
 			{
 				fadePass += deltaTime;
-				Alpha = (byte)Mathf.Lerp(fadeFrom, fadeTo, fadePass / fadeTime);
+				particle?.SetAlpha((byte)Mathf.Lerp(fadeFrom, fadeTo, Mathf.Clamp(fadePass / fadeTime, 0f, 1f)));
 			}
-			return base.Update(deltaTime) || endless;
+			return particle != null && !particle.IsEnd;
+		}
+
+		public override void Active(bool active)
+		{
+			base.Active(active);
+			particle?.Active(active);
+		}
+
+		public override void Dispose()
+		{
+			particle?.Dispose();
+			particle = null;
 		}
 	}
 }

@@ -2,12 +2,13 @@ namespace DalraDor.Module.DalraDor2
 {
 	/// <summary>
 	/// ウインドウのモザイク (rwmos) の切り替え: size の升目で frame フレーム. mode は升目の増え方.
+	/// The old screen in squares gives way square by square (level 0 to 2); mode 0 keeps the squares
+	/// at size, another mode grows them from 0 to size on the way.
 	/// </summary>
 	public class GlobalMotionWMosaic : GlobalMotion
 	{
-		public float Size { get; private set; }
-		public int Mode { get; private set; }
-		public float Near { get; private set; }
+		private float size;
+		private int mode;
 
 		public GlobalMotionWMosaic(Cs2Data data) : base(data)
 		{
@@ -15,10 +16,24 @@ namespace DalraDor.Module.DalraDor2
 
 		public void Start(int frame, float size, int mode, float near)
 		{
-			Size = size;
-			Mode = mode;
-			Near = near;
+			this.size = size;
+			this.mode = mode;
+			StartCapture(CsCapturePlane.RenderMode.Rwmos, near);
 			StartFrames(frame);
+			Apply();
+		}
+
+		public override bool Update(float deltaTime)
+		{
+			bool play = base.Update(deltaTime);
+			Apply();
+			return play;
+		}
+
+		void Apply()
+		{
+			capturePlane?.SetBlurLevel(mode == 0 ? size : size * Rate);
+			capturePlane?.SetLevel(2f * Rate);
 		}
 	}
 }

@@ -511,9 +511,13 @@ namespace DalraDor.Module.DalraDor2
 					done = CheckPage(deltaTime, wait.Status == WaitStatus.StatusType.Page);
 					break;
 				case WaitStatus.StatusType.WaitTime:
-				case WaitStatus.StatusType.Particle:
 					waitFrames -= deltaTime * 60f;
 					done = skip || waitFrames <= 0f;
+					break;
+				case WaitStatus.StatusType.Particle:
+					// wait pt [time]: パーティクルが終わるまで (時間があればその時間まで)
+					waitFrames -= deltaTime * 60f;
+					done = skip || !cs2Data.globalMotionManager.IsPlayingParticle() || (wait.WaitTime >= 0f && waitFrames <= 0f);
 					break;
 				case WaitStatus.StatusType.Effect:
 					if (skip)

@@ -299,6 +299,15 @@ namespace DalraDor.Particle.Cs2Particle
 		public bool IsEnd { get { return particleBase == null || particleBase.IsEnd; } }
 
 		/// <summary>
+		/// 生まれるフレーム数と1回に生まれる数 (0 以下 = 効果の既定). Initialize の後に呼ぶ.
+		/// </summary>
+		public void SetEmit( int frames, int points )
+		{
+			particleBase.nEmitFrame = frames;
+			particleBase.nEmitPoints = points;
+		}
+
+		/// <summary>
 		/// 再生開始.
 		/// </summary>
 		public void Play()

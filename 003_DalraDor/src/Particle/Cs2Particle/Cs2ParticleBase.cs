@@ -5,7 +5,7 @@ namespace DalraDor.Particle.Cs2Particle
 	/// <summary>
 	/// Cs2パーティクルの効果の基底. Positions are screen pixels from the top-left, y down.
 	/// The effect's parameters: param[0], param[1] its place, param[2] its size in percent
-	/// (0 = 100), param[3] the frames during which particles are born (0 = the effect's own).
+	/// (0 = 100).
 	/// </summary>
 	public abstract class Cs2ParticleBase
 	{
@@ -58,6 +58,9 @@ namespace DalraDor.Particle.Cs2Particle
 		public Vector3 vAttachPLBase;
 		public Vector3 vAttachPLPos;
 		public bool bAttachPLDisp;
+		// 生まれるフレーム数と1回に生まれる数 (0 以下 = 効果の既定)
+		public int nEmitFrame;
+		public int nEmitPoints;
 
 		protected float[] param;
 		public float fWidth { get; private set; }
@@ -79,7 +82,7 @@ namespace DalraDor.Particle.Cs2Particle
 
 		protected Vector3 Place { get { return new Vector3( Param( 0 ), Param( 1 ), 0 ); } }
 		protected float Size { get { return Param( 2 ) > 0 ? Param( 2 ) / 100f : 1f; } }
-		int EmitFrames { get { return Param( 3 ) > 0 ? (int)Param( 3 ) : nDefaultEmit; } }
+		int EmitFrames { get { return nEmitFrame > 0 ? nEmitFrame : nDefaultEmit; } }
 
 		/// <summary>
 		/// 全て消えて、もう生まれない.
@@ -155,7 +158,7 @@ namespace DalraDor.Particle.Cs2Particle
 			int n = 0;
 			foreach( var p in Particles() )
 			{
-				if( n >= nBirthNum ) break;
+				if( n >= ( nEmitPoints > 0 ? nEmitPoints : nBirthNum ) ) break;
 				if( p.bExist ) continue;
 				p.bExist = true;
 				p.nAge = 0;
