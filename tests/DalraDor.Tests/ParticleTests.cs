@@ -10,7 +10,8 @@ namespace DalraDor.Tests
 {
 	public class ParticleTests
 	{
-		// sample/ with a first scene that goes straight to scene/effects.txt, run in the Player
+		// sample/ with a first scene that goes straight to scene/effects.txt, run in the Player from the
+		// title's start button
 		static readonly Lazy<string> EffectsGame = new Lazy<string>( () =>
 		{
 			string game = Game.CopySample( "scene/start.txt" );
@@ -20,7 +21,7 @@ namespace DalraDor.Tests
 
 		public static string Effects( int frames )
 		{
-			var (code, output) = Game.Player( EffectsGame.Value, frames, Path.Combine( EffectsGame.Value, "save" + frames ) );
+			var (code, output) = Game.Player( EffectsGame.Value, frames, Path.Combine( EffectsGame.Value, "save" + frames ), "1 click 640 320" );
 			Assert.Equal( 0, code );
 			Assert.DoesNotContain( "Exception", output );
 			return output;
@@ -34,7 +35,7 @@ namespace DalraDor.Tests
 			Assert.DoesNotContain( "marks-done", mark );   // wait pt: the mark lives 90 frames
 			Assert.Contains( "unknown effect snow", mark );
 			Assert.DoesNotContain( "Cs2Particle : snow", mark );
-			Assert.DoesNotContain( "New Game Object", mark );
+			Assert.DoesNotContain( "\nNew Game Object (0, 0, 0)", mark.Replace( "\r", "" ) );   // its object went
 			string petals = Effects( 100 );
 			Assert.Contains( "marks-done", petals );
 			Assert.DoesNotContain( "em_question", petals );
