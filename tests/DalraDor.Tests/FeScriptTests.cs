@@ -22,7 +22,7 @@ namespace DalraDor.Tests
 			}
 		}
 
-		static FeScriptPlayer Start( string name, string text )
+		internal static FeScriptPlayer Start( string name, string text )
 		{
 			Game.Run( 1 );
 			if( !( TextLoader.Current is Texts ) ) TextLoader.Current = new Texts { Next = TextLoader.Current };

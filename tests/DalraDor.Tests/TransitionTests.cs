@@ -1,3 +1,5 @@
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace DalraDor.Tests
@@ -16,6 +18,22 @@ namespace DalraDor.Tests
 			Assert.Contains( "\ndraw\nrdraw\nrwipe\nrwipe2\nrwmos\nrfmos\n", all );
 			Assert.DoesNotContain( "CapturePlane", all );
 			Assert.DoesNotContain( "RenderCamera", all );
+		}
+	
+
+		[Fact]
+		public void FeScriptRdrawAndRwipeObjectsRunTheirTimeAndGo()
+		{
+			var fes = FeScriptTests.Start( "t_rdraw", "rdraw 20\nwait\nCommand_to_number 310 1\nrwipe wipe01 20\nwait\nCommand_to_number 311 1\n" );
+			Game.Run( 10 );
+			Assert.Contains( Engine.Objects, o => o.name == "CapturePlane" );
+			Assert.Equal( 0, fes.GetGlobalVariable( 310 ) );
+			Game.Run( 15 );
+			Assert.Equal( (1, 0), (fes.GetGlobalVariable( 310 ), fes.GetGlobalVariable( 311 )) );
+			Game.Run( 25 );
+			Assert.Equal( 1, fes.GetGlobalVariable( 311 ) );
+			Assert.DoesNotContain( Engine.Objects, o => o.name == "CapturePlane" );
+			fes.scriptTask.EndTask();
 		}
 	}
 }

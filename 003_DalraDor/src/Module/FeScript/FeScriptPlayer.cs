@@ -163,8 +163,9 @@ namespace DalraDor.Module.FeScript
 			{
 				return;
 			}
-			objectManager.Update(deltaTime);
+			//	動きで終わった (isDestroy) ものは同じフレームの Update で外す. 次の行が同じ名前で作れるように
 			objectManager.PlayMotion(deltaTime);
+			objectManager.Update(deltaTime);
 
 			//	終わった子を片付ける. シーンの子の間はこちらの入力と行が止まる
 			if (childScriptTask != null && (childScriptTask.IsEnd || childScriptTask.ExitCode != -1))
