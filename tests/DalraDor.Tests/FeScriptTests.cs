@@ -100,7 +100,8 @@ namespace DalraDor.Tests
 		public void ObjectsHoldTextSoundTablesCharacterTablesAndRanges()
 		{
 			var fes = Start( "t_objects", Plane + "STRING s[1] POS SIZE PRI\n=s[0] 10,10 200,50 60000\nSNDTABLE snd[1] SIZE\n=snd[0] 3,0\n"
-				+ "CHTABLE3 ch[1] TABLE PL\n=ch[0] chtable.txt pl[0]\nSLIDER sl[1] PL SIZE\n=sl[0] pl[0] 100,10\nSCROLL2 sc[1] PL SIZE\n=sc[0] pl[0] 10,100\nwait 100000\n" );
+				+ "CHTABLE3 ch[1] TABLE PL\n=ch[0] chtable.txt pl[0]\nSLIDER sl[1] PL SIZE\n=sl[0] pl[0] 100,10\nSCROLL2 sc[1] PL SIZE\n=sc[0] pl[0] 10,100\n"
+				+ "IMAGE im[1] FILE PL\n=im[0] sys.atx pl[0]\nSAVEPANEL pn[1] FILE PL\n=pn[0] sys.atx pl[0]\nwait 100000\n" );
 			fes.PlayCommand( "s layout frame 2" );
 			fes.PlayCommand( "s str Hello world" );
 			fes.PlayCommand( "s draw" );
@@ -112,11 +113,13 @@ namespace DalraDor.Tests
 
 			foreach( var line in new[] { "snd sndtbl 0 bgm01 1", "snd sndtbl 1 se01 0", "snd sndtbl 2 v01 1", "snd setid 1", "snd getid p$330", "snd next", "snd getid p$331",
 				"snd repeat 1", "snd next", "snd getid p$332", "ch max p$333", "ch max p$334 0", "ch max p$335 5",
-				"sl page 0 10", "sl pos 15", "sl getpos p$336", "sc page 0 100 30", "sc pos 90", "sc getpos p$337" } )
+				"sl page 0 10", "sl pos 15", "sl getpos p$336", "sc page 0 100 30", "sc pos 90", "sc getpos p$337", "im setid 2", "im getid p$338",
+				"pn ptype NORM 1", "pn dispid 1 1", "pn setsave 0 0 0" } )
 			{
 				fes.PlayCommand( line );
 			}
-			Assert.Equal( new[] { 2, 2, 0, 1, 2, 0, 10, 70 }, new[] { 330, 331, 332, 333, 334, 335, 336, 337 }.Select( fes.GetGlobalVariable ) );
+			Assert.Equal( new[] { 2, 2, 0, 1, 2, 0, 10, 70, 2 }, new[] { 330, 331, 332, 333, 334, 335, 336, 337, 338 }.Select( fes.GetGlobalVariable ) );
+			Assert.True( fes.objectManager.GetObject( "pn[0]:1", 0 ).Status.IsDisplay );   // the panel's cell 1, shown
 			fes.PlayCommand( "snd stop" );
 			fes.scriptTask.EndTask();
 		}
@@ -138,32 +141,69 @@ namespace DalraDor.Tests
 			fes.scriptTask.EndTask();
 		}
 
-		[Fact]
-		public void RettitleStartsTheTitleAgain()
+		const string Title = "1 click 640 320";   // the title's start button
+		const string Config = "60 click 1190 700";   // the scene's CONFIG button
+
+		static string Play( int frames, string save, params string[] input )
 		{
-			Game.Run( 1 );
-			var title = DalraDorMain.Instance.TitleTask;
-			var fes = Start( "t_rettitle", "rettitle\n" );
-			Game.Run( 2 );
-			Assert.True( title.IsEnd );
-			Assert.NotSame( title, DalraDorMain.Instance.TitleTask );
-			Assert.Equal( -1, DalraDorMain.Instance.TitleTask.ExitCode );
-			fes.scriptTask.EndTask();
+			var (code, output) = Game.Player( Game.Sample, frames, save ?? Path.Combine( Game.SaveFolder, System.Guid.NewGuid().ToString( "N" ) ), input );
+			Assert.Equal( 0, code );
+			Assert.DoesNotContain( "Exception", output );
+			return output;
 		}
 
 		[Fact]
-		public void ConfigScreenChangesAndSavesSettingsAndItsQuitEndsTheProgram()
+		public void TheTitlesStartButtonStartsTheScene()
 		{
-			string save = Path.Combine( Path.GetTempPath(), "dalrador-config-" + System.Guid.NewGuid().ToString( "N" ) );
-			// title: settings; config: slider at half, text speed, close
-			var (code, output) = Game.Player( Game.Sample, 40, save, "3 click 600 380", "10 click 640 108", "20 click 600 320", "30 click 600 380" );
-			Assert.Equal( 0, code );
+			string output = Play( 50, null, Title );
+			Assert.Contains( "Good morning.", output );
+			Assert.DoesNotContain( "SampleGame", output );   // the title hides while the scene runs
+		}
+
+		[Fact]
+		public void RettitleFromTheConfigScreenEndsTheSceneAndShowsTheTitle()
+		{
+			string output = Play( 160, null, Title, Config, "100 click 600 440" );
+			Assert.Contains( "[text \"SampleGame\"]", output );
+			Assert.DoesNotContain( "MessageWindow", output );
+		}
+
+		[Fact]
+		public void AChoiceGoesThroughTheSelectScreen()
+		{
+			string output = Play( 300, null, Title, "50 click 100 600", "100 click 100 600", "160 click 100 600", "199 click 400 200", "200 click 400 220", "260 click 100 600" );
+			Assert.Contains( "This is scene02.", output );
+			Assert.DoesNotContain( "sel[0]", output );
+		}
+
+		[Fact]
+		public void TheScenesConfigScreenChangesAndSavesSettingsAndItsQuitEndsTheProgram()
+		{
+			string save = Path.Combine( Game.SaveFolder, System.Guid.NewGuid().ToString( "N" ) );
+			// slider at half, text speed, close
+			string output = Play( 170, save, Title, Config, "100 click 640 108", "110 click 600 320", "120 click 600 380" );
 			Assert.Contains( "\"volume\":0.5,\"id\":1", System.IO.File.ReadAllText( Path.Combine( save, "SoundConfig.json" ) ) );
 			Assert.Contains( "\"MessageScrollSpeed\":12", System.IO.File.ReadAllText( Path.Combine( save, "TextConfig.json" ) ) );
-			Assert.DoesNotContain( "vol[0]", output );   // closed
-			Assert.Contains( "btn[2]", output );
-			(code, output) = Game.Player( Game.Sample, 40, save, "3 click 600 380", "10 click 600 500" );
-			Assert.DoesNotContain( "btn[2]", output );   // the title ended with the program
+			Assert.DoesNotContain( "vol[0]", output );
+			// quit; the config opened again at 200 never comes
+			Assert.DoesNotContain( "vol[0]", Play( 300, save, Title, Config, "100 click 600 500", "200 click 1190 700" ) );
+		}
+
+		[Fact]
+		public void ScenesRunFeScriptsBesideThemAndLogStringsShowTheirPages()
+		{
+			string game = Game.CopySample();
+			void Write( string file, string text ) => System.IO.File.WriteAllText( Path.Combine( game, file ), text );
+			Write( "scene/start.txt", "*start\nfesds 1 0 0 t_bg 7\nfes t_menu 3\nfesds 2 0 0 t_after 1\n@1\n>Hello.\n\nfes t_log\n" );
+			Write( "fescript/t_bg.fes", "Command_to_number 360 $0\nnext loop\n*loop\ndebug 1000+$360\nCommand_to_number 360 $360+1\nwait 20\nnext loop\n" );
+			Write( "fescript/t_menu.fes", "debug 2000+$0\nexit 0\n" );
+			Write( "fescript/t_after.fes", "debug 3000+$0\nexit 0\n" );
+			Write( "fescript/t_log.fes", "LOGSTRING log[1] POS2 SIZE2 COUNT PRI\n=log[0] sys.atx:1 sys.atx:1 2 60000\nwait 100000\n" );
+			var (code, output) = Game.Player( game, 120, Path.Combine( game, "save" ), Title, "60 click 100 600", "80 click 100 600" );
+			Assert.Equal( 0, code );
+			Assert.Matches( "1007[^$]*2003[^$]*3001[^$]*1010", output );   // fes waits, fesds goes on beside the scene
+			string row = output.Substring( output.IndexOf( "log[0]:0 (" ) );
+			Assert.StartsWith( "[text \"Hello.\"]", row.Substring( row.IndexOf( "[text" ) ) );   // its first row shows the page
 		}
 	}
 }
