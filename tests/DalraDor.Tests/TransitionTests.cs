@@ -24,7 +24,7 @@ namespace DalraDor.Tests
 		[Fact]
 		public void FeScriptRdrawAndRwipeObjectsRunTheirTimeAndGo()
 		{
-			var fes = FeScriptTests.Start( "t_rdraw", "rdraw 20\nwait\nCommand_to_number 310 1\nrwipe wipe01 20\nwait\nCommand_to_number 311 1\n" );
+			var fes = FeScriptTests.Start( "t_rdraw", "Command_to_number 310 0\nCommand_to_number 311 0\nrdraw 20\nwait\nCommand_to_number 310 1\nrwipe wipe01 20\nwait\nCommand_to_number 311 1\n" );
 			Game.Run( 10 );
 			Assert.Contains( Engine.Objects, o => o.name == "CapturePlane" );
 			Assert.Equal( 0, fes.GetGlobalVariable( 310 ) );
