@@ -10,7 +10,7 @@ namespace DalraDor.Module {
     /// Game module for CS2 scenes. It owns the virtual VRAM areas, the scene script model, the top
     /// mask plane and the save manager, all of which are created in Initialize.
     /// </summary>
-    public class ModuleDalraDor2 : ModuleBase {
+    public class ModuleDalraDor2 : ModuleBase, IModuleSave, IModuleGlobalSave {
 
         //Plane obj layer
         public CsColorPlane planeTopMask;
@@ -31,6 +31,28 @@ namespace DalraDor.Module {
         }
         public bool SaveGlobalData() {
             return SaveManager.SaveGlobal();
+        }
+
+        // A slot holds the scene as SaveManagerCS2.SaveScene writes it.
+        public void OnModuleSave(StreamFolder save) {
+            SaveManager.SaveScene(save);
+        }
+        public void OnModuleLoad(StreamFolder load) {
+            SaveManager.LoadScene(load);
+        }
+
+        /// <summary>
+        /// The global data keeps the quick and auto rings' current slots, so that the rings go on
+        /// from there at the next start.
+        /// </summary>
+        public void OnModuleGlobalSave(StreamFolder save) {
+            save.Streams["quick"] = System.BitConverter.GetBytes(saveInformation.currentQuickIndex);
+            save.Streams["auto"] = System.BitConverter.GetBytes(saveInformation.currentAutoIndex);
+        }
+        public void OnModuleGlobalLoad(StreamFolder load) {
+            if (load.Streams.TryGetValue("quick", out byte[] quick) && load.Streams.TryGetValue("auto", out byte[] auto)) {
+                saveInformation.SetCurrentIndex(System.BitConverter.ToInt32(quick, 0), System.BitConverter.ToInt32(auto, 0));
+            }
         }
 
         private void InitializeGame() {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DalraDor.File;
 
 namespace DalraDor.Module
 {
@@ -16,6 +17,51 @@ namespace DalraDor.Module
 		public void AddFolder( string name, StreamFolder folder )
 		{
 			Folders[name] = folder;
+		}
+
+		/// <summary>
+		/// SaveBuffer のバイト列: データは名前のまま、子フォルダは名前に "/" を付けて入れ子に.
+		/// </summary>
+		public byte[] ToByteArray()
+		{
+			var buffer = new SaveBuffer();
+			foreach( var pair in Streams )
+			{
+				buffer[pair.Key] = pair.Value;
+			}
+			foreach( var pair in Folders )
+			{
+				buffer[pair.Key + "/"] = pair.Value.ToByteArray();
+			}
+			return buffer.ToByteArray();
+		}
+
+		/// <summary>
+		/// ToByteArray の逆. 読めなければ null.
+		/// </summary>
+		public static StreamFolder FromByteArray( byte[] data )
+		{
+			SaveBuffer buffer = SaveBuffer.FromByteArray( data );
+			if( buffer == null )
+			{
+				return null;
+			}
+			var folder = new StreamFolder();
+			foreach( var pair in buffer.DataBuffer )
+			{
+				if( !pair.Key.EndsWith( "/" ) )
+				{
+					folder.Streams[pair.Key] = pair.Value;
+					continue;
+				}
+				StreamFolder child = FromByteArray( pair.Value );
+				if( child == null )
+				{
+					return null;
+				}
+				folder.AddFolder( pair.Key.Substring( 0, pair.Key.Length - 1 ), child );
+			}
+			return folder;
 		}
 	}
 }

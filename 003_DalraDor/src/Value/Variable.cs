@@ -9,6 +9,11 @@ namespace DalraDor.Value
 	{
 		private Dictionary<int, T> values = new Dictionary<int, T>();
 
+		/// <summary>
+		/// 書いた番号と値.
+		/// </summary>
+		public IEnumerable<KeyValuePair<int, T>> Items => values;
+
 		public T this[int no]
 		{
 			get

@@ -32,6 +32,8 @@ namespace DalraDor.Module.DalraDor2
 					return;
 				}
 				shown = true;
+				// 選択肢を出す前の画面でオートセーブ (ロードでこの選択肢からやり直す)
+				cs2Player.AutoSave();
 				cs2Data.messageWindow.ShowSelect(list.ConvertAll(p => p.str));
 			}
 			if (cs2Data.messageWindow.CheckClick())

@@ -356,6 +356,7 @@ namespace DalraDor.Module.DalraDor2 {
 
 							//■セーブ
 							case (int)CommandMessageID.SAVE:
+								CreateSaveThumbnail();
 								flowManager.PushFlow(Cs2FlowManager.Flow.OpenSave);
 								break;
 
@@ -433,6 +434,22 @@ namespace DalraDor.Module.DalraDor2 {
 			// Refreshes whether QLOAD may be enabled now that a quick save may exist.
 			cs2Data.CheckCanQLoad();
 
+			return result;
+		}
+
+		/// <summary>
+		/// オートセーブ: オートの輪の次のスロットへ書く (選択肢を出すとき).
+		/// </summary>
+		public bool AutoSave()
+		{
+			var info = ModuleDalraDor2.DalraDor2.saveInformation;
+			CreateSaveThumbnail();
+			bool result = ModuleDalraDor2.DalraDor2.SaveData(info.nextAutoNo);
+			if(result)
+			{
+				info.IncrementAutoNo();
+			}
+			ModuleDalraDor2.DalraDor2.SaveGlobalData();
 			return result;
 		}
 

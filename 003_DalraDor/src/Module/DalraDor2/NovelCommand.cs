@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using DalraDor.Config;
 using DalraDor.Controller;
 using DalraDor.Develop;
+using DalraDor.File;
 using DalraDor.Script;
 using DalraDor.Value;
 
@@ -32,6 +34,9 @@ namespace DalraDor.Module.DalraDor2
 		//! 今の待ち. WaitTime はフレーム数を数える
 		private WaitStatus wait = new WaitStatus();
 		private float waitFrames;
+
+		//! フロー (選択肢など) を積んで待っているコマンドの行. 無ければ -1
+		private int flowLine = -1;
 
 		//! call の戻り先 (ブロック名と行)
 		private Stack<KeyValuePair<string, int>> callStack = new Stack<KeyValuePair<string, int>>();
@@ -88,28 +93,53 @@ namespace DalraDor.Module.DalraDor2
 			cs2Data.messageWindow.ChangeWindow(cs2Player.GetCurrentMode(cs2Data));
 		}
 
-		//! 今の位置 (セーブ)
-		public string CurrentLabel { get { return labelBlocks?.CurrentBlockName; } }
-		public int CurrentLine { get { return currentLine; } }
+		/// <summary>
+		/// 今の位置、call の戻り先、ページとウインドウを書く. 選択肢などのフローを積んだコマンドの
+		/// 中なら、ロードでそのコマンドからやり直す.
+		/// </summary>
+		public void Save(SaveBuffer buffer)
+		{
+			buffer.SetString("label", labelBlocks?.CurrentBlockName);
+			buffer.SetInt("line", flowLine >= 0 ? flowLine : currentLine);
+			buffer.SetString("calls", string.Join("\n", callStack.Select(p => p.Key + "\t" + p.Value)));
+			buffer.SetString("name", cs2Data.currentMessageName);
+			buffer.SetString("message", cs2Data.messageWindow.currentMessage);
+			buffer.SetInt("page", flowLine < 0 && wait.Status == WaitStatus.StatusType.Page ? 1 : 0);
+			buffer.SetInt("open", pageOpen ? 1 : 0);
+			buffer.SetInt("window", cs2Data.messageWindow.isDisplay ? 1 : 0);
+		}
 
 		/// <summary>
-		/// セーブした位置とページへ戻す. ページがあれば送りを待つ.
+		/// Save で書いた位置とページへ戻す. ラベルが読めなければ false.
 		/// </summary>
-		public bool Restore(string label, int line, string name, string message)
+		public bool Load(SaveBuffer buffer)
 		{
+			string label = buffer.GetString("label");
 			if (label == null || !LoadScene(label))
 			{
 				return false;
 			}
-			currentLine = line;
+			currentLine = buffer.GetInt("line");
+			flowLine = -1;
+			callStack.Clear();
+			foreach (string call in (buffer.GetString("calls") ?? "").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Reverse())
+			{
+				string[] pair = call.Split('\t');
+				callStack.Push(new KeyValuePair<string, int>(pair[0], int.Parse(pair[1])));
+			}
+			wait.Clear();
 			ClearDisplayMessage();
-			cs2Data.currentMessageName = name;
-			cs2Data.messageWindow.SetName(name);
-			cs2Data.messageWindow.SetMessage(message);
-			if (cs2Data.messageWindow.isDrawText)
+			ShowName(buffer.GetString("name") ?? "");
+			cs2Data.messageWindow.SetMessage(buffer.GetString("message"));
+			pageOpen = buffer.GetInt("open") != 0;
+			newPage = !pageOpen;
+			if (buffer.GetInt("page") != 0)
 			{
 				wait.Set(WaitStatus.StatusType.Page);
 			}
+			bool window = buffer.GetInt("window") != 0;
+			cs2Data.messageWindow.Show(window);
+			cs2Data.messageWindow.SetAlpha(window ? 255 : 0);
 			return true;
 		}
 
@@ -284,6 +314,7 @@ namespace DalraDor.Module.DalraDor2
 			// コマンドがフロー (ムービー、選択肢など) を積んだら、そちらが終わるまで読まない
 			Cs2FlowManager.Flow flow = cs2Player.flowManager.GetCurrentFlow();
 			int limit = modeJump ? LinesPerJumpFrame : LinesPerFrame;
+			flowLine = -1;
 			for (int i = 0; i < limit; i++)
 			{
 				if (!CheckWait(deltaTime))
@@ -291,6 +322,7 @@ namespace DalraDor.Module.DalraDor2
 					return;
 				}
 				deltaTime = 0f;
+				int line = currentLine;
 				if (!StepLine())
 				{
 					// ブロックの終わりはページの終わり. 次のブロックへ続ける
@@ -308,6 +340,7 @@ namespace DalraDor.Module.DalraDor2
 				}
 				if (!PlayLine(currentText) || cs2Player.flowManager.GetCurrentFlow() != flow)
 				{
+					flowLine = cs2Player.flowManager.GetCurrentFlow() != flow ? line : -1;
 					return;
 				}
 			}
@@ -415,6 +448,11 @@ namespace DalraDor.Module.DalraDor2
 				name = table.GetName(no);
 			}
 			OpenPage();
+			ShowName(name);
+		}
+
+		void ShowName(string name)
+		{
 			cs2Data.currentMessageName = name;
 			int mark = name.IndexOf("＠");
 			cs2Data.messageWindow.SetName(mark >= 0 ? name.Substring(0, mark) : name);
