@@ -6,12 +6,13 @@ using Xunit;
 
 namespace DalraDor.Tests
 {
-	// Saves and loads run from the start on sample/ in the Player's process: the window's QSAVE and
+	// Saves and loads run from the title on sample/ in the Player's process: the window's QSAVE and
 	// QLOAD buttons (meswnd.xml), the auto save at a choice, and the save folder from run to run.
 	public class SaveLoadTests
 	{
 		const string Page = "click 100 600";
 		const string Left = "click 400 220";
+		const string Title = "1 click 640 320";   // the title's start button
 		static readonly string[] ToChoice = { "50 " + Page, "100 " + Page, "160 " + Page };
 
 		static string QSave( int frame ) { return frame + " click 1070 700"; }
@@ -29,7 +30,7 @@ namespace DalraDor.Tests
 
 		static string Play( int frames, string save, params string[] input )
 		{
-			var (code, output) = Game.Player( Game.Sample, frames, save, input );
+			var (code, output) = Game.Player( Game.Sample, frames, save, input.Prepend( Title ).ToArray() );
 			Assert.Equal( 0, code );
 			Assert.DoesNotContain( "Exception", output );
 			return output;
@@ -46,7 +47,7 @@ namespace DalraDor.Tests
 			string save = NewSave();
 			// Saved at the choice; scene02 ends the music, and the load comes back to the choice
 			string back = Play( 380, save, ToChoice.Concat( new[] { QSave( 190 ), "200 " + Left, "260 " + Page, QLoad( 300 ) } ).ToArray() );
-			Assert.Contains( "Select0 (340, -200, 0) " + Text( "Left" ), back );
+			Assert.Contains( Text( "Left" ), back );   // the select FeScript
 			Assert.Contains( "[introloop bgm01", back );
 			// A new start loads it before its scene has set anything
 			string fresh = Play( 150, save, QLoad( 40 ), "110 " + Left );
@@ -78,7 +79,7 @@ namespace DalraDor.Tests
 			Play( 200, save, ToChoice );
 			System.IO.File.Copy( Slot( save, 6000 ), Slot( save, 5000 ) );
 			string choice = Play( 130, save, QLoad( 40 ) );
-			Assert.Contains( "Select0 (340, -200, 0) " + Text( "Left" ), choice );
+			Assert.Contains( Text( "Left" ), choice );   // the select FeScript
 			Assert.True( System.IO.File.Exists( Slot( save, 6001 ) ) );   // the choice shown again
 		}
 
