@@ -6,17 +6,23 @@ using Xunit;
 
 namespace DalraDor.Tests
 {
-	// Saves and loads run from the title on sample/ in the Player's process: the window's QSAVE and
-	// QLOAD buttons (meswnd.xml), the auto save at a choice, and the save folder from run to run.
+	// Saves and loads run from the title on sample/ in the Player's process: the save and load screen
+	// (fescript/saveload.fes, its rows' save panels), the window's QSAVE and QLOAD buttons (meswnd.xml),
+	// the auto save at a choice, and the save folder from run to run.
 	public class SaveLoadTests
 	{
 		const string Page = "click 100 600";
 		const string Left = "click 400 220";
 		const string Title = "1 click 640 320";   // the title's start button
+		const string TitleLoad = "1 click 640 500";   // the title's load screen
 		static readonly string[] ToChoice = { "50 " + Page, "100 " + Page, "160 " + Page };
 
 		static string QSave( int frame ) { return frame + " click 1070 700"; }
 		static string QLoad( int frame ) { return frame + " click 1130 700"; }
+		static string Save( int frame ) { return frame + " click 950 700"; }
+		static string Load( int frame ) { return frame + " click 1010 700"; }
+		static string Row( int frame, int row ) { return frame + " click 480 " + ( 120 + row * 120 ); }
+		static string Op( int frame, int op ) { return frame + " click " + ( 480 + op * 160 ) + " 500"; }   // DEL, COPY, SWAP
 
 		static string NewSave()
 		{
@@ -25,12 +31,12 @@ namespace DalraDor.Tests
 
 		static string Slot( string save, int no )
 		{
-			return Path.Combine( save, "save" + no + ".sav" );
+			return Path.Combine( save, "save" + no.ToString( "0000" ) + ".sav" );
 		}
 
 		static string Play( int frames, string save, params string[] input )
 		{
-			var (code, output) = Game.Player( Game.Sample, frames, save, input.Prepend( Title ).ToArray() );
+			var (code, output) = Game.Player( Game.Sample, frames, save, input.FirstOrDefault() == TitleLoad ? input : input.Prepend( Title ).ToArray() );
 			Assert.Equal( 0, code );
 			Assert.DoesNotContain( "Exception", output );
 			return output;
@@ -39,6 +45,42 @@ namespace DalraDor.Tests
 		static string Text( string text )
 		{
 			return "[text \"" + text.Replace( "\n", "\\n" ) + "\"]";
+		}
+
+		// The text of a row's panel cell (2 message, 3 scene name, 4 year)
+		static void AssertCell( string output, int row, int cell, string text )
+		{
+			Assert.Matches( "pn\\[" + row + "\\]:" + cell + "\\[0\\][^\n]*\n[^\n]*" + System.Text.RegularExpressions.Regex.Escape( Text( text ) ), output );
+		}
+
+		[Fact]
+		public void TheSaveScreenSavesASlotAndTheLoadScreenBringsItBack()
+		{
+			string save = NewSave();
+			// Saved on the first page; the story goes on to scene02, which ends the music, and loads it
+			string output = Play( 420, save, Save( 40 ), Row( 70, 0 ), "100 " + Page, "150 " + Page, "210 " + Page, "250 " + Left, "310 " + Page, Load( 330 ), Row( 350, 0 ) );
+			Assert.Contains( Text( "Good morning.\nClick to go on." ), output );
+			Assert.Contains( "[introloop bgm01 volume 1", output );
+			Assert.DoesNotContain( "cg01", output );
+			Assert.DoesNotContain( "This is scene02.", output );
+		}
+
+		[Fact]
+		public void TheSavePanelsShowTheSlotsNewestFirstAndDeleteCopyAndSwapThem()
+		{
+			string save = NewSave();
+			Play( 230, save, Save( 40 ), Row( 70, 0 ), "100 " + Page, Save( 170 ), Row( 200, 2 ) );
+			string list = Play( 40, save, TitleLoad );
+			AssertCell( list, 0, 2, "Hello, Alice." );   // slot 2, the newest
+			AssertCell( list, 1, 2, "Good morning." );
+			AssertCell( list, 0, 3, "start" );
+			AssertCell( list, 0, 4, DateTime.Now.Year.ToString() );
+			Assert.Equal( 2, list.Split( "Graphic : thumbnail" ).Length - 1 );
+			// On the save screen: copy row 0 to 1, swap 1 and 2, delete 0
+			string rows = Play( 120, save, Save( 40 ), Op( 60, 1 ), Row( 65, 0 ), Row( 70, 1 ), Op( 80, 2 ), Row( 85, 1 ), Row( 90, 2 ), Op( 100, 0 ), Row( 105, 0 ) );
+			Assert.False( System.IO.File.Exists( Slot( save, 0 ) ) );
+			AssertCell( rows, 1, 2, "Hello, Alice." );
+			AssertCell( rows, 2, 2, "Good morning." );
 		}
 
 		[Fact]
@@ -94,10 +136,13 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
-		public void LoadingABrokenSlotIsRefusedWithoutHarm()
+		public void LoadingAnEmptyOrABrokenSlotIsRefusedWithoutHarm()
 		{
 			string save = NewSave();
-			Directory.CreateDirectory( save );
+			string empty = Play( 40, save, TitleLoad, Row( 20, 2 ) );
+			Assert.Contains( "empty-slot", empty );
+			Assert.Contains( Text( "Load" ), empty );   // the load screen stays
+			Assert.DoesNotContain( "Start load scene", empty );
 			System.IO.File.WriteAllBytes( Slot( save, 5000 ), new byte[] { 1, 2, 3 } );
 			string broken = Play( 160, save, QLoad( 40 ), "120 " + Page );
 			Assert.Contains( "load : no data 5000", broken );

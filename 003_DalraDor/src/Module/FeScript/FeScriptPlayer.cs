@@ -118,13 +118,7 @@ namespace DalraDor.Module.FeScript
 			{
 				Initialize(referenceVram, bgButtonPriority);
 			}
-			if (initializeVariable != null)
-			{
-				for (int i = 0; i < initializeVariable.Length; i++)
-				{
-					SetLocalVariable(i, initializeVariable[i]);
-				}
-			}
+			PutInitializeVariable();
 			ifElseState = new FeScriptIfElseStateManager(blocks);
 
 			objectManager.CreateObject(FeScriptObject.ObjectType._BGBUTTON_, nameBackGroundButton, 1);
@@ -192,6 +186,12 @@ namespace DalraDor.Module.FeScript
 					frame.waitFrames -= deltaTime * 60f;
 				}
 			}
+			//	起動時の値は最初のパスの前にもう一度置く (起動した親のハンドラが $0 を書き直すため)
+			if (initializeVariable != null)
+			{
+				PutInitializeVariable();
+				initializeVariable = null;
+			}
 			RunPass();
 			while (playOneMore && scriptTask.ExitCode == -1)
 			{
@@ -204,6 +204,15 @@ namespace DalraDor.Module.FeScript
 				updateSoundConfig = false;
 				AudioManager.Instance.ApplyConfigVolume();
 				ConfigData.Instance.Sound.Save();
+			}
+		}
+
+		//	起動時の値を小さい番号の変数に置く
+		void PutInitializeVariable()
+		{
+			for (int i = 0; initializeVariable != null && i < initializeVariable.Length; i++)
+			{
+				SetLocalVariable(i, initializeVariable[i]);
 			}
 		}
 

@@ -55,8 +55,12 @@ namespace DalraDor.Module.FeScript
 			// 撮った絵は正方形のテクスチャの左下、サムネイルの大きさの所だけ
 			var info = Config.ConfigData.Instance.SaveInfo;
 			var area = new Rect(0, 0, Math.Min(info.ThumbnailWidth, texture.width), Math.Min(info.ThumbnailHeight, texture.height));
-			var graphic = new CsGraphicMeshContainer();
-			graphic.CreateFromTexture(texture, area);
+			var mesh = new CsGraphicMeshContainer();
+			mesh.CreateFromTexture(texture, area);
+			// 入れ物だけでは描かれないので、まとめて描く絵に入れる
+			var graphic = new CsGraphicMeshPacking();
+			graphic.AddMesh(0, 0f, mesh);
+			graphic.UpdateKeyName("thumbnail");
 			if (dx != 0 && dy != 0)
 			{
 				graphic.Status.Scale = new Vector3(dx / area.width, dy / area.height, 1f);
