@@ -34,6 +34,8 @@ namespace DalraDor.Module.DalraDor2
 			{
 				if (list != null && list.Count > 0)
 				{
+					// 選択肢を出す前の画面でオートセーブ (ロードでこの選択肢からやり直す)
+					cs2Player.AutoSave();
 					for (int i = 0; i < list.Count; i++)
 					{
 						GlobalData.Instance.stringVariable.SetVariable(SelectText + i, list[i].str);

@@ -32,10 +32,10 @@ namespace DalraDor.Module.FeScript
 			return data?.message ?? "";
 		}
 
-		//	シーンの名前 (セーブした位置のラベル)
+		//	シーンの名前 (セーブした位置のラベルのファイルの部分)
 		public string GetSceneTitle()
 		{
-			return data?.label ?? "";
+			return data?.title ?? "";
 		}
 
 		/// <summary>
@@ -52,11 +52,18 @@ namespace DalraDor.Module.FeScript
 			{
 				return null;
 			}
-			var graphic = new CsGraphicMeshContainer();
-			graphic.CreateFromTexture(texture, new Rect(0, 0, texture.width, texture.height));
+			// 撮った絵は正方形のテクスチャの左下、サムネイルの大きさの所だけ
+			var info = Config.ConfigData.Instance.SaveInfo;
+			var area = new Rect(0, 0, Math.Min(info.ThumbnailWidth, texture.width), Math.Min(info.ThumbnailHeight, texture.height));
+			var mesh = new CsGraphicMeshContainer();
+			mesh.CreateFromTexture(texture, area);
+			// 入れ物だけでは描かれないので、まとめて描く絵に入れる
+			var graphic = new CsGraphicMeshPacking();
+			graphic.AddMesh(0, 0f, mesh);
+			graphic.UpdateKeyName("thumbnail");
 			if (dx != 0 && dy != 0)
 			{
-				graphic.Status.Scale = new Vector3((float)dx / texture.width, (float)dy / texture.height, 1f);
+				graphic.Status.Scale = new Vector3(dx / area.width, dy / area.height, 1f);
 			}
 			return graphic;
 		}
