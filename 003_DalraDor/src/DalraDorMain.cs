@@ -6,6 +6,7 @@ using DalraDor.Controller;
 using DalraDor.Devision;
 using DalraDor.Develop;
 using DalraDor.Module;
+using DalraDor.Module.DalraDor2;
 using DalraDor.Module.FeScript;
 using DalraDor.Script;
 using DalraDor.Script.Load;
@@ -107,12 +108,18 @@ namespace DalraDor
 		{
 			FrameCount++;
 			LayerInputManager.Instance.Update();
+			//	場面が FeScript の画面を出している間は、そのフローが音を進める（このフレームで進むのは今一番上のフロー）
+			var flows = ModuleDalraDor2.DalraDor2?.cs2Player?.flowManager;
+			bool flowMovesSound = flows != null && flows.CurrentFlowUpdatesSound();
 			ModuleManager.Instance.BeforeUpdate();
 			ScriptModel.UpdateTasks( Time.deltaTime );
 			ModuleManager.Instance.Update( Time.deltaTime );
 			RelativeStatusController.Instance.Update( Time.deltaTime );
-			SoundController.Instance.Update( Time.deltaTime );
-			SoundController.Instance.CheckAutoClose();
+			if( !flowMovesSound )
+			{
+				SoundController.Instance.Update( Time.deltaTime );
+				SoundController.Instance.CheckAutoClose();
+			}
 			KeyManager<LayerSetManager, CsLayerSet>.Instance.Update( Time.deltaTime );
 			KeyManager<VramManager, CsVram>.Instance.Update();
 

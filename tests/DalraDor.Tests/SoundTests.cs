@@ -175,5 +175,19 @@ namespace DalraDor.Tests
 			Game.Run( 35 );
 			Assert.False( bgm.IsPlay() );
 		}
+
+		[Fact]
+		public void AFadeRunsAtItsOwnSpeedWhileTheSceneShowsTheSaveScreen()
+		{
+			// The save screen's flow moves the sounds itself: the start must not move them a second time
+			string game = Game.CopySample();
+			System.IO.File.WriteAllText( System.IO.Path.Combine( game, "scene/start.txt" ), "*start\nbgm 0 bgm01\nframeon\nbgm 0 fade 240 100 0\n@1\n>Fading.\n\n" );
+			string Bgm( params string[] input )
+			{
+				var (_, output) = Game.Player( game, 120, System.IO.Path.Combine( game, "save" ), input.Prepend( "1 click 640 320" ).ToArray() );
+				return output.Split( '\n' ).Single( l => l.Contains( "[introloop bgm01" ) );
+			}
+			Assert.Equal( Bgm(), Bgm( "60 click 950 700" ) );
+		}
 	}
 }

@@ -97,6 +97,14 @@ namespace DalraDor.Module.DalraDor2
 			return stack.Count == 0 ? Flow.None : stack[stack.Count - 1].Flow;
 		}
 
+		/// <summary>
+		/// 一番上のフローが自分で音を進めるか (FeScript の画面を出す Cs2FlowFeScript).
+		/// </summary>
+		public bool CurrentFlowUpdatesSound()
+		{
+			return stack.Count > 0 && stack[stack.Count - 1] is Cs2FlowFeScript;
+		}
+
 		public int GetFlowStackCount()
 		{
 			return stack.Count;
