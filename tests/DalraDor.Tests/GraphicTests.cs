@@ -119,6 +119,7 @@ namespace DalraDor.Tests
 		{
 			// 128, 128 and 64 MiB decoded, against 256 MiB: big1 is used again, so big2 goes
 			Game.Run( 1 );
+			OpenBigPictures();
 			foreach( var name in new[] { "big1", "big2", "big1", "big3" } )
 			{
 				Graphics.CommandLoad( "cg 9", name );
@@ -129,6 +130,61 @@ namespace DalraDor.Tests
 			Assert.NotNull( cache.Get( "BIG3" ) );
 			Graphics.CommandRemove( "cg 9" );
 			Assert.Null( Manager["cg 9"] );
+		}
+	
+		// A .dat package with the pictures big1-big3: 1-bit grey PNGs, a few KB each, that decode to 128, 128 and 64 MiB
+		static void OpenBigPictures()
+		{
+			string dat = System.IO.Path.Combine( System.IO.Path.GetTempPath(), "dalrador-big-" + System.Guid.NewGuid().ToString( "N" ) + ".dat" );
+			using( var zip = new System.IO.Compression.ZipArchive( System.IO.File.Create( dat ), System.IO.Compression.ZipArchiveMode.Create ) )
+			{
+				foreach( var (name, w, h) in new[] { ("big1", 8192, 4096), ("big2", 8192, 4096), ("big3", 4096, 4096) } )
+				{
+					using var entry = zip.CreateEntry( "image/" + name + ".png" ).Open();
+					var png = Png( w, h );
+					entry.Write( png, 0, png.Length );
+				}
+			}
+			Assert.True( DalraDor.File.PackageManager.Instance.OpenPackage( dat, "" ) );
+		}
+
+		static byte[] Png( int width, int height )
+		{
+			var rows = new System.IO.MemoryStream();
+			using( var z = new System.IO.Compression.ZLibStream( rows, System.IO.Compression.CompressionLevel.Optimal, true ) )
+			{
+				var row = new byte[1 + ( width + 7 ) / 8];
+				for( int y = 0; y < height; y++ ) z.Write( row, 0, row.Length );
+			}
+			var png = new System.IO.MemoryStream();
+			png.Write( new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A } );
+			void Chunk( string type, byte[] data )
+			{
+				var body = System.Text.Encoding.ASCII.GetBytes( type ).Concat( data ).ToArray();
+				png.Write( BigEndian( data.Length ) );
+				png.Write( body );
+				png.Write( BigEndian( (int)Crc( body ) ) );
+			}
+			Chunk( "IHDR", BigEndian( width ).Concat( BigEndian( height ) ).Concat( new byte[] { 1, 0, 0, 0, 0 } ).ToArray() );
+			Chunk( "IDAT", rows.ToArray() );
+			Chunk( "IEND", new byte[0] );
+			return png.ToArray();
+		}
+
+		static byte[] BigEndian( int v )
+		{
+			return new[] { (byte)( v >> 24 ), (byte)( v >> 16 ), (byte)( v >> 8 ), (byte)v };
+		}
+
+		static uint Crc( byte[] data )
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach( var b in data )
+			{
+				crc ^= b;
+				for( int k = 0; k < 8; k++ ) crc = ( crc & 1 ) != 0 ? 0xEDB88320 ^ ( crc >> 1 ) : crc >> 1;
+			}
+			return ~crc;
 		}
 	}
 }
