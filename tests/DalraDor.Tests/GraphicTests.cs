@@ -14,20 +14,7 @@ namespace DalraDor.Tests
 		// A slot linked to a VRAM plane of the default layer set, which updates it each frame
 		static CsGraphicAtrasTexture Slot( string key )
 		{
-			Game.Run( 1 );
-			var vram = KeyManager<VramManager, CsVram>.Instance;
-			if( SystemData.Instance.CurrentVram == null )
-			{
-				foreach( var item in new VramInfo( "vram.xml" ).vramArea )
-				{
-					var area = new CsVram();
-					area.SetVramPosition( item.Value.position );
-					area.SetVramSize( item.Value.size );
-					area.Initialize();
-					vram.Add( item.Key, area );
-				}
-				SystemData.Instance.CurrentVram = vram["game"];
-			}
+			PlaneTests.Vram();
 			if( Plane == null )
 			{
 				PlaneController.Instance.CommandCreate( "pl 60", Vector2Int.zero, new Vector2Int( 1280, 720 ) );

@@ -14,7 +14,7 @@ namespace DalraDor.Tests
 		static CsLayer Root => KeyManager<LayerSetManager, CsLayerSet>.Instance.DefaultVisual2DLayerSet.RootLayer;
 
 		// Starts the engine and lays out the VRAM areas of vram.xml as ModuleDalraDor2 does
-		static VramManager Vram()
+		internal static VramManager Vram()
 		{
 			Game.Run( 1 );
 			var vram = KeyManager<VramManager, CsVram>.Instance;
