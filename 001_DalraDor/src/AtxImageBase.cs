@@ -166,15 +166,12 @@ namespace DalraDor
 				Buffer.BlockCopy(data, pos, png, 0, length);
 				pos += length;
 
-				// The size stands in the PNG header (IHDR width and height, big-endian).
-				if (!IsPng(png))
-				{
-					return null;
-				}
+				// The size stands in the PNG header (0, 0 when it is not a PNG).
+				var size = File.File.GetPngCanvasSize(png);
 				var info = new PageInfo();
 				info.name = name + ":" + page;
-				info.width = ReadBigEndian(png, 16);
-				info.height = ReadBigEndian(png, 20);
+				info.width = size.x;
+				info.height = size.y;
 				if (info.width <= 0 || info.height <= 0)
 				{
 					return null;
@@ -201,14 +198,11 @@ namespace DalraDor
 		{
 			Pages.Clear();
 			layoutInfo = new LayoutInfo();
-			if (data == null || !IsPng(data))
-			{
-				return false;
-			}
+			var size = File.File.GetPngCanvasSize(data);
 			var info = new PageInfo();
 			info.name = name + ":0";
-			info.width = ReadBigEndian(data, 16);
-			info.height = ReadBigEndian(data, 20);
+			info.width = size.x;
+			info.height = size.y;
 			if (info.width <= 0 || info.height <= 0 || !AddImage(info.name, data))
 			{
 				return false;
@@ -264,28 +258,6 @@ namespace DalraDor
 			value = data[pos] | (data[pos + 1] << 8) | (data[pos + 2] << 16) | (data[pos + 3] << 24);
 			pos += 4;
 			return value >= 0;
-		}
-
-		static bool IsPng(byte[] data)
-		{
-			byte[] signature = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
-			if (data.Length < 24)
-			{
-				return false;
-			}
-			for (int i = 0; i < signature.Length; i++)
-			{
-				if (data[i] != signature[i])
-				{
-					return false;
-				}
-			}
-			return true;
-		}
-
-		static int ReadBigEndian(byte[] data, int offset)
-		{
-			return (data[offset] << 24) | (data[offset + 1] << 16) | (data[offset + 2] << 8) | data[offset + 3];
 		}
 	}
 } // end of namespace DalraDor

@@ -47,18 +47,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		// Reads from sample frame offsetSamples on; reading past the end wraps to the start
-		public bool GetData( float[] data, int offsetSamples )
-		{
-			if( data == null || offsetSamples < 0 || offsetSamples >= samples ) return false;
-			int start = offsetSamples * channels;
-			for( int i = 0; i < data.Length; i++ )
-			{
-				data[i] = this.data[( start + i ) % this.data.Length];
-			}
-			return true;
-		}
-
 		// The whole Ogg Vorbis stream decoded into a clip, or null when it is not one
 		internal static AudioClip FromOgg( byte[] bytes, string name )
 		{

@@ -79,12 +79,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public T GetComponentInChildren<T>() where T : class
-		{
-			var all = GetComponentsInChildren<T>();
-			return all.Length > 0 ? all[0] : null;
-		}
-
 		public T[] GetComponentsInChildren<T>( bool includeInactive = false ) where T : class
 		{
 			var list = new List<T>();

@@ -33,29 +33,11 @@ namespace UnityEngine
 			return !held.Contains( key ) && heldBefore.Contains( key );
 		}
 
-		public static bool GetMouseButton( int button )
-		{
-			return GetKey( KeyCode.Mouse0 + button );
-		}
-
 		public static bool GetMouseButtonDown( int button )
 		{
 			return GetKeyDown( KeyCode.Mouse0 + button );
 		}
 
-		public static bool GetMouseButtonUp( int button )
-		{
-			return GetKeyUp( KeyCode.Mouse0 + button );
-		}
-
-		public static bool anyKeyDown
-		{
-			get
-			{
-				foreach( var key in held ) if( !heldBefore.Contains( key ) ) return true;
-				return false;
-			}
-		}
 
 		internal static void EndFrame()
 		{

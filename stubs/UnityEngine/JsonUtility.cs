@@ -76,10 +76,5 @@ namespace UnityEngine
 			if( string.IsNullOrEmpty( json ) ) throw new ArgumentException( "JSON parse error: the document is empty." );
 			return JsonConvert.DeserializeObject( json, type, settings );
 		}
-
-		public static void FromJsonOverwrite( string json, object objectToOverwrite )
-		{
-			JsonConvert.PopulateObject( json, objectToOverwrite, settings );
-		}
 	}
 }

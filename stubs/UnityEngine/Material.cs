@@ -25,7 +25,7 @@ namespace UnityEngine
 
 		public Color color
 		{
-			get { return GetColor( "_Color" ); }
+			get { return colors.TryGetValue( "_Color", out var value ) ? value : new Color( 0f, 0f, 0f, 0f ); }
 			set { SetColor( "_Color", value ); }
 		}
 
@@ -34,11 +34,6 @@ namespace UnityEngine
 			var copy = new Dictionary<string, Color>( colors );
 			copy[name] = value;
 			colors = copy;
-		}
-
-		public Color GetColor( string name )
-		{
-			return colors.TryGetValue( name, out var value ) ? value : new Color( 0f, 0f, 0f, 0f );
 		}
 
 		public void SetFloat( string name, float value )
@@ -58,11 +53,6 @@ namespace UnityEngine
 			var copy = new Dictionary<string, Texture>( textures );
 			copy[name] = value;
 			textures = copy;
-		}
-
-		public Texture GetTexture( string name )
-		{
-			return textures.TryGetValue( name, out var value ) ? value : null;
 		}
 	}
 }

@@ -35,53 +35,6 @@ namespace UnityEngine
 			return qy * qx * qz;
 		}
 
-		public static Quaternion Euler( Vector3 euler )
-		{
-			return Euler( euler.x, euler.y, euler.z );
-		}
-
-		// The angles that Euler turns back into this rotation, each in 0..360
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				double m00 = 1.0 - 2.0 * ( (double)y * y + (double)z * z );
-				double m02 = 2.0 * ( (double)x * z + (double)y * w );
-				double m10 = 2.0 * ( (double)x * y + (double)z * w );
-				double m11 = 1.0 - 2.0 * ( (double)x * x + (double)z * z );
-				double m12 = 2.0 * ( (double)y * z - (double)x * w );
-				double m20 = 2.0 * ( (double)x * z - (double)y * w );
-				double m22 = 1.0 - 2.0 * ( (double)x * x + (double)y * y );
-				double ax, ay, az;
-				double sx = Math.Clamp( -m12, -1.0, 1.0 );
-				ax = Math.Asin( sx );
-				if( Math.Abs( sx ) < 0.9999999 )
-				{
-					ay = Math.Atan2( m02, m22 );
-					az = Math.Atan2( m10, m11 );
-				}
-				else
-				{
-					// Looking straight up or down: the turn about z is folded into y
-					ay = Math.Atan2( -m20, m00 );
-					az = 0.0;
-				}
-				return new Vector3( ToDegrees( ax ), ToDegrees( ay ), ToDegrees( az ) );
-			}
-			set
-			{
-				this = Euler( value.x, value.y, value.z );
-			}
-		}
-
-		static float ToDegrees( double radians )
-		{
-			double d = radians / Deg2Rad % 360.0;
-			if( d < 0.0 ) d += 360.0;
-			float f = (float)d;
-			return f >= 360f ? 0f : f;
-		}
-
 		// Turns rhs first, then lhs
 		public static Quaternion operator *( Quaternion lhs, Quaternion rhs )
 		{

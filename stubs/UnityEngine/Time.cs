@@ -6,10 +6,8 @@ namespace UnityEngine
 		public const float FrameSeconds = 1f / 60f;
 
 		public static float deltaTime { get { return FrameSeconds; } }
-		public static float unscaledDeltaTime { get { return FrameSeconds; } }
 		public static int frameCount { get; private set; }
 		public static float time { get { return frameCount * FrameSeconds; } }
-		public static float realtimeSinceStartup { get { return time; } }
 
 		internal static void Advance()
 		{

@@ -27,12 +27,6 @@ namespace UnityEngine
 			return children[index];
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler( value ); }
-		}
-
 		public Matrix4x4 localToWorldMatrix
 		{
 			get
@@ -144,22 +138,12 @@ namespace UnityEngine
 			return current;
 		}
 
-		public int GetSiblingIndex()
-		{
-			return parentTransform == null ? 0 : parentTransform.children.IndexOf( this );
-		}
-
 		public void SetSiblingIndex( int index )
 		{
 			if( parentTransform == null ) return;
 			var list = parentTransform.children;
 			list.Remove( this );
 			list.Insert( System.Math.Clamp( index, 0, list.Count ), this );
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex( int.MaxValue );
 		}
 
 		public IEnumerator GetEnumerator()

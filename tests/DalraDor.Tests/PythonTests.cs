@@ -32,14 +32,15 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
-		public void PythonErrorsAreLoggedNotThrown()
+		public void CompileErrorsAreSwallowedAndRunErrorsReachTheCaller()
 		{
 			var python = new PythonInstance();
-			Assert.Contains( "Error", Logged( () => Assert.False( python.LoadWithExecute( "def broken(:" ) ) ) );
-			Assert.Contains( "ZeroDivision", Logged( () => Assert.False( python.LoadWithExecute( "x = 1 / 0" ) ) ) );
-			Assert.Contains( "nothing", Logged( () => python.CallAction( "nothing" ) ) );
+			Assert.True( python.LoadSource( "x = 1" ) );
+			Assert.False( python.LoadSource( "def broken(:" ) );
+			Assert.False( python.Execute() );   // the earlier code is dropped too
+			Assert.Throws<DivideByZeroException>( () => python.LoadWithExecute( "x = 1 / 0" ) );
 			python.LoadWithExecute( "def fail():\n    raise ValueError('bad')" );
-			Assert.Contains( "bad", Logged( () => python.CallAction( "fail" ) ) );
+			Assert.Equal( "bad", Assert.ThrowsAny<Exception>( () => python.CallAction( "fail" ) ).Message );
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace DalraDor.File
 		}
 
 		//	PNG の IHDR から画像サイズを取る PNG でなければ 0,0
-		protected Vector2Int GetPngCanvasSize( byte[] data )
+		public static Vector2Int GetPngCanvasSize( byte[] data )
 		{
 			byte[] signature = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
 			if( data == null || data.Length < 24 ) return Vector2Int.zero;

@@ -153,15 +153,14 @@ namespace DalraDor.Script
 			Source = Engine.CreateScriptSourceFromString( sourceCode,
 				Microsoft.Scripting.SourceCodeKind.Statements );
 
-			// Compile errors are logged. CompiledCode becomes null, which also drops any code
+			// Compile errors are swallowed. CompiledCode becomes null, which also drops any code
 			// compiled by an earlier call.
 			try
 			{
 				CompiledCode = Source.Compile();
 			}
-			catch( Exception e )
+			catch
 			{
-				Report( e );
 				CompiledCode = null;
 			}
 
@@ -175,16 +174,8 @@ namespace DalraDor.Script
 		{
 			if( CompiledCode == null ) return false;
 
-			// Exceptions raised while the script runs are logged; the caller gets false.
-			try
-			{
-				CompiledCode.Execute( Scope );
-			}
-			catch( Exception e )
-			{
-				Report( e );
-				return false;
-			}
+			// Exceptions raised while the script runs are not caught here and reach the caller.
+			CompiledCode.Execute( Scope );
 
 			return true;
 		}
@@ -201,14 +192,7 @@ namespace DalraDor.Script
 				Debug.Log( "Python Action [" + functionName + "] is null" );
 				return;
 			}
-			try
-			{
-				action();
-			}
-			catch( Exception e )
-			{
-				Report( e );
-			}
+			action();
 		}
 		
 		/// <summary>
@@ -225,33 +209,7 @@ namespace DalraDor.Script
 				// default result.
 				return default(T);
 			}
-			try
-			{
-				return func();
-			}
-			catch( Exception e )
-			{
-				Report( e );
-				return default(T);
-			}
-		}
-
-		/// <summary>
-		/// Pythonのエラーをログに出す (Pythonのトレースバック).
-		/// </summary>
-		private void Report( Exception e )
-		{
-			Debug.LogError( "Python : " + Engine.GetService<ExceptionOperations>().FormatException( e ) );
-		}
-
-		/// <summary>
-		/// スコープの関数を指定の型で取得 (無い名前は null).
-		/// </summary>
-		private T GetMember<T>( string functionName ) where T : class
-		{
-			object member;
-			if( !Engine.Operations.TryGetMember( Scope, functionName, out member ) ) return null;
-			return Engine.Operations.ConvertTo<T>( member );
+			return func();
 		}
 
 #region 引数1つ
@@ -297,52 +255,52 @@ namespace DalraDor.Script
 		{
 			// The Python object is converted to the requested delegate type, so arguments and
 			// results are converted on each call.
-			return GetMember<Action>( functionName );
+			return Engine.Operations.GetMember<Action>( Scope, functionName );
 		}
 
 		public Action<T1> GetAction<T1>( string functionName )
 		{
-			return GetMember<Action<T1>>( functionName );
+			return Engine.Operations.GetMember<Action<T1>>( Scope, functionName );
 		}
 
 		public Action<T1, T2> GetAction<T1, T2>( string functionName )
 		{
-			return GetMember<Action<T1, T2>>( functionName );
+			return Engine.Operations.GetMember<Action<T1, T2>>( Scope, functionName );
 		}
 
 		public Action<T1, T2, T3> GetAction<T1, T2, T3>( string functionName )
 		{
-			return GetMember<Action<T1, T2, T3>>( functionName );
+			return Engine.Operations.GetMember<Action<T1, T2, T3>>( Scope, functionName );
 		}
 
 		public Action<T1, T2, T3, T4> GetAction<T1, T2, T3, T4>( string functionName )
 		{
-			return GetMember<Action<T1, T2, T3, T4>>( functionName );
+			return Engine.Operations.GetMember<Action<T1, T2, T3, T4>>( Scope, functionName );
 		}
 		
 		public Func<T0> GetFunction<T0>( string functionName )
 		{
-			return GetMember<Func<T0>>( functionName );
+			return Engine.Operations.GetMember<Func<T0>>( Scope, functionName );
 		}
 
 		public Func<T0, T1> GetFunction<T0, T1>( string functionName )
 		{
-			return GetMember<Func<T0, T1>>( functionName );
+			return Engine.Operations.GetMember<Func<T0, T1>>( Scope, functionName );
 		}
 
 		public Func<T0, T1, T2> GetFunction<T0, T1, T2>( string functionName )
 		{
-			return GetMember<Func<T0, T1, T2>>( functionName );
+			return Engine.Operations.GetMember<Func<T0, T1, T2>>( Scope, functionName );
 		}
 
 		public Func<T0, T1, T2, T3> GetFunction<T0, T1, T2, T3>( string functionName )
 		{
-			return GetMember<Func<T0, T1, T2, T3>>( functionName );
+			return Engine.Operations.GetMember<Func<T0, T1, T2, T3>>( Scope, functionName );
 		}
 		
 		public Func<T0, T1, T2, T3, T4> GetFunction<T0, T1, T2, T3, T4>( string functionName )
 		{
-			return GetMember<Func<T0, T1, T2, T3, T4>>( functionName );
+			return Engine.Operations.GetMember<Func<T0, T1, T2, T3, T4>>( Scope, functionName );
 		}
 #endregion
 	}

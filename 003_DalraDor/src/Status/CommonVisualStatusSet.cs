@@ -89,12 +89,6 @@ namespace DalraDor.Status
 			return IsChanged || Now.Scale != Old.Scale;
 		}
 
-		public bool GetUpdateRotate(out Vector3 rotate)
-		{
-			rotate = Now.Rotate;
-			return IsChanged || Now.Rotate != Old.Rotate;
-		}
-
 		public bool GetUpdateColor(out Color32 color)
 		{
 			color = Now.Color;

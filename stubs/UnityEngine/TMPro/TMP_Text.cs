@@ -25,26 +25,6 @@ namespace TMPro
 		public Color32 outlineColor { get; set; } = new Color32( 0, 0, 0, 255 );
 		public float outlineWidth { get; set; }
 
-		// fontSize times the length of the longest line
-		public float preferredWidth
-		{
-			get
-			{
-				int longest = 0;
-				foreach( var line in textValue.Split( '\n' ) )
-				{
-					if( line.Length > longest ) longest = line.Length;
-				}
-				return fontSize * longest;
-			}
-		}
-
-		// fontSize times the number of lines (none for an empty text)
-		public float preferredHeight
-		{
-			get { return textValue.Length == 0 ? 0f : fontSize * textValue.Split( '\n' ).Length; }
-		}
-
 		// The layout is worked out when it is read, so there is nothing to rebuild
 		public void ForceMeshUpdate()
 		{

@@ -70,11 +70,6 @@ namespace UnityEngine.Video
 			trackVolumes[trackIndex] = Mathf.Clamp( volume, 0f, 1f );
 		}
 
-		public float GetDirectAudioVolume( ushort trackIndex )
-		{
-			return trackIndex < trackVolumes.Length ? trackVolumes[trackIndex] : 1f;
-		}
-
 		// The frame after a start the video has run through
 		void Update()
 		{

@@ -137,11 +137,6 @@ namespace DalraDor.Module.FeScript
 			}
 		}
 
-		public FeScriptObject GetParentObject()
-		{
-			return parentObject;
-		}
-
 		public FeScriptObject GetChildObject(int index)
 		{
 			return index < childObjects.Count ? childObjects[index] : null;
