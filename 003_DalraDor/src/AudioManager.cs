@@ -272,12 +272,12 @@ namespace DalraDor
 
 		/// <summary>
 		/// With a mixer id, the volume goes to that exposed mixer parameter, shared by every
-		/// channel using the same id, and the AudioSource stays at 1. The configured volume is not
-		/// multiplied in here.
+		/// channel using the same id, and the AudioSource stays at 1. The configured volume (0 when
+		/// muted) is multiplied in here.
 		/// </summary>
 		private void ApplyVolume(SoundNode sn)
 		{
-			float vol = sn.volume;
+			float vol = sn.volume * sn.configVolume;
 			sn.realVolume = vol;
 			if (sn.mixerID != null) {
 				float decibel = VolumeToDecibel(vol);
@@ -329,7 +329,8 @@ namespace DalraDor
 		private void ApplyConfig(SoundNode sn)
 		{
 			SoundConfig soundConfig = ConfigData.Instance.Sound;
-			sn.configVolume = soundConfig.GetVolume(sn.soundTag);
+			// A muted category plays at 0, as ApplyConfigVolume gives its mixer.
+			sn.configVolume = soundConfig.GetMute(sn.soundTag) ? 0f : soundConfig.GetVolume(sn.soundTag);
 			sn.configEnablePlay = soundConfig.GetFinalPlay(sn.soundTag);
 			sn.configVoicePlayingRatio = soundConfig.GetVoicePlayingRatio(sn.soundTag);
 		}

@@ -49,7 +49,7 @@ namespace DalraDor.Tests
 			AudioClip intro = player.playing.audioClip[0], loop = player.playing.audioClip[1];
 			Assert.NotSame( intro, loop );
 			Assert.Equal( (22050, 1, 11025), (loop.samples, loop.channels, loop.frequency) );
-			Assert.Contains( "IntroloopPlayerLapper (0, 0, 0) [introloop bgm01 volume 1 mixer bgm 0 dB]", DalraDorPlayer.Program.DescribeScene() );
+			Assert.Contains( "IntroloopPlayerLapper (0, 0, 0) [introloop bgm01 volume 1 mixer bgm -4.46 dB]", DalraDorPlayer.Program.DescribeScene() );
 
 			Game.Run( 180 );
 			Assert.True( Audio.IsPlay( bgm.soundID ) );
@@ -87,7 +87,7 @@ namespace DalraDor.Tests
 
 			var bgm = Play( "bgm 0", "bgm01", true );
 			Sound.CommandVol( "bgm 0", 0.5f );
-			Assert.Equal( 20f * Mathf.Log( 0.5f ), Db( "bgm" ), 3 );
+			Assert.Equal( 20f * Mathf.Log( 0.5f * 0.8f ), Db( "bgm" ), 3 );
 
 			config.SetPlay( "voice", false );
 			Sound.CommandCreate( "pcm 0" );
@@ -121,7 +121,7 @@ namespace DalraDor.Tests
 			Sound.CommandMotion( "bgm 0", "fade 60 100 20" );
 			Game.Run( 30 );
 			Assert.InRange( bgm.Status.Volume, 0.55f, 0.65f );
-			Assert.Equal( 20f * Mathf.Log( bgm.Status.Volume ), Db( "bgm" ), 3 );
+			Assert.Equal( 20f * Mathf.Log( bgm.Status.Volume * 0.8f ), Db( "bgm" ), 3 );
 			Game.Run( 40 );
 			Assert.Equal( 0.2f, bgm.Status.Volume, 3 );
 
@@ -129,7 +129,7 @@ namespace DalraDor.Tests
 			Sound.CommandMotion( "bgm 0", "fade 60 20 70" );
 			Game.Run( 10 );
 			Sound.TerminateOneshotMotion();
-			Assert.Equal( 20f * Mathf.Log( 0.7f ), Db( "bgm" ), 3 );
+			Assert.Equal( 20f * Mathf.Log( 0.7f * 0.8f ), Db( "bgm" ), 3 );
 
 			Sound.CommandMotion( "bgm 0", "end 30" );
 			Game.Run( 32 );
@@ -188,6 +188,43 @@ namespace DalraDor.Tests
 				return output.Split( '\n' ).Single( l => l.Contains( "[introloop bgm01" ) );
 			}
 			Assert.Equal( Bgm(), Bgm( "60 click 950 700" ) );
+		}
+
+		// A copy of sample/ whose scene is the given lines, run through the Player from the title (at frame 30)
+		static string Scene( int frames, string lines, string config = null )
+		{
+			string game = Game.CopySample();
+			System.IO.File.WriteAllText( System.IO.Path.Combine( game, "scene/start.txt" ), "*start\n" + lines + "\nwait 1000\n" );
+			if( config != null ) System.IO.File.WriteAllText( System.IO.Path.Combine( game, "config/SoundConfig.json" ), config );
+			return Game.Player( game, frames, System.IO.Path.Combine( game, "save" ), "30 click 640 320" ).output;
+		}
+
+		[Fact]
+		public void APlayingSoundKeepsItsCategorysVolumeAndMute()
+		{
+			// bgm 0.25 (as the config screen saves it), se muted
+			string config = System.IO.File.ReadAllText( System.IO.Path.Combine( Game.Sample, "config/SoundConfig.json" ) )
+				.Replace( "0.8", "0.25" ).Replace( "2, \"volume\": 1.0, \"mute\": false", "2, \"volume\": 1.0, \"mute\": true" );
+			string output = Scene( 40, "bgm 0 bgm01\nse 0 loop se01", config );
+			Assert.Contains( "[introloop bgm01 volume 1 mixer bgm -27.73 dB]", output );
+			Assert.Contains( "[audio se01 volume 1 mixer se -80 dB]", output );
+		}
+
+		[Fact]
+		public void WaitTagEndsWhenTheTaggedSoundReachesTheTag()
+		{
+			// bgm01 starts at frame 33; its tag chorus is at 1.25 s
+			const string lines = "bgm 0 bgm01\nwait 30\nwait tag chorus\ndbgstr chorus-reached";
+			Assert.DoesNotContain( "chorus-reached", Scene( 106, lines ) );
+			Assert.Contains( "chorus-reached", Scene( 110, lines ) );
+		}
+
+		[Fact]
+		public void BgmAloneAndAKeyAloneClearTheirSounds()
+		{
+			string output = Scene( 40, "bgm 0 bgm01\nse 0 loop se01\nse 1 loop se01\nwait 5\nbgm\nse 1" );
+			Assert.DoesNotContain( "[introloop bgm01", output );
+			Assert.Single( output.Split( '\n' ), l => l.Contains( "[audio se01" ) );
 		}
 	}
 }

@@ -576,8 +576,10 @@ namespace DalraDor.Module.DalraDor2
 					done = skip || !IsSoundPlaying(SoundType.Pcm);
 					break;
 				case WaitStatus.StatusType.TagTick:
+					// A tag of the tagged sound counts on its play position; an unknown tag counts from the wait
 					waitFrames += deltaTime;
-					done = skip || waitFrames >= cs2Data.waitPcmTagTime;
+					bool tagged = !string.IsNullOrEmpty(cs2Data.waitPcmTagName) && cs2Data.soundTag.FindTag(cs2Data.waitPcmTagName, -1f) >= 0f;
+					done = skip || (tagged ? SingletonClass<SoundController>.Instance.GetElapsedTime() : waitFrames) >= cs2Data.waitPcmTagTime;
 					break;
 				default:
 					done = true;

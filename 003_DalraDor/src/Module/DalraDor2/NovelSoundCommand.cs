@@ -99,8 +99,7 @@ namespace DalraDor.Module.DalraDor2 {
 
             // パラメータがなければ全消し
             if (param.Length <= 1) {
-                CommandSoundAllClear();
-                return model;
+                return CommandSoundAllClear();
             }
 
             int top;
@@ -129,8 +128,7 @@ namespace DalraDor.Module.DalraDor2 {
 
                 // 制御キーワードのみならclear
                 if (param.Length <= 2) {
-                    CommandSoundClear();
-                    return model;
+                    return CommandSoundClear();
                 }
 
                 top = 2;
