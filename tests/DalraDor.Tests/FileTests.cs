@@ -46,5 +46,24 @@ namespace DalraDor.Tests
 			var tag = new FileTag( FileTag.Table );
 			Assert.Equal( "dat_only.txt", tag.GetExistFile( "DAT_ONLY" ) );
 		}
+
+		[Fact]
+		public void NamesWithCapitalsAreReadFromAnAssetBundle()
+		{
+			string game = Game.CopySample( "config/TextConfig.json" );
+			using( var zip = new System.IO.Compression.ZipArchive( System.IO.File.Create( Path.Combine( game, "package", "caps" ) ), System.IO.Compression.ZipArchiveMode.Create ) )
+			{
+				foreach( var (name, text) in new[] { ("scene/pkD.txt", "*pkD\ndbgstr pkD-read\n"), ("config/TextConfig.json", "{ \"MessageScrollSpeed\": 7 }") } )
+				{
+					using var writer = new StreamWriter( zip.CreateEntry( "assets/game/data/" + name ).Open() );
+					writer.Write( text );
+				}
+			}
+			System.IO.File.WriteAllText( Path.Combine( game, "scene", "start.txt" ), "*start\nnext pkD\n" );
+			Game.Edit( game, "fescript/title.fes", "caption draw\n", "caption draw\ngetconf p$30 messpd\ndebug 9000+$30\n" );
+			var (_, output) = Game.Player( game, 30, Path.Combine( game, "save" ), "5 click 640 320" );
+			Assert.Contains( "\n9007\n", output );
+			Assert.Contains( "pkD-read", output );
+		}
 	}
 }

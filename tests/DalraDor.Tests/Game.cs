@@ -70,5 +70,12 @@ namespace DalraDor.Tests
 			}
 			return target;
 		}
+
+		// Replaces text in a file of a game copy
+		public static void Edit( string game, string file, string from, string to )
+		{
+			string path = Path.Combine( game, file );
+			System.IO.File.WriteAllText( path, System.IO.File.ReadAllText( path ).Replace( from, to ) );
+		}
 	}
 }

@@ -150,6 +150,8 @@ namespace DalraDor.File
             if ( IsExist( dir , filename , searchChild ) == false )
                 return null;
 
+            dir = dir.ToLower();
+            filename = filename.ToLower();
             List<string> folders = GetSearchFolderList( dir , searchChild );
 
             // The first folder holding the name wins. The folder itself is checked first, then its
