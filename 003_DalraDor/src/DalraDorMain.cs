@@ -78,6 +78,10 @@ namespace DalraDor
 				Debug.LogError( "DalraDor : " + FolderInfoFile + " can not read." );
 			}
 			ConfigData.Instance.Initialize();
+			//	保存先フォルダを作り、ユーザーの画面設定を画面に渡す
+			Directory.CreateDirectory( ConfigData.Instance.SaveFolder );
+			var graphic = ConfigData.Instance.Graphic;
+			Screen.SetResolution( graphic.WindowWidth, graphic.WindowHeight, graphic.FullScreen );
 			SystemData.SetResolution( ConfigData.Instance.systemSetting.ScreenSize );
 
 			MainCamera = CreateMainCamera();

@@ -24,5 +24,16 @@ namespace DalraDor.Tests
 			Assert.True( next.Effect.SkipScreenEffect );
 			Assert.Equal( 3, next.DefaultText.AutoModeSpeed );
 		}
+
+		[Fact]
+		public void ASavePathWithMacrosIsMadeBeforeTheFirstSettingsChange()
+		{
+			string game = Game.CopySample();
+			Game.Edit( game, "config/SaveConfig.json", "\"SavePath\": \"\"", "\"SavePath\": \"%APPDATA%/%Brand%-%Title%\"" );
+			// %APPDATA% is the parent of the save folder; the config screen's text speed saves the settings
+			var (code, _) = Game.Player( game, 120, Path.Combine( game, "user", "save" ), "1 click 640 320", "60 click 1190 700", "110 click 600 320" );
+			Assert.Equal( 0, code );
+			Assert.Contains( "\"MessageScrollSpeed\":12", System.IO.File.ReadAllText( Path.Combine( game, "user", "SampleBrand-SampleGame", "TextConfig.json" ) ) );
+		}
 	}
 }

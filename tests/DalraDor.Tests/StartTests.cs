@@ -38,5 +38,15 @@ namespace DalraDor.Tests
 			Assert.Equal( 0, code );
 			Assert.Contains( "DalraDor (0, 0, 0)", output );
 		}
+
+		[Fact]
+		public void FullScreenChosenOnTheConfigScreenIsFullScreenAtTheNextStart()
+		{
+			string game = Game.CopySample(), save = Path.Combine( game, "save" );
+			Game.Edit( game, "fescript/config.fes", "*speed\n", "*speed\nwndmenu 10\n" );
+			Game.Edit( game, "fescript/title.fes", "caption draw\n", "caption draw\ngetconf p$30 screen\ndebug 500+$30\n" );
+			Game.Player( game, 120, save, "1 click 640 320", "60 click 1190 700", "110 click 600 320" );
+			Assert.Contains( "\n501\n", Game.Player( game, 5, save ).output );
+		}
 	}
 }
