@@ -89,7 +89,15 @@ namespace UnityEngine
 				var m = type.GetMethod( method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null );
 				if( m != null )
 				{
-					m.Invoke( target, null );
+					// As Unity does, an exception is logged and the next component and frame go on
+					try
+					{
+						m.Invoke( target, null );
+					}
+					catch( TargetInvocationException e )
+					{
+						Debug.LogException( e.InnerException );
+					}
 					return;
 				}
 				type = type.BaseType;
