@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using DalraDor.File;
 using DalraDor.Motion;
 using DalraDor.Status;
 
@@ -11,6 +12,8 @@ namespace DalraDor
 	/// </summary>
 	public class RelativeStatus : CsObject
 	{
+		private const string strStatus = "status";
+
 		public CommonVisualStatusSet VisualStatusSet { get; } = new CommonVisualStatusSet();
 
 		private readonly List<CommonVisualStatusSet> links = new List<CommonVisualStatusSet>();
@@ -74,6 +77,41 @@ namespace DalraDor
 				link.Now.Scale += scale;
 			}
 			applied.Copy(now);
+		}
+
+		/// <summary>
+		/// The motions and the status (position, rotation, scale).
+		/// </summary>
+		public override void OnSaveData(SaveBuffer saveBuffer)
+		{
+			base.OnSaveData(saveBuffer);
+
+			var status = VisualStatusSet.Now;
+			var buffer = new SerializeBuffer();
+			buffer.Write(status.Position.ToArray());
+			buffer.Write(status.Rotate.ToArray());
+			buffer.Write(status.Scale.ToArray());
+			saveBuffer[strStatus] = buffer.ToArray();
+		}
+
+		/// <summary>
+		/// The loaded status counts as given: the linked statuses are loaded with it in them.
+		/// </summary>
+		public override bool OnLoadData(SaveBuffer saveBuffer)
+		{
+			bool result = base.OnLoadData(saveBuffer);
+
+			var data = saveBuffer[strStatus];
+			if (data != null)
+			{
+				var status = VisualStatusSet.Now;
+				var buffer = new SerializeBuffer(data);
+				status.Position = status.Position.FromArray(buffer.Read<float[]>());
+				status.Rotate = status.Rotate.FromArray(buffer.Read<float[]>());
+				status.Scale = status.Scale.FromArray(buffer.Read<float[]>());
+				applied.Copy(status);
+			}
+			return result;
 		}
 
 		public override void Dispose()

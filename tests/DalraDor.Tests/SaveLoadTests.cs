@@ -109,9 +109,21 @@ namespace DalraDor.Tests
 			System.IO.File.Delete( Slot( save, 5001 ) );
 			System.IO.File.Delete( Slot( save, 5002 ) );
 			string moved = Play( 140, save, QLoad( 40 ) );
-			Assert.Contains( "Graphic : cg 0 (400, -100, 400)", moved );
+			Assert.Contains( "Graphic : cg 0 (300, -50, 400)", moved );
 			Assert.Contains( "PlaneBase : pl 1 (-540, 360, 0)", moved );
 			Assert.Contains( Text( "Hello, Alice." ), moved );
+		}
+
+		[Fact]
+		public void WaitWaitsForTheCameraAndALoadBringsBackItsMotion()
+		{
+			string save = NewSave(), game = Game.CopySample();
+			System.IO.File.WriteAllText( Path.Combine( game, "scene", "start.txt" ),
+				"*start\nframeon\ncam 0 move 120 120 -60\nwait\ndbgstr after-wait\n@1\n>hold\n" );
+			Assert.DoesNotContain( "after-wait", Game.Player( game, 62, save, Title, QSave( 60 ) ).output );   // camera at 57
+			string loaded = Game.Player( game, 200, save, Title, QLoad( 40 ) ).output;
+			Assert.Contains( "after-wait", loaded );
+			Assert.Contains( "PlaneBase : pl 0 (-520, 420, 0)", loaded );   // (120, -60)
 		}
 
 		[Fact]

@@ -67,14 +67,25 @@ namespace DalraDor.Tests
 			string save = NewSave();
 			string moving = Play( 70, save, "50 " + Page );
 			Assert.Contains( Text( "Good morning.\nClick to go on." ), moving );   // "wait" for the motions
-			Assert.DoesNotContain( "Graphic : cg 0 (400, -100, 400)", moving );
+			Assert.DoesNotContain( "Graphic : cg 0 (300, -50, 400)", moving );
 			string moved = Play( 90, save, "50 " + Page );
-			Assert.Contains( "Graphic : cg 0 (400, -100, 400)", moved );
+			Assert.Contains( "Graphic : cg 0 (300, -50, 400)", moved );
 			Assert.Contains( "PlaneBase : pl 1 (-540, 360, 0)", moved );
 			string se = Play( 120, save, "50 " + Page, "100 " + Page );
 			Assert.Contains( "[audio se01", se );
 			Assert.Contains( Text( "Hello, Alice." ), se );   // wait se 0
 			Assert.Contains( Text( "Alice, this line comes from a call." ), Play( 140, save, "50 " + Page, "100 " + Page ) );
+		}
+
+		[Fact]
+		public void AValueSetAtOnceStandsForAMotionOnTheNextLine()
+		{
+			string game = Game.CopySample();
+			System.IO.File.WriteAllText( Path.Combine( game, "scene", "start.txt" ),
+				"*start\npl 1 pos 100 0\npl 1 amove1 30 200 0\ncg 0 cg01\ncg 0 pos 200 200\ncg 0 pos 50 60\n@1\n>hold\n" );
+			var (_, output) = Game.Player( game, 60, NewSave(), Title );
+			Assert.Contains( "PlaneBase : pl 1 (-440, 360, 0)", output );
+			Assert.Contains( "Graphic : cg 0 (50, -60, 400)", output );
 		}
 
 		[Fact]

@@ -22,13 +22,14 @@ namespace DalraDor.Motion
 		{
 			graphicTable = new Dictionary<string, VisualMotion>
 			{
-				// Lines that set a value at once are the timed motion with a time of 0.
-				{ "pos", (s, p) => new Motion_move(s, AtOnce(p)) },
-				{ "base", (s, p) => new Motion_mbase(s, AtOnce(p)) },
-				{ "pri", (s, p) => new Motion_mbase(s, AtOnce("", "", p.Length > 0 ? p[0] : "")) },
-				{ "scale", (s, p) => new Motion_mscale(s, AtOnce(p)) },
-				{ "blend", (s, p) => new Motion_fade(s, AtOnce(p)) },
-				{ "color", (s, p) => new Motion_cfade(s, AtOnce(p)) },
+				// Lines that set a value at once are the timed motion with a time of 0, applied
+				// as it is made (Applied).
+				{ "pos", (s, p) => Applied(new Motion_move(s, AtOnce(p))) },
+				{ "base", (s, p) => Applied(new Motion_mbase(s, AtOnce(p))) },
+				{ "pri", (s, p) => Applied(new Motion_mbase(s, AtOnce("", "", p.Length > 0 ? p[0] : ""))) },
+				{ "scale", (s, p) => Applied(new Motion_mscale(s, AtOnce(p))) },
+				{ "blend", (s, p) => Applied(new Motion_fade(s, AtOnce(p))) },
+				{ "color", (s, p) => Applied(new Motion_cfade(s, AtOnce(p))) },
 				{ "move", (s, p) => new Motion_move(s, p) },
 				{ "fade", (s, p) => new Motion_fade(s, p) },
 				{ "cfade", (s, p) => new Motion_cfade(s, p) },
@@ -57,7 +58,7 @@ namespace DalraDor.Motion
 
 			planeTable = new Dictionary<string, VisualMotion>(graphicTable)
 			{
-				{ "rot", (s, p) => new Motion_mrot(s, AtOnce(p)) },
+				{ "rot", (s, p) => Applied(new Motion_mrot(s, AtOnce(p))) },
 				{ "mscale", (s, p) => new Motion_mscale(s, p) },
 				{ "mrot", (s, p) => new Motion_mrot(s, p) },
 				{ "spline_s", (s, p) => new Motion_spline_s(s, p) },
@@ -114,6 +115,18 @@ namespace DalraDor.Motion
 			var rest = new string[param.Length - 1];
 			Array.Copy(param, 1, rest, 0, rest.Length);
 			return rest;
+		}
+
+		/// <summary>
+		/// Applies a motion of time 0 as it is made, so that a motion made on the next line of
+		/// the same frame (one-shots capture their start at creation) starts from its value. Its
+		/// next update ends it.
+		/// </summary>
+		private static CsMotion Applied(CsMotion motion)
+		{
+			if (!motion.IsTerminate)
+				motion.Update(0f);
+			return motion;
 		}
 
 		/// <summary>

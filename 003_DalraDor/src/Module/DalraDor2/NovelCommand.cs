@@ -564,9 +564,12 @@ namespace DalraDor.Module.DalraDor2
 					{
 						SingletonClass<GraphicController>.Instance.TerminateOneshotMotion();
 						SingletonClass<PlaneController>.Instance.TerminateOneshotMotion();
+						SingletonClass<RelativeStatusController>.Instance.TerminateOneshotMotion();
+						SingletonClass<SoundController>.Instance.TerminateOneshotMotion();
 					}
 					done = SingletonClass<GraphicController>.Instance.IsTerminateOneshotMotion()
 						&& SingletonClass<PlaneController>.Instance.IsTerminateOneshotMotion()
+						&& SingletonClass<RelativeStatusController>.Instance.IsTerminateOneshotMotion()
 						&& !cs2Data.globalMotionManager.IsPlaying();
 					break;
 				case WaitStatus.StatusType.Se:

@@ -149,7 +149,7 @@ namespace DalraDor.Module.DalraDor2
 		//================================================================================
 
 		/// <summary>
-		/// 位置とページ (NovelCommand)、絵、プレーン、鳴り続ける音 (動きはそれぞれの中)、
+		/// 位置とページ (NovelCommand)、絵、プレーン、鳴り続ける音、カメラ (動きはそれぞれの中)、
 		/// 0 から 511 の整数変数、文字列変数、ルート.
 		/// </summary>
 		public void SaveScene(StreamFolder save)
@@ -182,6 +182,10 @@ namespace DalraDor.Module.DalraDor2
 			sound.OnSaveDataProcess(SoundManager.Instance, false);
 			save.Streams["sound"] = sound.ToByteArray();
 
+			var camera = new SaveBuffer();
+			camera.OnSaveDataProcess(data.cs2Camera, false);
+			save.Streams["camera"] = camera.ToByteArray();
+
 			var values = new SerializeBuffer();
 			var variable = GlobalData.Instance.globalVariableSet.intVariable;
 			values.Write(Enumerable.Range(0, LocalVariableCount).Select(i => variable[i]).ToArray());
@@ -197,8 +201,8 @@ namespace DalraDor.Module.DalraDor2
 		public void LoadScene(StreamFolder load)
 		{
 			Cs2Player player = ModuleDalraDor2.DalraDor2.cs2Player;
-			SaveBuffer scene = Stream(load, "scene"), graphic = Stream(load, "graphic"), plane = Stream(load, "plane"), sound = Stream(load, "sound");
-			if (player == null || scene == null || graphic == null || plane == null || sound == null
+			SaveBuffer scene = Stream(load, "scene"), graphic = Stream(load, "graphic"), plane = Stream(load, "plane"), sound = Stream(load, "sound"), camera = Stream(load, "camera");
+			if (player == null || scene == null || graphic == null || plane == null || sound == null || camera == null
 				|| !load.Streams.TryGetValue("variable", out byte[] variables) || !player.novelCommand.Load(scene))
 			{
 				return;
@@ -216,6 +220,8 @@ namespace DalraDor.Module.DalraDor2
 				GraphicManager.Instance[key]?.OnAfterLoad();
 			}
 			SoundManager.Instance.OnLoadData(sound);
+			// The camera too, so that a scene with no camera line keeps no camera of the scene before
+			camera.OnLoadDataProcess(data.cs2Camera);
 
 			var values = new SerializeBuffer(variables);
 			var variable = GlobalData.Instance.globalVariableSet.intVariable;
