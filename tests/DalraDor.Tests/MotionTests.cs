@@ -153,6 +153,20 @@ namespace DalraDor.Tests
 			Assert.True( copy.IsTerminate );
 		}
 
+		[Fact]
+		public void DispShiftMcAndM2LinesMoveTheirObjectsInAScene()
+		{
+			string game = Game.CopySample( "scene/start.txt" );
+			System.IO.File.WriteAllText( Path.Combine( game, "scene", "start.txt" ), "*start\nbg 0 bgroom\ncg 0 cg01\ncg 1 cg01\nwait 1\n"
+				+ "bg 0 disp 0\ncg 0 shift 100 200\ncg 1 m2move 30 300 60\npl 1 mcmove 60 120 0\nwait 30\npl 1 stop\nwait 600\n" );
+			var (code, output) = Game.Player( game, 90, Path.Combine( game, "save" ), "1 click 640 320" );
+			Assert.Equal( 0, code );
+			Assert.DoesNotContain( "Graphic : bg 0", output );
+			Assert.Contains( "Graphic : cg 0 (100, -200, 400)", output );
+			Assert.Contains( "Graphic : cg 1 (300, -60, 370)", output );
+			Assert.Contains( "PlaneBase : pl 1 (-580, 360, 0)", output );   // half of the loop's 120
+		}
+
 		[Theory]
 		[InlineData( "amove1 60 100 50", true )]
 		[InlineData( "amove1 60 100 50", false )]

@@ -24,6 +24,8 @@ namespace DalraDor.Motion
 	[ProtoBuf.ProtoInclude(212, typeof(Motion_spline))]
 	[ProtoBuf.ProtoInclude(213, typeof(Motion_spline_r))]
 	[ProtoBuf.ProtoInclude(214, typeof(Motion_spline_s))]
+	[ProtoBuf.ProtoInclude(215, typeof(Motion_disp))]
+	[ProtoBuf.ProtoInclude(216, typeof(Motion_shift))]
 	[ProtoBuf.ProtoInclude(250, typeof(CsMotionOneShot_amove))]
 	[ProtoBuf.ProtoInclude(260, typeof(CsMotionOneShot_ascale))]
 	[ProtoBuf.ProtoInclude(270, typeof(CsMotionOneShot_arot))]
@@ -93,6 +95,19 @@ namespace DalraDor.Motion
 				Lerp(NowTime);
 			}
 
+			return !IsTerminate;
+		}
+
+		/// <summary>
+		/// Update of the looping (mc) form of a one-shot motion: the time wraps at EndTime, so
+		/// the motion starts over from its start each period until it is terminated.
+		/// </summary>
+		protected bool UpdateLoop(float timeSecond, bool terminate)
+		{
+			IsStart = true;
+			NowTime += timeSecond;
+			IsTerminate = IsTerminate || terminate;
+			Lerp(Modulo(NowTime, EndTime));
 			return !IsTerminate;
 		}
 
@@ -674,6 +689,7 @@ namespace DalraDor.Motion
 	/// </summary>
 	[ProtoBuf.ProtoContract]
 	[ProtoBuf.ProtoInclude(302, typeof(Motion_m2arc))]
+	[ProtoBuf.ProtoInclude(413, typeof(Motion_mcarc))]
 	public class Motion_arc : CsMotionOneShot
 	{
 		/// <summary>

@@ -7,6 +7,8 @@ namespace DalraDor.Motion
 	/// start -> end : constant speed -> zero speed
 	/// </summary>
 	[ProtoBuf.ProtoContract]
+	[ProtoBuf.ProtoInclude(361, typeof(Motion_m2ascalefs))]
+	[ProtoBuf.ProtoInclude(362, typeof(Motion_m2ascalefsp))]
 	public class Motion_ascalefs : CsMotionOneShot_ascale
 	{
 		public Motion_ascalefs()

@@ -7,6 +7,8 @@ namespace DalraDor.Motion
 	/// start -> end : zero speed -> constant speed
 	/// </summary>
 	[ProtoBuf.ProtoContract]
+	[ProtoBuf.ProtoInclude(363, typeof(Motion_m2ascalesf))]
+	[ProtoBuf.ProtoInclude(364, typeof(Motion_m2ascalesfp))]
 	public class Motion_ascalesf : CsMotionOneShot_ascale
 	{
 		public Motion_ascalesf()

@@ -7,6 +7,8 @@ namespace DalraDor.Motion
 	/// start -> end : zero speed -> constant speed -> zero speed
 	/// </summary>
 	[ProtoBuf.ProtoContract]
+	[ProtoBuf.ProtoInclude(365, typeof(Motion_m2ascaless))]
+	[ProtoBuf.ProtoInclude(366, typeof(Motion_m2ascalessp))]
 	public class Motion_ascaless : CsMotionOneShot_ascale
 	{
 		public Motion_ascaless()

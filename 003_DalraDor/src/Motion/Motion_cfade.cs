@@ -12,6 +12,8 @@ namespace DalraDor.Motion
 	/// at once (the "color" line).
 	/// </summary>
 	[ProtoContract]
+	[ProtoInclude(306, typeof(Motion_m2cfade))]
+	[ProtoInclude(414, typeof(Motion_mccfade))]
 	public class Motion_cfade : CsMotionOneShot
 	{
 		/// <summary>

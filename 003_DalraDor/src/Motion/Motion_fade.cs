@@ -11,12 +11,15 @@ namespace DalraDor.Motion
 	/// of 0 sets it at once (the "blend" line).
 	/// </summary>
 	[ProtoContract]
+	[ProtoInclude(217, typeof(Motion_fade2))]
+	[ProtoInclude(307, typeof(Motion_m2fade))]
+	[ProtoInclude(412, typeof(Motion_mcfade))]
 	public class Motion_fade : CsMotionOneShot
 	{
 		[ProtoMember(1)]
-		float StartAlpha;
+		protected float StartAlpha;
 		[ProtoMember(2)]
-		float EndAlpha;
+		protected float EndAlpha;
 
 		public Motion_fade()
 		{

@@ -8,6 +8,7 @@ namespace DalraDor.Motion
 	/// The "m2spline" line: moves as Motion_spline does.
 	/// </summary>
 	[ProtoContract]
+	[ProtoInclude(1, typeof(Motion_m2splinep))]
 	public class Motion_m2spline : Motion_spline
 	{
 		public Motion_m2spline()

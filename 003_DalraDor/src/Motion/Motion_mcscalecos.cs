@@ -11,6 +11,7 @@ namespace DalraDor.Motion
 	/// applied so far is kept in EndScale.
 	/// </summary>
 	[ProtoContract]
+	[ProtoInclude(1, typeof(Motion_mcscale))]
 	public class Motion_mcscalecos : CsMotionLoop_mcscale
 	{
 		public Motion_mcscalecos() {}

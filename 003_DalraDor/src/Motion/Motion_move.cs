@@ -11,6 +11,8 @@ namespace DalraDor.Motion
 	/// value keeps the current one; a time of 0 sets the position at once (the "pos" line).
 	/// </summary>
 	[ProtoContract]
+	[ProtoInclude(301, typeof(Motion_m2move))]
+	[ProtoInclude(411, typeof(Motion_mcmove))]
 	public class Motion_move : CsMotionOneShot
 	{
 		[ProtoMember(1)]

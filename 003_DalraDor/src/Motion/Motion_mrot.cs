@@ -11,6 +11,7 @@ namespace DalraDor.Motion
 	/// speed. A time of 0 sets the angles at once (the "rot" line).
 	/// </summary>
 	[ProtoContract]
+	[ProtoInclude(304, typeof(Motion_m2rot))]
 	public class Motion_mrot : CsMotionOneShot
 	{
 		[ProtoMember(1)]

@@ -11,6 +11,7 @@ namespace DalraDor.Motion
 	/// keeps the current one; a time of 0 sets the scale at once (the "scale" line).
 	/// </summary>
 	[ProtoContract]
+	[ProtoInclude(303, typeof(Motion_m2scale))]
 	public class Motion_mscale : CsMotionOneShot
 	{
 		[ProtoMember(1)]

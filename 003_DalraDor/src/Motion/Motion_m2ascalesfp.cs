@@ -1,0 +1,34 @@
+using System.IO;
+using ProtoBuf;
+using DalraDor.Status;
+
+namespace DalraDor.Motion
+{
+	/// <summary>
+	/// The "m2ascale2p" line: scales as Motion_ascalesf does, with TerminateOnEndPoint off
+	/// (as "m2amove1p").
+	/// </summary>
+	[ProtoContract]
+	public class Motion_m2ascalesfp : Motion_ascalesf
+	{
+		public Motion_m2ascalesfp()
+		{
+		}
+
+		public Motion_m2ascalesfp(CommonVisualStatusSet status, string[] param) : base(status, param)
+		{
+			// This is set after the base constructor has already run Initialize.
+			TerminateOnEndPoint = false;
+		}
+
+		protected override void Serialize(Stream stream)
+		{
+			Serializer.Serialize(stream, this);
+		}
+
+		protected override CsMotion Deserialize(Stream stream)
+		{
+			return Serializer.Deserialize<Motion_m2ascalesfp>(stream);
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using System.IO;
+using ProtoBuf;
+using DalraDor.Status;
+
+namespace DalraDor.Motion
+{
+	/// <summary>
+	/// The "mcmove" line (time x [y [z]]): moves as Motion_move does, over and over from its
+	/// start (as mcmovest, without the steps), until it is stopped.
+	/// </summary>
+	[ProtoContract]
+	public class Motion_mcmove : Motion_move
+	{
+		public Motion_mcmove()
+		{
+		}
+
+		public Motion_mcmove(CommonVisualStatusSet status, string[] param) : base(status, param)
+		{
+			Type = MotionType.Loop;
+		}
+
+		public override bool Update(float timeSecond, bool terminate = false)
+		{
+			return UpdateLoop(timeSecond, terminate);
+		}
+
+		/// <summary>
+		/// As the other loops, it leaves the status where the last frame put it.
+		/// </summary>
+		public override void Dispose()
+		{
+			TargetStatusSet = null;
+		}
+
+		protected override void Serialize(Stream stream)
+		{
+			Serializer.Serialize(stream, this);
+		}
+
+		protected override CsMotion Deserialize(Stream stream)
+		{
+			return Serializer.Deserialize<Motion_mcmove>(stream);
+		}
+	}
+}
