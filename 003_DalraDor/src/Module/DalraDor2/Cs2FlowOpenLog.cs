@@ -20,7 +20,7 @@ namespace DalraDor.Module.DalraDor2
 
 		Cs2LogInfo.LogNode Node
 		{
-			get { return cs2Data.logInfo.GetNode(cs2Data.logInfo.Log.Count - index - 1); }
+			get { return cs2Data.logInfo.GetNode(index); }
 		}
 
 		public override void Exec(float deltaTime)
@@ -42,7 +42,7 @@ namespace DalraDor.Module.DalraDor2
 			window.SetState();
 			if (window.GetClickedButton(out Cs2MessageWindow.BUTTON button) && button == Cs2MessageWindow.BUTTON.VOICE)
 			{
-				cs2Player.PlayLogVoice(index);
+				cs2Player.PlayLogVoice(cs2Data.logInfo.Log.Count - index - 1);
 			}
 			else if (cs2Player.InputIsScrollUp())
 			{
@@ -106,7 +106,7 @@ namespace DalraDor.Module.DalraDor2
 			cs2Data.logReturnInitializeNode = init;
 			cs2Data.logReturnRouteFile = node.label;
 			cs2Data.logReturnStep = node.line;
-			cs2Data.logInfo.RemoveAfter(cs2Data.logInfo.Log.Count - index - 2);
+			cs2Data.logInfo.Log.RemoveRange(0, index + 1);
 			Close();
 			flowManager.PushFlow(Cs2FlowManager.Flow.LogRet);
 		}

@@ -4,7 +4,7 @@ using DalraDor.Config;
 namespace DalraDor.Module.DalraDor2
 {
 	/// <summary>
-	/// バックログ: 送ったページを古い順に持つ. 数は SystemSetting.LogLineLimit まで.
+	/// バックログ: 送ったページを新しい順に持つ (0 が一番新しい). 数は SystemSetting.LogLineLimit まで.
 	/// </summary>
 	public class Cs2LogInfo
 	{
@@ -31,31 +31,20 @@ namespace DalraDor.Module.DalraDor2
 				label = label,
 				line = line,
 			};
-			Log.Add(node);
+			Log.Insert(0, node);
 			int limit = ConfigData.Instance.systemSetting.LogLineLimit;
 			if (limit > 0 && Log.Count > limit)
 			{
-				Log.RemoveRange(0, Log.Count - limit);
+				Log.RemoveRange(limit, Log.Count - limit);
 			}
 		}
 
 		/// <summary>
-		/// 古い方から index 番目. 範囲の外なら null.
+		/// 新しい方から index 番目. 範囲の外なら null.
 		/// </summary>
 		public LogNode GetNode(int index)
 		{
 			return index >= 0 && index < Log.Count ? Log[index] : null;
-		}
-
-		/// <summary>
-		/// index より後 (新しい方) を消す.
-		/// </summary>
-		public void RemoveAfter(int index)
-		{
-			if (index + 1 < Log.Count)
-			{
-				Log.RemoveRange(index + 1, Log.Count - index - 1);
-			}
 		}
 	}
 }

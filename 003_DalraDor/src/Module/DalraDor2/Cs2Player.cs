@@ -805,7 +805,7 @@ namespace DalraDor.Module.DalraDor2 {
 			AudioManager audioManager = AudioManager.Instance;
 			if(cs2Data.logInfo != null)
 			{
-				// Index counts back from the newest entry. With 10 entries, index 0 reads node 9.
+				// Index counts from the oldest entry. With 10 entries, index 0 reads node 9.
 				index = (cs2Data.logInfo.Log.Count - index - 1);
 				Cs2LogInfo.LogNode node = cs2Data.logInfo.GetNode(index);
 				if(node != null)
@@ -885,7 +885,7 @@ namespace DalraDor.Module.DalraDor2 {
 			string name = "";
 			if(cs2Data.logInfo != null)
 			{
-				// Same newest-first indexing as PlayLogVoice.
+				// Same indexing as PlayLogVoice.
 				index = (cs2Data.logInfo.Log.Count - index - 1);
 				Cs2LogInfo.LogNode node = cs2Data.logInfo.GetNode(index);
 				if(node != null)
