@@ -99,6 +99,17 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void ASavedBackgroundFeScriptStartsAgainWithItsValuesAtALoad()
+		{
+			string game = Game.CopySample(), save = Path.Combine( game, "save" );
+			System.IO.File.WriteAllText( Path.Combine( game, "scene/start.txt" ), "*start\nframeon\n>One.\n\nfesds 1 1 0 bgfes 3\n>Two.\n\n" );
+			System.IO.File.WriteAllText( Path.Combine( game, "fescript/bgfes.fes" ), "debug 4000+$0\nwait 100000\n" );
+			Game.Player( game, 80, save, Title, "40 " + Page, QSave( 70 ) );
+			var (_, loaded) = Game.Player( game, 100, save, Title, QLoad( 40 ) );   // before the scene's own fesds line
+			Assert.Contains( "4003", loaded );
+		}
+
+		[Fact]
 		public void QuickSavesGoRoundTheirRingQuickLoadTakesTheNewestAndMotionsGoOn()
 		{
 			string save = NewSave();

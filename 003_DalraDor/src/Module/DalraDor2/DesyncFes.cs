@@ -1,3 +1,4 @@
+using DalraDor.File;
 using DalraDor.Script;
 using DalraDor.Module;
 using DalraDor.Module.FeScript;
@@ -78,6 +79,7 @@ namespace DalraDor.Module.DalraDor2
 				this.script = script;
 				this.save = save;
 				this.refVram = vram;
+				prm.CopyTo(this.prm, 0);
 				return true;
 			}
 
@@ -96,6 +98,45 @@ namespace DalraDor.Module.DalraDor2
 				{
 					task.EndTask();
 					task = null;
+				}
+			}
+		}
+
+		/// <summary>
+		/// 保存の印の付いた動いているフェス (fesds の SAVE) を、バンクごとにスクリプト名、VRAM と値で
+		/// スロットのモジュールのデータに書く. 他のバンクは空の名前.
+		/// </summary>
+		public static void Save(StreamFolder save, DesyncFes[] banks)
+		{
+			var buffer = new SerializeBuffer();
+			foreach(var fes in banks)
+			{
+				buffer.Write(fes.task != null && fes.save ? fes.script : "");
+				buffer.Write((int)fes.refVram);
+				buffer.Write(fes.prm);
+			}
+			save.Streams["fesds"] = buffer.ToArray();
+		}
+
+		/// <summary>
+		/// Save の逆: どのバンクも初期化し、書いてあるフェスをその値で起こし直す.
+		/// </summary>
+		public static void Load(StreamFolder load, DesyncFes[] banks)
+		{
+			if(!load.Streams.TryGetValue("fesds", out byte[] data))
+			{
+				return;
+			}
+			var buffer = new SerializeBuffer(data);
+			foreach(var fes in banks)
+			{
+				string script = buffer.Read<string>();
+				var vram = (SystemData.ReferenceVram)buffer.Read<int>();
+				int[] prm = buffer.Read<int[]>();
+				fes.Initialize(fes.cs2Data);
+				if(!string.IsNullOrEmpty(script))
+				{
+					fes.Boot(script, true, vram, prm);
 				}
 			}
 		}

@@ -181,6 +181,7 @@ namespace DalraDor.Module.DalraDor2
 			var sound = new SaveBuffer();
 			sound.OnSaveDataProcess(SoundManager.Instance, false);
 			save.Streams["sound"] = sound.ToByteArray();
+			DesyncFes.Save(save, data.desyncFes);
 
 			var values = new SerializeBuffer();
 			var variable = GlobalData.Instance.globalVariableSet.intVariable;
@@ -227,6 +228,7 @@ namespace DalraDor.Module.DalraDor2
 			StringVariable.Instance.Import(values.Read<Dictionary<int, string>>() ?? new Dictionary<int, string>());
 			data.routePathInfo.InportRoute(values.Read<List<SceneRoutePathInformation.RouteNode>>() ?? new List<SceneRoutePathInformation.RouteNode>());
 			data.routePathInfo.InportInitList(values.Read<List<SceneRoutePathInformation.InitializeNode>>() ?? new List<SceneRoutePathInformation.InitializeNode>());
+			DesyncFes.Load(load, data.desyncFes);
 			sceneLoaded = true;
 		}
 
