@@ -27,5 +27,14 @@ namespace DalraDor.Tests
 			Assert.Contains( "[text \"This is scene02.\\nAfter the movie.\"]", after );
 			Assert.Contains( "(video op) (-640, 360, -7000) [video file:", after );
 		}
+
+		[Fact]
+		public void APlaneMoviesPositionFollowsItsName()
+		{
+			string game = Game.CopySample();
+			System.IO.File.WriteAllText( Path.Combine( game, "scene/start.txt" ), "*start\npl 2 video op 300 200\n>Movie.\n\n" );
+			var (_, output) = Game.Player( game, 30, Path.Combine( game, "save" ), ToScene02[0] );
+			Assert.Contains( "(video op) (-340, 160, ", output );   // 300, 200 from the screen's centre (640, 360), y up
+		}
 	}
 }

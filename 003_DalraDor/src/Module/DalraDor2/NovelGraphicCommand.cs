@@ -1690,7 +1690,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				def = new Vector3(SingletonClass<SystemData>.Instance.ScreenResolution.x / 2f, SingletonClass<SystemData>.Instance.ScreenResolution.y / 2f, 0f);
 			}
-			VectorMask vectorParam = GetVectorParam(1, 4);
+			VectorMask vectorParam = GetVectorParam(2, 4);
 			if (vectorParam != null)
 			{
 				vectorParam.Copy(ref def);
