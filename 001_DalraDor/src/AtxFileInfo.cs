@@ -5,7 +5,8 @@ namespace DalraDor
 {
 	/// <summary>
 	/// The parts to draw of an ATX picture (Names: block label and its own flip bits) and, after
-	/// Load, their mesh: one submesh per texture page, vertices in picture pixels with y up.
+	/// Load, their mesh: one submesh per run of pieces on one texture page, in draw order (back to
+	/// front), vertices in picture pixels with y up.
 	/// </summary>
 	public abstract class AtxFileInfo
 	{
@@ -51,24 +52,33 @@ namespace DalraDor
 			var dif = new AtxDif();
 			dif.MakeMesh(this);
 
+			// Parts in the order of Names (back to front), each page's pieces of a part one after
+			// another; a submesh is a run on one page, so the draw order keeps the parts' priority
 			var pages = new List<int>();
-			dif.GetTextures(pages);
+			var vertices = new List<Vector3>();
+			var uvs = new List<Vector2>();
+			var indexList = new List<int>();
+			var startIndex = new List<int>();
+			foreach (var mesh in dif.atxMeshList)
+			{
+				var partPages = new List<int>();
+				mesh.GetTextures(partPages);
+				foreach (int page in partPages)
+				{
+					if (pages.Count == 0 || pages[pages.Count - 1] != page)
+					{
+						startIndex.Add(indexList.Count);
+						pages.Add(page);
+					}
+					mesh.GetVertex(page, vertices, uvs, indexList);
+				}
+			}
 			if (pages.Count == 0)
 			{
 				dif.Dispose();
 				return false;
 			}
-
-			var vertices = new List<Vector3>();
-			var uvs = new List<Vector2>();
-			var indexList = new List<int>();
-			var startIndex = new int[pages.Count + 1];
-			for (int i = 0; i < pages.Count; i++)
-			{
-				startIndex[i] = indexList.Count;
-				dif.GetVertex(pages[i], vertices, uvs, indexList);
-			}
-			startIndex[pages.Count] = indexList.Count;
+			startIndex.Add(indexList.Count);
 
 			var set = new AtxMeshGroup.TextureSet();
 			set.AtxImage = atxImage;
@@ -78,7 +88,7 @@ namespace DalraDor
 			Vertices = vertices;
 			Uvs = uvs;
 			IndexList = indexList;
-			StartIndex = startIndex;
+			StartIndex = startIndex.ToArray();
 			BoundingBox = dif.GetBoundingBox();
 			Anchor = dif.Anchor;
 

@@ -102,11 +102,36 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void AtxPartsAreDrawnBackToFrontByPriorityAcrossPages()
+		{
+			// pr1.atx: the base block 0 (priority 3) and the front block 1 (priority 0) on page 0, 16 wide;
+			// the back block 2 (priority 2) on page 1, 8 wide
+			var cg = Slot( "cg 8" );
+			string Block( string name, int priority, int page ) => "{\"name\":\"" + name + "\",\"priority\":" + priority + ",\"pieces\":[{\"page\":" + page + ",\"width\":4,\"height\":4}]}";
+			var json = System.Text.Encoding.UTF8.GetBytes( "{\"canvas\":{\"width\":16,\"height\":16},\"blocks\":[" + Block( "0", 3, 0 ) + "," + Block( "1", 0, 0 ) + "," + Block( "2", 2, 1 ) + "]}" );
+			var atx = new System.IO.MemoryStream();
+			var w = new System.IO.BinaryWriter( atx );
+			w.Write( "ATX1".ToCharArray() );
+			w.Write( json.Length );
+			w.Write( json );
+			w.Write( 2 );
+			foreach( var png in new[] { Png( 16, 16 ), Png( 8, 8 ) } )
+			{
+				w.Write( png.Length );
+				w.Write( png );
+			}
+			OpenPackage( ("image/pr1.atx", atx.ToArray()) );
+			Graphics.CommandLoad( "cg 8", "pr,1,1,2" );
+			Assert.Equal( new[] { 16, 8, 16 }, MaterialsOf( cg.AtxImageGameObject ).Select( m => m.mainTexture.width ) );   // the front block's page comes last
+		}
+
+		[Fact]
 		public void TheImageCacheLetsTheLeastRecentlyUsedPictureGoPastItsLimit()
 		{
 			// 128, 128 and 64 MiB decoded, against 256 MiB: big1 is used again, so big2 goes
 			Game.Run( 1 );
-			OpenBigPictures();
+			// 1-bit grey PNGs, a few KB each
+			OpenPackage( new[] { ("big1", 8192, 4096), ("big2", 8192, 4096), ("big3", 4096, 4096) }.Select( p => ("image/" + p.Item1 + ".png", Png( p.Item2, p.Item3 )) ).ToArray() );
 			foreach( var name in new[] { "big1", "big2", "big1", "big3" } )
 			{
 				Graphics.CommandLoad( "cg 9", name );
@@ -119,17 +144,16 @@ namespace DalraDor.Tests
 			Assert.Null( Manager["cg 9"] );
 		}
 	
-		// A .dat package with the pictures big1-big3: 1-bit grey PNGs, a few KB each, that decode to 128, 128 and 64 MiB
-		static void OpenBigPictures()
+		// A .dat package with the given files, opened beside the game folder
+		static void OpenPackage( params (string name, byte[] data)[] files )
 		{
-			string dat = System.IO.Path.Combine( System.IO.Path.GetTempPath(), "dalrador-big-" + System.Guid.NewGuid().ToString( "N" ) + ".dat" );
+			string dat = System.IO.Path.Combine( System.IO.Path.GetTempPath(), "dalrador-pack-" + System.Guid.NewGuid().ToString( "N" ) + ".dat" );
 			using( var zip = new System.IO.Compression.ZipArchive( System.IO.File.Create( dat ), System.IO.Compression.ZipArchiveMode.Create ) )
 			{
-				foreach( var (name, w, h) in new[] { ("big1", 8192, 4096), ("big2", 8192, 4096), ("big3", 4096, 4096) } )
+				foreach( var (name, data) in files )
 				{
-					using var entry = zip.CreateEntry( "image/" + name + ".png" ).Open();
-					var png = Png( w, h );
-					entry.Write( png, 0, png.Length );
+					using var entry = zip.CreateEntry( name ).Open();
+					entry.Write( data, 0, data.Length );
 				}
 			}
 			Assert.True( DalraDor.File.PackageManager.Instance.OpenPackage( dat, "" ) );
