@@ -149,7 +149,7 @@ namespace DalraDor.Module.DalraDor2
 		//================================================================================
 
 		/// <summary>
-		/// 位置とページ (NovelCommand)、絵、プレーン、鳴り続ける音、カメラ (動きはそれぞれの中)、
+		/// 位置とページ (NovelCommand)、絵、プレーン、鳴り続ける音、カメラ (動きはそれぞれの中)、保存するフェス (fesds)、
 		/// 0 から 511 の整数変数、文字列変数、ルート.
 		/// </summary>
 		public void SaveScene(StreamFolder save)
