@@ -209,8 +209,7 @@ namespace DalraDor.Tests
 		[Fact]
 		public void ALogStringOpensOnTheNewestPages()
 		{
-			string game = Game.CopySample();
-			System.IO.File.WriteAllText( Path.Combine( game, "scene/start.txt" ), "*start\nframeon\n>Page one.\n\n>Page two.\n\n>Page three.\n\n>Page four.\n\nfes t_log\n" );
+			string game = Game.CopySampleWithScene( "*start\nframeon\n>Page one.\n\n>Page two.\n\n>Page three.\n\n>Page four.\n\nfes t_log\n" );
 			System.IO.File.WriteAllText( Path.Combine( game, "fescript/t_log.fes" ), "LOGSTRING log[1] POS2 SIZE2 COUNT PRI\n=log[0] sys.atx:1 sys.atx:1 2 60000\nwait 100000\n" );
 			var (_, output) = Game.Player( game, 150, Path.Combine( game, "save" ), Title, "40 click 100 600", "70 click 100 600", "100 click 100 600", "130 click 100 600" );
 			Assert.Matches( "log\\[0\\]:0 .*\n.*\"Page three\\.\".*\n.*:1 .*\n.*\"Page four\\.\"", output );   // not "Page two." / "Page one."

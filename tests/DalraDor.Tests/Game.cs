@@ -71,6 +71,14 @@ namespace DalraDor.Tests
 			return target;
 		}
 
+		// A copy of sample/ whose scene/start.txt is the given script
+		public static string CopySampleWithScene( string start )
+		{
+			string game = CopySample();
+			System.IO.File.WriteAllText( Path.Combine( game, "scene", "start.txt" ), start );
+			return game;
+		}
+
 		// Replaces text in a file of a game copy
 		public static void Edit( string game, string file, string from, string to )
 		{

@@ -156,8 +156,7 @@ namespace DalraDor.Tests
 		[Fact]
 		public void DispShiftMcAndM2LinesMoveTheirObjectsInAScene()
 		{
-			string game = Game.CopySample( "scene/start.txt" );
-			System.IO.File.WriteAllText( Path.Combine( game, "scene", "start.txt" ), "*start\nbg 0 bgroom\ncg 0 cg01\ncg 1 cg01\nwait 1\n"
+			string game = Game.CopySampleWithScene( "*start\nbg 0 bgroom\ncg 0 cg01\ncg 1 cg01\nwait 1\n"
 				+ "bg 0 disp 0\ncg 0 shift 100 200\ncg 1 m2move 30 300 60\npl 1 mcmove 60 120 0\nwait 30\npl 1 stop\nwait 600\n" );
 			var (code, output) = Game.Player( game, 90, Path.Combine( game, "save" ), "1 click 640 320" );
 			Assert.Equal( 0, code );

@@ -31,8 +31,7 @@ namespace DalraDor.Tests
 		[Fact]
 		public void APlaneMoviesPositionFollowsItsName()
 		{
-			string game = Game.CopySample();
-			System.IO.File.WriteAllText( Path.Combine( game, "scene/start.txt" ), "*start\npl 2 video op 300 200\n>Movie.\n\n" );
+			string game = Game.CopySampleWithScene( "*start\npl 2 video op 300 200\n>Movie.\n\n" );
 			var (_, output) = Game.Player( game, 30, Path.Combine( game, "save" ), ToScene02[0] );
 			Assert.Contains( "(video op) (-340, 160, ", output );   // 300, 200 from the screen's centre (640, 360), y up
 		}

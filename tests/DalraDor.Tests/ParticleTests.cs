@@ -14,8 +14,7 @@ namespace DalraDor.Tests
 		// title's start button
 		static readonly Lazy<string> EffectsGame = new Lazy<string>( () =>
 		{
-			string game = Game.CopySample( "scene/start.txt" );
-			System.IO.File.WriteAllText( Path.Combine( game, "scene", "start.txt" ), "*start\nnext effects\n" );
+			string game = Game.CopySampleWithScene( "*start\nnext effects\n" );
 			return game;
 		} );
 

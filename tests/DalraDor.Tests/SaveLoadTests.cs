@@ -101,8 +101,7 @@ namespace DalraDor.Tests
 		[Fact]
 		public void ASavedBackgroundFeScriptStartsAgainWithItsValuesAtALoad()
 		{
-			string game = Game.CopySample(), save = Path.Combine( game, "save" );
-			System.IO.File.WriteAllText( Path.Combine( game, "scene/start.txt" ), "*start\nframeon\n>One.\n\nfesds 1 1 0 bgfes 3\n>Two.\n\n" );
+			string game = Game.CopySampleWithScene( "*start\nframeon\n>One.\n\nfesds 1 1 0 bgfes 3\n>Two.\n\n" ), save = Path.Combine( game, "save" );
 			System.IO.File.WriteAllText( Path.Combine( game, "fescript/bgfes.fes" ), "debug 4000+$0\nwait 100000\n" );
 			Game.Player( game, 80, save, Title, "40 " + Page, QSave( 70 ) );
 			var (_, loaded) = Game.Player( game, 100, save, Title, QLoad( 40 ) );   // before the scene's own fesds line
@@ -128,9 +127,7 @@ namespace DalraDor.Tests
 		[Fact]
 		public void WaitWaitsForTheCameraAndALoadBringsBackItsMotion()
 		{
-			string save = NewSave(), game = Game.CopySample();
-			System.IO.File.WriteAllText( Path.Combine( game, "scene", "start.txt" ),
-				"*start\nframeon\ncam 0 move 120 120 -60\nwait\ndbgstr after-wait\n@1\n>hold\n" );
+			string save = NewSave(), game = Game.CopySampleWithScene( "*start\nframeon\ncam 0 move 120 120 -60\nwait\ndbgstr after-wait\n@1\n>hold\n" );
 			Assert.DoesNotContain( "after-wait", Game.Player( game, 62, save, Title, QSave( 60 ) ).output );   // camera at 57
 			string loaded = Game.Player( game, 200, save, Title, QLoad( 40 ) ).output;
 			Assert.Contains( "after-wait", loaded );

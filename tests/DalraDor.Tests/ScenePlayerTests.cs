@@ -80,9 +80,7 @@ namespace DalraDor.Tests
 		[Fact]
 		public void AValueSetAtOnceStandsForAMotionOnTheNextLine()
 		{
-			string game = Game.CopySample();
-			System.IO.File.WriteAllText( Path.Combine( game, "scene", "start.txt" ),
-				"*start\npl 1 pos 100 0\npl 1 amove1 30 200 0\ncg 0 cg01\ncg 0 pos 200 200\ncg 0 pos 50 60\n@1\n>hold\n" );
+			string game = Game.CopySampleWithScene( "*start\npl 1 pos 100 0\npl 1 amove1 30 200 0\ncg 0 cg01\ncg 0 pos 200 200\ncg 0 pos 50 60\n@1\n>hold\n" );
 			var (_, output) = Game.Player( game, 60, NewSave(), Title );
 			Assert.Contains( "PlaneBase : pl 1 (-440, 360, 0)", output );
 			Assert.Contains( "Graphic : cg 0 (50, -60, 400)", output );

@@ -180,8 +180,7 @@ namespace DalraDor.Tests
 		public void AFadeRunsAtItsOwnSpeedWhileTheSceneShowsTheSaveScreen()
 		{
 			// The save screen's flow moves the sounds itself: the start must not move them a second time
-			string game = Game.CopySample();
-			System.IO.File.WriteAllText( System.IO.Path.Combine( game, "scene/start.txt" ), "*start\nbgm 0 bgm01\nframeon\nbgm 0 fade 240 100 0\n@1\n>Fading.\n\n" );
+			string game = Game.CopySampleWithScene( "*start\nbgm 0 bgm01\nframeon\nbgm 0 fade 240 100 0\n@1\n>Fading.\n\n" );
 			string Bgm( params string[] input )
 			{
 				var (_, output) = Game.Player( game, 120, System.IO.Path.Combine( game, "save" ), input.Prepend( "1 click 640 320" ).ToArray() );
@@ -193,8 +192,7 @@ namespace DalraDor.Tests
 		// A copy of sample/ whose scene is the given lines, run through the Player from the title (at frame 30)
 		static string Scene( int frames, string lines, string config = null )
 		{
-			string game = Game.CopySample();
-			System.IO.File.WriteAllText( System.IO.Path.Combine( game, "scene/start.txt" ), "*start\n" + lines + "\nwait 1000\n" );
+			string game = Game.CopySampleWithScene( "*start\n" + lines + "\nwait 1000\n" );
 			if( config != null ) System.IO.File.WriteAllText( System.IO.Path.Combine( game, "config/SoundConfig.json" ), config );
 			return Game.Player( game, frames, System.IO.Path.Combine( game, "save" ), "30 click 640 320" ).output;
 		}
