@@ -111,6 +111,7 @@ namespace DalraDor
 		private void Update()
 		{
 			FrameCount++;
+			FinalizeQueue.Run();
 			LayerInputManager.Instance.Update();
 			//	場面が FeScript の画面を出している間は、そのフローが音を進める（このフレームで進むのは今一番上のフロー）
 			var flows = ModuleDalraDor2.DalraDor2?.cs2Player?.flowManager;
