@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using DalraDor.File;
 using Xunit;
 
@@ -64,6 +67,26 @@ namespace DalraDor.Tests
 			var (_, output) = Game.Player( game, 30, Path.Combine( game, "save" ), "5 click 640 320" );
 			Assert.Contains( "\n9007\n", output );
 			Assert.Contains( "pkD-read", output );
+		}
+
+		[MethodImpl( MethodImplOptions.NoInlining )]
+		static UnityEngine.AssetBundle DroppedBundle()
+		{
+			var package = new PackageAssetBundle();
+			package.OpenPackage( Path.Combine( Game.Sample, "package", "bundle" ) );
+			return (UnityEngine.AssetBundle)typeof( PackageAssetBundle ).GetField( "assetBundle", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( package );
+		}
+
+		[Fact]
+		public void ADroppedBundlePackageUnloadsItsBundleOnTheNextFrame()
+		{
+			Game.Run( 1 );
+			var bundle = DroppedBundle();
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			Assert.NotEmpty( bundle.GetAllAssetNames() );
+			Game.Run( 1 );
+			Assert.Empty( bundle.GetAllAssetNames() );
 		}
 	}
 }

@@ -21,7 +21,9 @@ namespace DalraDor.File
         {
             if ( assetBundle != null )
             {
-                assetBundle.Unload( true );
+                // The bundle may only be unloaded on the main thread.
+                var bundle = assetBundle;
+                FinalizeQueue.Add( () => bundle.Unload( true ) );
             }
         }
 
