@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using DalraDor.File;
@@ -67,6 +69,57 @@ namespace DalraDor.Tests
 			var (_, output) = Game.Player( game, 30, Path.Combine( game, "save" ), "5 click 640 320" );
 			Assert.Contains( "\n9007\n", output );
 			Assert.Contains( "pkD-read", output );
+		}
+
+		// A folder, a zip package and an asset bundle holding the same files
+		static Package[] PackagesOf( params string[] names )
+		{
+			string folder = Path.Combine( Path.GetTempPath(), "dalrador-pack-" + Guid.NewGuid().ToString( "N" ) );
+			foreach( var (file, prefix) in new[] { (folder + ".dat", ""), (folder + "b", "assets/game/data/") } )
+			{
+				using var zip = new ZipArchive( System.IO.File.Create( file ), ZipArchiveMode.Create );
+				foreach( var name in names )
+				{
+					using var writer = new StreamWriter( zip.CreateEntry( prefix + name ).Open() );
+					writer.Write( name );
+				}
+			}
+			foreach( var name in names )
+			{
+				Directory.CreateDirectory( Path.GetDirectoryName( Path.Combine( folder, name ) ) );
+				System.IO.File.WriteAllText( Path.Combine( folder, name ), name );
+			}
+			var packages = new Package[] { new PackageRawFile(), new PackageZip(), new PackageAssetBundle() };
+			packages[0].OpenPackage( folder );
+			packages[1].OpenPackage( folder + ".dat" );
+			packages[2].OpenPackage( folder + "b" );
+			return packages;
+		}
+
+		[Fact]
+		public void FolderAndFileListsAreRelativeToTheFolderInEveryPackage()
+		{
+			foreach( var package in PackagesOf( "a/b/c/x.txt", "a/y.txt", "z.txt" ) )
+			{
+				Assert.Equal( new[] { "b" }, package.GetDirectoryList( "a", false ) );
+				Assert.Equal( new[] { "c" }, package.GetDirectoryList( "a/b", false ) );
+				Assert.Equal( new[] { "b", "b/c" }, package.GetDirectoryList( "a", true ).OrderBy( d => d ) );
+				Assert.Equal( new[] { "a/b/c/x.txt", "a/y.txt", "z.txt" }, package.GetFileList( "", true ).OrderBy( f => f ) );
+			}
+			Assert.Contains( "bg", PackageManager.Instance.GetDirectoryList( "image", false ) );
+		}
+
+		[Fact]
+		public void PackagesOpenedAgainHoldOnlyTheNewArchiveAndReadItsRootFiles()
+		{
+			var packages = PackagesOf( "a/y.txt" );
+			Assert.True( packages[1].OpenPackage( Path.Combine( Game.Sample, "package", "patch.dat" ) ) );
+			Assert.True( packages[2].OpenPackage( Path.Combine( Game.Sample, "package", "bundle" ) ) );
+			Assert.False( packages[1].IsExist( "a/y.txt" ) );
+			Assert.False( packages[2].IsExist( "a/y.txt" ) );
+			Assert.Equal( "dat", packages[1].GetFile( "table/dat_only.txt" ).ReadString() );
+			Assert.Equal( "assets/game/data/@version", packages[2].GetFile( "@version" ).Filename );   // the asset's path in the bundle
+			Assert.Equal( 3, packages[2].Version );
 		}
 
 		[MethodImpl( MethodImplOptions.NoInlining )]

@@ -35,6 +35,15 @@ namespace DalraDor.File
         /// <returns>成否</returns>
         public override bool OpenPackage( string path , string password = null )
         {
+            //存在する場合は閉じる。前のバンドルの一覧も捨てる。
+            if ( assetBundle != null )
+            {
+                assetBundle.Unload( true );
+            }
+            fileList.Clear();
+            baseFolder = "";
+            Version = 0;
+
             assetBundle = AssetBundle.LoadFromFile( path );
             if ( assetBundle != null )
             {
@@ -164,8 +173,8 @@ namespace DalraDor.File
                 if ( filelist.Contains( filename ) == true )
                 {
                     // The bundle stores assets under their full path, so the trimmed prefix is put
-                    // back.
-                    string checkFile = baseFolder + checkFolder + "/" + filename;
+                    // back. A root file has no folder between them.
+                    string checkFile = baseFolder + ( checkFolder.Length > 0 ? checkFolder + "/" : "" ) + filename;
                     return new FileAssetBundle( checkFile , assetBundle );
                 }
             }
@@ -278,10 +287,10 @@ namespace DalraDor.File
             {
                 string folder = "";
                 // Paths are made relative to dir. For dir "bgm", folder "bgm/town" gives "town/",
-                // and the +1 drops the '/'.
-                if ( dirLength > 0 && checkFolder.Length > dirLength )
+                // and the +1 drops the '/'. For dir "", the folder is kept whole.
+                if ( checkFolder.Length > dirLength )
                 {
-                    folder = checkFolder.Remove( 0 , dirLength + 1 );
+                    folder = ( dirLength > 0 ) ? checkFolder.Remove( 0 , dirLength + 1 ) : checkFolder;
                 }
                 if ( folder.Length > 0 )
                 {
@@ -309,25 +318,26 @@ namespace DalraDor.File
         {
             HashSet<string> fileList = new HashSet<string>();
 
-            // Children are always gathered, then filtered. Each result drops its first segment:
-            // "bgm/town/a" gives "town/a". With searchChild false, only two-segment keys are kept.
-            // dir is matched as given, not lowercased.
+            // Children are always gathered, then filtered. Each result is relative to dir: for dir
+            // "bgm", "bgm/town/a" gives "town/a". With searchChild false, only folders directly in
+            // dir are kept. dir is matched as given, not lowercased.
+            int depth = ( dir.Length > 0 ) ? dir.Split( '/' ).Length : 0;
             List<string> folderList = GetSearchFolderList( dir , true );
             foreach ( var checkFolder in folderList )
             {
                 string[] dirs = checkFolder.Split( '/' );
                 if ( searchChild )
                 {
-                    if ( dirs.Length >= 2 )
+                    if ( checkFolder.Length > dir.Length )
                     {
-                        fileList.Add( string.Join( "/" , dirs , 1 , dirs.Length - 1 ) );
+                        fileList.Add( string.Join( "/" , dirs , depth , dirs.Length - depth ) );
                     }
                 }
                 else
                 {
-                    if ( dirs.Length == 2 )
+                    if ( checkFolder.Length > dir.Length && dirs.Length == depth + 1 )
                     {
-                        fileList.Add( dirs[1] );
+                        fileList.Add( dirs[depth] );
                     }
                 }
             }

@@ -137,8 +137,8 @@ namespace DalraDor.File
         }
 
         /// <summary>
-        /// This adds dir and, unless childOnly is set, every descendant. With childOnly true, only
-        /// dir itself is added and children are enumerated but ignored.
+        /// This adds dir and, unless childOnly is set, every descendant. With childOnly true, dir
+        /// and the folders directly in it are added.
         /// </summary>
         private void GetChildDirectoryList( string dir , ref List<string> list ,bool childOnly )
         {
@@ -178,6 +178,10 @@ namespace DalraDor.File
                 if ( !childOnly )
                 {
                     GetChildDirectoryList( childDir , ref list ,false );
+                }
+                else
+                {
+                    list.Add( childDir.Replace( '\\' , '/' ) );
                 }
             }
         }
@@ -228,11 +232,11 @@ namespace DalraDor.File
                 string[] fileArray = Directory.GetFiles( parentDir );
 
                 string localDir = "";
-                // For dir "bgm", folder "bgm/town" gives "town/". With dir empty, every file is
-                // listed by bare name, whatever its folder.
-                if ( prefixDirLength > 0 && checkDir.Length > prefixDirLength )
+                // For dir "bgm", folder "bgm/town" gives "town/". With dir empty, the folder is
+                // kept whole.
+                if ( checkDir.Length > prefixDirLength )
                 {
-                    localDir = checkDir.Remove( 0 , prefixDirLength+ 1 );
+                    localDir = ( prefixDirLength > 0 ) ? checkDir.Remove( 0 , prefixDirLength+ 1 ) : checkDir;
                 }
                 if ( localDir.Length > 0 )
                 {
@@ -264,8 +268,9 @@ namespace DalraDor.File
             HashSet<string> fileList = new HashSet<string>();
 
             List<string> folderList = new List<string>();
-            // Each result drops its first segment. With searchChild false, only two-segment
-            // entries are kept.
+            // Each result is relative to dir. With searchChild false, only folders directly in dir
+            // are kept.
+            int depth = ( dir.Length > 0 ) ? dir.Split( '/' ).Length : 0;
             GetChildDirectoryList( dir , ref folderList , !searchChild );
 
             foreach ( var checkFolder in folderList )
@@ -273,16 +278,16 @@ namespace DalraDor.File
                 string[] dirs = checkFolder.Split( '/' );
                 if ( searchChild )
                 {
-                    if ( dirs.Length >= 2 )
+                    if ( checkFolder.Length > dir.Length )
                     {
-                        fileList.Add( String.Join( "/" , dirs , 1 , dirs.Length - 1 ) );
+                        fileList.Add( String.Join( "/" , dirs , depth , dirs.Length - depth ) );
                     }
                 }
                 else
                 {
-                    if ( dirs.Length == 2 )
+                    if ( checkFolder.Length > dir.Length && dirs.Length == depth + 1 )
                     {
-                        fileList.Add( dirs[1] );
+                        fileList.Add( dirs[depth] );
                     }
                 }
             }

@@ -26,12 +26,15 @@ namespace DalraDor.File
         /// <returns>成否</returns>
         public override bool OpenPackage( string path , string password = null )
         {
-            //存在する場合は閉じる。
+            //存在する場合は閉じる。前のアーカイブの一覧も捨てる。
             if ( zipFile != null )
             {
                 zipFile.Close();
                 zipFile = null;
             }
+            fileList.Clear();
+            changeZipFolderSeparator = false;
+            Version = 0;
 
             packageName = path;
 
@@ -321,10 +324,11 @@ namespace DalraDor.File
             foreach ( var checkFolder in folderList )
             {
                 string folder = "";
-                // Paths are made relative to dir. For dir "bgm", folder "bgm/town" gives "town/".
-                if ( dirLength > 0 && checkFolder.Length > dirLength )
+                // Paths are made relative to dir. For dir "bgm", folder "bgm/town" gives "town/". For
+                // dir "", the folder is kept whole.
+                if ( checkFolder.Length > dirLength )
                 {
-                    folder = checkFolder.Remove( 0 , dirLength + 1 );
+                    folder = ( dirLength > 0 ) ? checkFolder.Remove( 0 , dirLength + 1 ) : checkFolder;
                 }
                 if ( folder.Length > 0 )
                 {
@@ -344,24 +348,25 @@ namespace DalraDor.File
         {
             HashSet<string> fileList = new HashSet<string>();
 
-            // Children are always gathered. Each result drops its first segment, and searchChild
-            // false keeps only two-segment keys.
+            // Children are always gathered. Each result is relative to dir, and searchChild false
+            // keeps only folders directly in dir.
+            int depth = ( dir.Length > 0 ) ? dir.Split( '/' ).Length : 0;
             List<string> folderList = GetSearchFolderList( dir , true );
             foreach ( var checkFolder in folderList )
             {
                 string[] dirs = checkFolder.Split( '/' );
                 if ( searchChild )
                 {
-                    if ( dirs.Length >= 2 )
+                    if ( checkFolder.Length > dir.Length )
                     {
-                        fileList.Add( string.Join( "/" , dirs , 1 , dirs.Length - 1 ) );
+                        fileList.Add( string.Join( "/" , dirs , depth , dirs.Length - depth ) );
                     }
                 }
                 else
                 {
-                    if ( dirs.Length == 2 )
+                    if ( checkFolder.Length > dir.Length && dirs.Length == depth + 1 )
                     {
-                        fileList.Add( dirs[1] );
+                        fileList.Add( dirs[depth] );
                     }
                 }
             }
