@@ -141,5 +141,14 @@ namespace DalraDor.Tests
 			Game.Run( 1 );
 			Assert.Empty( bundle.GetAllAssetNames() );
 		}
+
+		[Fact]
+		public void DiffNamesCompareByTheirBaseName()
+		{
+			var name = new StviewDiffName( "ch01,1,2" );
+			Assert.True( name.IsEqualBaseName( "CH01,1,5" ) );
+			Assert.True( name.IsEqualBaseName( "ch011" ) );
+			Assert.False( name.IsEqualBaseName( "ch02" ) );
+		}
 	}
 }

@@ -165,12 +165,12 @@ namespace DalraDor.File
 		//	基本名を取得
 		string GetBaseName( string name )
 		{
-			// Joins the first two comma fields, so "ab,1,2" gives "ab1". Fewer than two fields
-			// gives null.
+			// Joins the first two comma fields, so "ab,1,2" gives "ab1". A name without a comma is
+			// its own base name, as in SetBaseName.
 			var work = name.Split( ',' );
 			if( work.Length < 2 )
 			{
-				return null;
+				return name;
 			}
 			return work[0] + work[1];
 		}
@@ -190,7 +190,7 @@ namespace DalraDor.File
 		//	既にある名前と同じならtrueで応答
 		public bool IsEqualBaseName( string name )
 		{
-			return GetBaseName( name ).ToLower() == BaseName.ToLower();
+			return GetBaseName( name ).ToLower() == BaseName?.ToLower();
 		}
 
 		//	パターン解析コンストラクタ
@@ -233,7 +233,7 @@ namespace DalraDor.File
 		{
 			var adder = new StviewDiffName( name );
 			//	ベースネームが同じならパターン再編成
-			if( BaseName.ToLower() != adder.BaseName.ToLower() )
+			if( !adder.IsEnable || BaseName?.ToLower() != adder.BaseName.ToLower() )
 			{
 				return false;
 			}
@@ -298,7 +298,8 @@ namespace DalraDor.File
 		//	名前解析
 		void SetDiffName( string name )
 		{
-			// For example, "ab,1,x" gives base "ab", key list ["1","x"] and BaseDiffName "ab,1".
+			// For example, "ab,1,x" gives BaseName "ab1", diffBaseName "ab", key list ["1","x"] and
+			// BaseDiffName "ab,1".
 			var names = name.Split( ',' );
 			BaseName = GetBaseName( name );
 			diffBaseName = names[0];
