@@ -16,6 +16,7 @@ namespace DalraDor.File
         /// package that has the file, so higher versions override lower ones.
         /// </summary>
         private List<Package> PackageList = null;
+        private Package rawPackage = null;
         public static string CurrentDataPath {get; private set; }
 
         /// <summary>
@@ -35,18 +36,16 @@ namespace DalraDor.File
         {
             PackageList = new List<Package>();
 
-            Package rawPackage = new PackageRawFile();          //rawファイルはパッケージを含めて全データを取得
+            rawPackage = new PackageRawFile();          //rawファイルはパッケージを含めて全データを取得
             rawPackage.OpenPackage( GetRawFilePath() , null );
             PackageList.Add( rawPackage );
         }
 
         public void SetPackagePath( string path )
         {
-            // Every package in the list is reopened with path, not only the raw one.
-            foreach ( Package eachPackage in PackageList )
-            {
-                eachPackage.OpenPackage( path , null );
-            }
+            // Only the raw package opened by the constructor follows path. Archives and other raw
+            // folders keep the files they were opened at.
+            rawPackage.OpenPackage( path , null );
         }
 
         public void SetRawFileDirectory( string rawFileFolder )
