@@ -268,7 +268,10 @@ public class FileManager : SingletonClass<FileManager>
 		if( data == null ) return null;
 
 		var image = new AtxImage();
-		image.Load( data, filename );
+		if( !image.Load( data, filename ) )
+		{
+			return null;
+		}
 		return image;
 	}
 
@@ -277,7 +280,10 @@ public class FileManager : SingletonClass<FileManager>
 		if( data == null ) return default;
 
 		var image = new T();
-		image.Load( data, filename );
+		if( !image.Load( data, filename ) )
+		{
+			return default;
+		}
 		return image;
 	}
 
