@@ -288,15 +288,15 @@ namespace DalraDor
 		}
 
 		/// <summary>
-		/// Mathf.Log is the natural logarithm, so 0.5 gives about -13.9 dB. Zero or less maps to
-		/// -80 dB, the mixer floor.
+		/// The base-10 logarithm, so 0.5 gives about -6 dB. Zero or less maps to -80 dB, the mixer
+		/// floor.
 		/// </summary>
 		private float VolumeToDecibel(float vol)
 		{
-			// dB = 20 * log(vol)
+			// dB = 20 * log10(vol)
 			float dB;
 			if (vol > 0f) {
-				dB = 20f * Mathf.Log(vol);
+				dB = 20f * Mathf.Log10(vol);
 			} else {
 				dB = -80f;
 			}

@@ -37,6 +37,11 @@ namespace UnityEngine
 			return (float)Math.Log( f );
 		}
 
+		public static float Log10( float f )
+		{
+			return (float)Math.Log10( f );
+		}
+
 		// Halves go to the even neighbour, as Math.Round does
 		public static float Round( float f )
 		{

@@ -49,7 +49,7 @@ namespace DalraDor.Tests
 			AudioClip intro = player.playing.audioClip[0], loop = player.playing.audioClip[1];
 			Assert.NotSame( intro, loop );
 			Assert.Equal( (22050, 1, 11025), (loop.samples, loop.channels, loop.frequency) );
-			Assert.Contains( "IntroloopPlayerLapper (0, 0, 0) [introloop bgm01 volume 1 mixer bgm -4.46 dB]", DalraDorPlayer.Program.DescribeScene() );
+			Assert.Contains( "IntroloopPlayerLapper (0, 0, 0) [introloop bgm01 volume 1 mixer bgm -1.94 dB]", DalraDorPlayer.Program.DescribeScene() );
 
 			Game.Run( 180 );
 			Assert.True( Audio.IsPlay( bgm.soundID ) );
@@ -79,7 +79,7 @@ namespace DalraDor.Tests
 		{
 			var config = ConfigData.Instance.Sound;
 			Audio.ApplyConfigVolume();
-			Assert.Equal( 20f * Mathf.Log( 0.8f ), Db( "bgm" ), 3 );
+			Assert.Equal( 20f * Mathf.Log10( 0.8f ), Db( "bgm" ), 3 );
 			config.SetMute( "se", true );
 			Audio.ApplyConfigVolume();
 			config.SetMute( "se", false );
@@ -87,7 +87,7 @@ namespace DalraDor.Tests
 
 			var bgm = Play( "bgm 0", "bgm01", true );
 			Sound.CommandVol( "bgm 0", 0.5f );
-			Assert.Equal( 20f * Mathf.Log( 0.5f * 0.8f ), Db( "bgm" ), 3 );
+			Assert.Equal( 20f * Mathf.Log10( 0.5f * 0.8f ), Db( "bgm" ), 3 );
 
 			config.SetPlay( "voice", false );
 			Sound.CommandCreate( "pcm 0" );
@@ -108,10 +108,10 @@ namespace DalraDor.Tests
 			Sound.CommandPlay( "pcm 0" );
 			Game.Run( 20 );
 			Assert.True( Sound.CommandIsPlay( SoundType.Pcm ) );
-			Assert.Equal( 20f * Mathf.Log( 1f * 0.8f * 0.5f ), Db( "bgm" ), 3 );
+			Assert.Equal( 20f * Mathf.Log10( 1f * 0.8f * 0.5f ), Db( "bgm" ), 3 );
 			Game.Run( 60 );
 			Assert.False( Sound.CommandIsPlay( SoundType.Pcm ) );
-			Assert.Equal( 20f * Mathf.Log( 0.8f ), Db( "bgm" ), 3 );
+			Assert.Equal( 20f * Mathf.Log10( 0.8f ), Db( "bgm" ), 3 );
 		}
 
 		[Fact]
@@ -121,7 +121,7 @@ namespace DalraDor.Tests
 			Sound.CommandMotion( "bgm 0", "fade 60 100 20" );
 			Game.Run( 30 );
 			Assert.InRange( bgm.Status.Volume, 0.55f, 0.65f );
-			Assert.Equal( 20f * Mathf.Log( bgm.Status.Volume * 0.8f ), Db( "bgm" ), 3 );
+			Assert.Equal( 20f * Mathf.Log10( bgm.Status.Volume * 0.8f ), Db( "bgm" ), 3 );
 			Game.Run( 40 );
 			Assert.Equal( 0.2f, bgm.Status.Volume, 3 );
 
@@ -129,7 +129,7 @@ namespace DalraDor.Tests
 			Sound.CommandMotion( "bgm 0", "fade 60 20 70" );
 			Game.Run( 10 );
 			Sound.TerminateOneshotMotion();
-			Assert.Equal( 20f * Mathf.Log( 0.7f * 0.8f ), Db( "bgm" ), 3 );
+			Assert.Equal( 20f * Mathf.Log10( 0.7f * 0.8f ), Db( "bgm" ), 3 );
 
 			Sound.CommandMotion( "bgm 0", "end 30" );
 			Game.Run( 32 );
@@ -204,7 +204,7 @@ namespace DalraDor.Tests
 			string config = System.IO.File.ReadAllText( System.IO.Path.Combine( Game.Sample, "config/SoundConfig.json" ) )
 				.Replace( "0.8", "0.25" ).Replace( "2, \"volume\": 1.0, \"mute\": false", "2, \"volume\": 1.0, \"mute\": true" );
 			string output = Scene( 40, "bgm 0 bgm01\nse 0 loop se01", config );
-			Assert.Contains( "[introloop bgm01 volume 1 mixer bgm -27.73 dB]", output );
+			Assert.Contains( "[introloop bgm01 volume 1 mixer bgm -12.04 dB]", output );
 			Assert.Contains( "[audio se01 volume 1 mixer se -80 dB]", output );
 		}
 
