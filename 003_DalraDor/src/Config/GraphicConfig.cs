@@ -53,6 +53,7 @@ namespace DalraDor.Config
 		{
 			if(null != defaultConfing)
 			{
+				FullScreen = defaultConfing.FullScreen;
 				WindowWidth = defaultConfing.WindowWidth;
 				WindowHeight = defaultConfing.WindowHeight;
 			}

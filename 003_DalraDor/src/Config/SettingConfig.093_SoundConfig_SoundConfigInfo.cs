@@ -119,13 +119,14 @@ namespace DalraDor.Config
             /// </summary>
             public void CopyMixer(ListInfoNode from)
             {
+                // Children are matched by tag; one that from lacks keeps its own mixer.
                 mixer = from.mixer;
-                if (from.childs != null)
+                if (from.childs != null && childs != null)
                 {
                     foreach (var c in from.childs)
                     {
-                        var node = new ListInfoNode();
-                        node.CopyMixer(c);
+                        var node = childs.Find(n => n.tag == c.tag);
+                        node?.CopyMixer(c);
                     }
                 }
             }
@@ -284,7 +285,7 @@ namespace DalraDor.Config
 
         private MapInfoNode _SearchFromId(int[] ids, int depth, List<ListInfoNode> list)
         {
-            if (ids.Length <= depth)
+            if (ids.Length <= depth || list == null)
             {
                 return null;
             }
