@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using DalraDor.Config;
 using DalraDor.Controller;
 using DalraDor.File;
@@ -135,6 +136,26 @@ namespace DalraDor.Tests
 			Game.Run( 32 );
 			Assert.False( bgm.IsPlay() );
 			Assert.Null( Live<IntroloopPlayerWrapper>() );
+		}
+
+		[MethodImpl( MethodImplOptions.NoInlining )]
+		static AudioClip LoadAndDropSoundFile()
+		{
+			var file = new SoundFile();
+			Assert.True( file.Load( "se01" ) );
+			return file.audioClip;
+		}
+
+		[Fact]
+		public void ADroppedSoundFileFreesItsClipOnTheMainLoop()
+		{
+			Game.Run( 1 );
+			AudioClip clip = LoadAndDropSoundFile();
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			Assert.False( clip == null );
+			Game.Run( 1 );
+			Assert.True( clip == null );
 		}
 
 		[Fact]

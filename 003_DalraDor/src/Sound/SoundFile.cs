@@ -63,8 +63,8 @@ namespace DalraDor.Sound
 		~SoundFile()
 		{
 			// Dispose nulls each slot it frees, so a later run from the finalizer skips loaders
-			// that were already disposed.
-			Dispose();
+			// that were already disposed. The clips are engine objects: the main loop frees them.
+			FinalizeQueue.Add( Dispose );
 		}
 
 		/// <summary>
@@ -95,6 +95,7 @@ namespace DalraDor.Sound
 			{
 				// 事前にクリップは削除しておく
 				audioClipLoader[0].Dispose();
+				audioClipLoader[0] = null;
 			}
 			Stream stream = FileManager.Instance.GetStream( "SOUND", name );
 			if( stream == null )

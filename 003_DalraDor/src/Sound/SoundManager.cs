@@ -177,13 +177,12 @@ namespace DalraDor.Sound
 
 			text.Add("[SoundManager]");
 
-			foreach( var pair in saveBuffer.DataBuffer )
+			foreach( string key in keys )
 			{
-				string key = pair.Key;
 				CsSound obj = this[key];
 				if( obj == null ) continue;
 
-				SaveBuffer buffer = SaveBuffer.FromByteArray( pair.Value );
+				SaveBuffer buffer = SaveBuffer.FromByteArray( saveBuffer.DataBuffer[key] );
 				if( buffer == null ) continue;
 
 				text.Add( key ?? "" );

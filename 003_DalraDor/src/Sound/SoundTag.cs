@@ -47,7 +47,7 @@ namespace DalraDor.Sound
 				for( int position = 0; position < ateLength; position += 24 )
 				{
 					int strLength = 0;
-					for( int j = position ; soundTag[j] != 0 ; ++j ) ++strLength;
+					for( int j = position ; j < position + 20 && soundTag[j] != 0 ; ++j ) ++strLength;
 					string name = System.Text.Encoding.UTF8.GetString( soundTag , position, strLength );
 					// BitConverter uses the machine byte order. 1500 ms becomes 1.5 seconds.
 					float loopStart = (float)BitConverter.ToUInt32( soundTag, position + 20 ) * 0.001f;
