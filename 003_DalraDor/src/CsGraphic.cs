@@ -486,9 +486,14 @@ namespace DalraDor
 			if (key == null)
 				return false;
 
-			// Entries that are not a CsPlane come out as null here, so the call returns false.
-			CsPlane plane = KeyManager<PlaneManager, CsPlaneBase>.Instance[key] as CsPlane;
-			return SetLinkPlane(plane);
+			// A colour or video plane goes to its own overload; another entry that is not a CsPlane
+			// comes out as null here, so the call returns false.
+			CsPlaneBase plane = KeyManager<PlaneManager, CsPlaneBase>.Instance[key];
+			if (plane is CsColorPlane colorPlane)
+				return SetLinkPlane(colorPlane);
+			if (plane is CsVideoPlane videoPlane)
+				return SetLinkPlane(videoPlane);
+			return SetLinkPlane(plane as CsPlane);
 		}
 
 		/// <summary>
@@ -700,10 +705,17 @@ namespace DalraDor
 
 			saveBuffer.SetString(strFilename, FileName);
 			// With no link plane the key is not written, and the name read back on load is
-			// whatever the buffer returns for a missing key.
+			// whatever the buffer returns for a missing key. The name is the plane manager's key,
+			// which a colour or video plane's KeyName ("pl pl 0 (color)") is not.
 			if (linkPlane != null)
 			{
-				saveBuffer.SetString(strLinkPlane, linkPlane.KeyName);
+				string planeKey = linkPlane.KeyName;
+				foreach (string key in KeyManager<PlaneManager, CsPlaneBase>.Instance.Keys)
+				{
+					if (KeyManager<PlaneManager, CsPlaneBase>.Instance[key] == linkPlane)
+						planeKey = key;
+				}
+				saveBuffer.SetString(strLinkPlane, planeKey);
 			}
 			saveBuffer.SetInt(strOrderPriority, orderPriority);
 			saveBuffer.SetInt(strColorMode, (int)colorMode);

@@ -109,6 +109,15 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void APictureOnAPlaneMadeAColourPlaneIsOnItAgainAfterALoad()
+		{
+			string save = NewSave(), game = Game.CopySampleWithScene( "*start\nbg 0 bgroom\nframeon\n@1\n>One.\n\npl 0 0xFF102030\n>Two.\n\n" );
+			Game.Player( game, 80, save, Title, "40 " + Page, QSave( 70 ) );
+			string loaded = Game.Player( game, 80, save, Title, QLoad( 40 ) ).output;   // before the scene's own colour plane
+			Assert.Matches( "\n    PlaneBase : pl 0 [^\n]*\n(      [^\n]*\n)*      Graphic : bg 0 [^\n]*\n        bgroom", loaded );
+		}
+
+		[Fact]
 		public void QuickSavesGoRoundTheirRingQuickLoadTakesTheNewestAndMotionsGoOn()
 		{
 			string save = NewSave();
