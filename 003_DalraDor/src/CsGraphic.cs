@@ -766,15 +766,15 @@ namespace DalraDor
 				var filename = saveBuffer.GetString(strFilename);
 				text.Add("filename : " + filename);
 			}
-			linkPlaneName = saveBuffer.GetString(strLinkPlane);
+			var linkPlaneName = saveBuffer.GetString(strLinkPlane);
 			text.Add("linkPlane : " + linkPlaneName);
-			orderPriority = saveBuffer.GetInt(strOrderPriority);
+			var orderPriority = saveBuffer.GetInt(strOrderPriority);
 			text.Add(string.Format("{0} : {1}", strOrderPriority, orderPriority));
-			colorMode = (ColorMode)saveBuffer.GetInt(strColorMode);
+			var colorMode = (ColorMode)saveBuffer.GetInt(strColorMode);
 			text.Add(string.Format("{0} : {1}", strColorMode, colorMode));
-			referenceId = saveBuffer.GetInt(strReferenceID);
+			var referenceId = saveBuffer.GetInt(strReferenceID);
 			text.Add(string.Format("{0} : {1}", strReferenceID, referenceId));
-			blurLevel = saveBuffer.GetFloat(strBlurLevel);
+			var blurLevel = saveBuffer.GetFloat(strBlurLevel);
 			text.Add(string.Format("{0} : {1}", strBlurLevel, blurLevel));
 		}
 
