@@ -663,9 +663,9 @@ namespace DalraDor
 		/// </summary>
 		public virtual CsGraphic MakeClone()
 		{
-			// Only the link and render settings are copied; the file name and status are not, and
-			// the clone is not attached to any plane.
-			CsGraphic cloneGraphic = new CsGraphic();
+			// The clone is of this graphic's type. Only the link and render settings are copied; the
+			// file name and status are not, and the clone is not attached to any plane.
+			CsGraphic cloneGraphic = (CsGraphic)Activator.CreateInstance(GetType());
 			cloneGraphic.linkPlane = linkPlane;
 			cloneGraphic.linkPlaneName = linkPlaneName;
 			cloneGraphic.orderPriority = orderPriority;

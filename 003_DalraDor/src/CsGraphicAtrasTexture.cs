@@ -443,16 +443,16 @@ namespace DalraDor
         public override CsGraphic MakeClone()
         {
             CsGraphic graphic = base.MakeClone();
-            if (graphic is CsGraphicAtrasTexture)
+            if (graphic is CsGraphicAtrasTexture clone)
             {
                 if (atxImage != null)
                 {
-                    ReadFile(atxImage, FileName, imageID);
+                    clone.ReadFile(atxImage, FileName, imageID);
                     return graphic;
                 }
                 else
                 {
-                    ReadFile(FileName);
+                    clone.ReadFile(FileName);
                 }
             }
             return graphic;

@@ -37,6 +37,9 @@ namespace DalraDor.Tests
 			var bg = Slot( "bg 0" );
 			Graphics.CommandLoad( "bg 0", "bg01" );
 			Assert.Equal( "bg01", bg.AtxImageGameObject.name );
+			var clone = (CsGraphicAtrasTexture)bg.MakeClone();   // the copy shows the picture too
+			Assert.Equal( "bg01", clone.AtxImageGameObject.name );
+			clone.Dispose();
 			Assert.Equal( 64, MaterialsOf( bg.AtxImageGameObject )[0].mainTexture.width );
 			Assert.Same( Plane.PlaneVramGameObject.transform, bg.GraphicBaseGameObject.transform.parent );
 			Graphics.CommandPosition( "bg 0", new Vector3( 100, 50, 0 ) );
