@@ -32,6 +32,7 @@ namespace DalraDor
 				}
 			}
 			Cache.Clear();
+			dataSizeCurrent = 0;
 		}
 
 		public void Add(string filename, AtxImageBase atx)

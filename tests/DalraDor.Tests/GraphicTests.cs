@@ -143,6 +143,10 @@ namespace DalraDor.Tests
 			Assert.NotNull( cache.Get( "big1" ) );
 			Assert.Null( cache.Get( "big2" ) );
 			Assert.NotNull( cache.Get( "BIG3" ) );
+			// After a clear the cache takes pictures again
+			cache.Clear();
+			Graphics.CommandLoad( "cg 9", "big2" );
+			Assert.NotNull( cache.Get( "big2" ) );
 			Graphics.CommandRemove( "cg 9" );
 			Assert.Null( Manager["cg 9"] );
 		}
