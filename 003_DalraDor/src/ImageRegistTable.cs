@@ -217,12 +217,12 @@ namespace DalraDor
 		/// </summary>
 		private string Normalize(string name)
 		{
-			// Lowercased to match the table entries. A name containing a comma is returned
+			// Lowercased to match the table entries. A name without a comma is returned
 			// unchanged after this.
 			name = name.ToLower();
 
-			// カンマ区切りのときはそのまま返す.
-			if (name.IndexOf(',') != -1)
+			// カンマ区切りでないときはそのまま返す.
+			if (name.IndexOf(',') == -1)
 			{
 				return name;
 			}

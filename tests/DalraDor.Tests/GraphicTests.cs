@@ -151,6 +151,17 @@ namespace DalraDor.Tests
 			Assert.Null( Manager["cg 9"] );
 		}
 	
+		[Fact]
+		public void ACgGroupCountsAPictureRegisteredWithoutItsTrailingZeroKeys()
+		{
+			Game.Run( 1 );
+			OpenPackage( ("table/cgtest.lst", System.Text.Encoding.UTF8.GetBytes( "[cgt]\ncgt01,1,0\ncgt02\n" )) );
+			var table = new ImageRegistTable();
+			table.LoadTable( "cgtest.lst" );
+			table.RegistFile( "cgt01,1" );
+			Assert.Equal( 1, table.GetRegistCount( "cgt" ) );
+		}
+	
 		// A .dat package with the given files, opened beside the game folder
 		static void OpenPackage( params (string name, byte[] data)[] files )
 		{
