@@ -87,6 +87,7 @@ namespace DalraDor
             if(modelMesh != null)
             {
                 modelMesh.Clear();
+                UnityEngine.Object.Destroy(modelMesh);
                 modelMesh = null;
             }
             SendUpdateToOwner();
@@ -160,6 +161,7 @@ namespace DalraDor
             if (modelMesh != null)
             {
                 modelMesh.Clear();
+                UnityEngine.Object.Destroy(modelMesh);
                 modelMesh = null;
             }
 
@@ -209,6 +211,7 @@ namespace DalraDor
             if (modelMesh != null)
             {
                 modelMesh.Clear();
+                UnityEngine.Object.Destroy(modelMesh);
                 modelMesh = null;
             }
 
@@ -275,20 +278,20 @@ namespace DalraDor
             float halfHeight = height * 0.5f;
 
             Vector3[] vertices = new Vector3[4];
-            vertices[0].x = x - halfWidth;
-            vertices[0].y = y - height + halfHeight;
+            vertices[0].x = -halfWidth;
+            vertices[0].y = -height + halfHeight;
             vertices[0].z = 0;
 
-            vertices[1].x = x + width - halfWidth;
-            vertices[1].y = y + height - height + halfHeight;
+            vertices[1].x = width - halfWidth;
+            vertices[1].y = height - height + halfHeight;
             vertices[1].z = 0;
 
-            vertices[2].x = x + width - halfWidth;
-            vertices[2].y = y - height + halfHeight;
+            vertices[2].x = width - halfWidth;
+            vertices[2].y = -height + halfHeight;
             vertices[2].z = 0;
 
-            vertices[3].x = x - halfWidth;
-            vertices[3].y = y + height - height + halfHeight;
+            vertices[3].x = -halfWidth;
+            vertices[3].y = height - height + halfHeight;
             vertices[3].z = 0;
 
             mesh.vertices = vertices;
@@ -460,6 +463,7 @@ namespace DalraDor
             if (modelMesh != null)
             {
                 modelMesh.Clear();
+                UnityEngine.Object.Destroy(modelMesh);
                 modelMesh = null;
             }
             return flg;

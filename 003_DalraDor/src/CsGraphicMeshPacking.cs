@@ -138,6 +138,7 @@ namespace DalraDor
         public void RerelaseMesh(int id)
         {
             PackingImageGameObject.EraseMeshContainer(id);
+            updateMesh = true;
         }
 
         /// <summary>

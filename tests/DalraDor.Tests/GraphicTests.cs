@@ -152,6 +152,32 @@ namespace DalraDor.Tests
 		}
 	
 		[Fact]
+		public void AMeshContainerCentresItsTextureAreaAndDestroysTheMeshesItLetsGo()
+		{
+			Game.Run( 1 );
+			var texture = new Texture2D( 64, 32, TextureFormat.ARGB32, false );
+			var mesh = new CsGraphicMeshContainer();
+			Assert.True( mesh.CreateFromTexture( texture, new Rect( 0, 0, 64, 32 ) ) );
+			var first = mesh.modelMesh;
+			// The right half: a 32x32 quad around the origin, as its bounds say
+			Assert.True( mesh.CreateFromTexture( texture, new Rect( 32, 0, 32, 32 ) ) );
+			Assert.True( first == null );
+			Assert.Equal( new Vector3( -16, -16, 0 ), mesh.modelMesh.vertices[0] );
+			Assert.Equal( 0.5f, mesh.modelMesh.uv[0].x );
+
+			var packing = new CsGraphicMeshPacking();
+			packing.AddMesh( 0, 0f, mesh );
+			Assert.Equal( new Rect( 0, 0, 64, 32 ), packing.GetBoundingBox() );
+			packing.updateMesh = false;
+			packing.RerelaseMesh( 0 );
+			Assert.True( packing.updateMesh );
+			var last = mesh.modelMesh;
+			mesh.Dispose();
+			Assert.True( last == null );
+			packing.Dispose();
+		}
+
+		[Fact]
 		public void ACgGroupCountsAPictureRegisteredWithoutItsTrailingZeroKeys()
 		{
 			Game.Run( 1 );
