@@ -92,12 +92,12 @@ namespace DalraDor
 		}
 
 		/// <summary>
-		/// The finalizer runs the same Dispose path; the isDispose check stops the objects from
-		/// being destroyed twice.
+		/// The finalizer hands the same Dispose path to the main loop; the isDispose check stops the
+		/// objects from being destroyed twice.
 		/// </summary>
 		~CsGraphic()
 		{
-			Dispose();
+			FinalizeQueue.Add(Dispose);
 		}
 
 		public void UpdateKeyName(string keyName)

@@ -62,7 +62,7 @@ namespace DalraDor
         /// </summary>
         ~CsGraphicAtrasTexture()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         protected override void Initialize()

@@ -24,6 +24,7 @@ namespace DalraDor
             {
                 UnityEngine.Object.Destroy(cameraObject);
             }
+            System.GC.SuppressFinalize(this);
         }
 
         /// <summary>
@@ -31,7 +32,7 @@ namespace DalraDor
         /// </summary>
         ~CsGraphicCaptureTexture()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         protected override void Initialize()

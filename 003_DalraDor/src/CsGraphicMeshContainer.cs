@@ -63,7 +63,7 @@ namespace DalraDor
         /// </summary>
         ~CsGraphicMeshContainer()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace DalraDor
         /// </summary>
         ~CsGraphicMeshPacking()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         protected override void Initialize()

@@ -150,7 +150,7 @@ namespace DalraDor.Tests
 			Graphics.CommandRemove( "cg 9" );
 			Assert.Null( Manager["cg 9"] );
 		}
-	
+
 		[Fact]
 		public void AMeshContainerCentresItsTextureAreaAndDestroysTheMeshesItLetsGo()
 		{
@@ -174,7 +174,26 @@ namespace DalraDor.Tests
 			var last = mesh.modelMesh;
 			mesh.Dispose();
 			Assert.True( last == null );
+
+			// A disposed container that the collector finalizes tells its owner on the main loop's next frame
+			DropDisposedContainer( packing );
+			packing.updateMesh = false;
+			System.GC.Collect();
+			System.GC.WaitForPendingFinalizers();
+			Assert.False( packing.updateMesh );
+			Game.Run( 1 );
+			Assert.True( packing.updateMesh );
 			packing.Dispose();
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
+		static void DropDisposedContainer( CsGraphicMeshPacking owner )
+		{
+			var container = new CsGraphicMeshContainer();
+			owner.AddMesh( 1, 0f, container );
+			owner.RerelaseMesh( 1 );
+			container.Dispose();
+			CsLayerId.GetLayerList( LayerType.Graphic );   // the list lets go of disposed layers
 		}
 
 		[Fact]
