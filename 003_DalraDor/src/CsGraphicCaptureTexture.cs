@@ -100,7 +100,7 @@ namespace DalraDor
                 camera.CopyFrom(mainCamera);
                 camera.enabled = true;
                 camera.orthographicSize = size;
-                camera.aspect = 1.0f;
+                camera.aspect = (float)x / y;
                 camera.rect = new Rect(0, 0, 1, 1);
                 camera.clearFlags = CameraClearFlags.SolidColor;
                 camera.backgroundColor = new Color(0, 0, 0, 1.0f);
