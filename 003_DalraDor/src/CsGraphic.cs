@@ -92,12 +92,12 @@ namespace DalraDor
 		}
 
 		/// <summary>
-		/// The finalizer runs the same Dispose path; the isDispose check stops the objects from
-		/// being destroyed twice.
+		/// The finalizer hands the same Dispose path to the main loop; the isDispose check stops the
+		/// objects from being destroyed twice.
 		/// </summary>
 		~CsGraphic()
 		{
-			Dispose();
+			FinalizeQueue.Add(Dispose);
 		}
 
 		public void UpdateKeyName(string keyName)
@@ -486,9 +486,14 @@ namespace DalraDor
 			if (key == null)
 				return false;
 
-			// Entries that are not a CsPlane come out as null here, so the call returns false.
-			CsPlane plane = KeyManager<PlaneManager, CsPlaneBase>.Instance[key] as CsPlane;
-			return SetLinkPlane(plane);
+			// A colour or video plane goes to its own overload; another entry that is not a CsPlane
+			// comes out as null here, so the call returns false.
+			CsPlaneBase plane = KeyManager<PlaneManager, CsPlaneBase>.Instance[key];
+			if (plane is CsColorPlane colorPlane)
+				return SetLinkPlane(colorPlane);
+			if (plane is CsVideoPlane videoPlane)
+				return SetLinkPlane(videoPlane);
+			return SetLinkPlane(plane as CsPlane);
 		}
 
 		/// <summary>
@@ -658,9 +663,9 @@ namespace DalraDor
 		/// </summary>
 		public virtual CsGraphic MakeClone()
 		{
-			// Only the link and render settings are copied; the file name and status are not, and
-			// the clone is not attached to any plane.
-			CsGraphic cloneGraphic = new CsGraphic();
+			// The clone is of this graphic's type. Only the link and render settings are copied; the
+			// file name and status are not, and the clone is not attached to any plane.
+			CsGraphic cloneGraphic = (CsGraphic)Activator.CreateInstance(GetType());
 			cloneGraphic.linkPlane = linkPlane;
 			cloneGraphic.linkPlaneName = linkPlaneName;
 			cloneGraphic.orderPriority = orderPriority;
@@ -700,10 +705,17 @@ namespace DalraDor
 
 			saveBuffer.SetString(strFilename, FileName);
 			// With no link plane the key is not written, and the name read back on load is
-			// whatever the buffer returns for a missing key.
+			// whatever the buffer returns for a missing key. The name is the plane manager's key,
+			// which a colour or video plane's KeyName ("pl pl 0 (color)") is not.
 			if (linkPlane != null)
 			{
-				saveBuffer.SetString(strLinkPlane, linkPlane.KeyName);
+				string planeKey = linkPlane.KeyName;
+				foreach (string key in KeyManager<PlaneManager, CsPlaneBase>.Instance.Keys)
+				{
+					if (KeyManager<PlaneManager, CsPlaneBase>.Instance[key] == linkPlane)
+						planeKey = key;
+				}
+				saveBuffer.SetString(strLinkPlane, planeKey);
 			}
 			saveBuffer.SetInt(strOrderPriority, orderPriority);
 			saveBuffer.SetInt(strColorMode, (int)colorMode);
@@ -754,15 +766,15 @@ namespace DalraDor
 				var filename = saveBuffer.GetString(strFilename);
 				text.Add("filename : " + filename);
 			}
-			linkPlaneName = saveBuffer.GetString(strLinkPlane);
+			var linkPlaneName = saveBuffer.GetString(strLinkPlane);
 			text.Add("linkPlane : " + linkPlaneName);
-			orderPriority = saveBuffer.GetInt(strOrderPriority);
+			var orderPriority = saveBuffer.GetInt(strOrderPriority);
 			text.Add(string.Format("{0} : {1}", strOrderPriority, orderPriority));
-			colorMode = (ColorMode)saveBuffer.GetInt(strColorMode);
+			var colorMode = (ColorMode)saveBuffer.GetInt(strColorMode);
 			text.Add(string.Format("{0} : {1}", strColorMode, colorMode));
-			referenceId = saveBuffer.GetInt(strReferenceID);
+			var referenceId = saveBuffer.GetInt(strReferenceID);
 			text.Add(string.Format("{0} : {1}", strReferenceID, referenceId));
-			blurLevel = saveBuffer.GetFloat(strBlurLevel);
+			var blurLevel = saveBuffer.GetFloat(strBlurLevel);
 			text.Add(string.Format("{0} : {1}", strBlurLevel, blurLevel));
 		}
 

@@ -37,7 +37,7 @@ namespace DalraDor
         /// </summary>
         ~CsGraphicMeshPacking()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         protected override void Initialize()
@@ -138,6 +138,7 @@ namespace DalraDor
         public void RerelaseMesh(int id)
         {
             PackingImageGameObject.EraseMeshContainer(id);
+            updateMesh = true;
         }
 
         /// <summary>

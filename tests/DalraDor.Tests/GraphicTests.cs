@@ -37,6 +37,9 @@ namespace DalraDor.Tests
 			var bg = Slot( "bg 0" );
 			Graphics.CommandLoad( "bg 0", "bg01" );
 			Assert.Equal( "bg01", bg.AtxImageGameObject.name );
+			var clone = (CsGraphicAtrasTexture)bg.MakeClone();   // the copy shows the picture too
+			Assert.Equal( "bg01", clone.AtxImageGameObject.name );
+			clone.Dispose();
 			Assert.Equal( 64, MaterialsOf( bg.AtxImageGameObject )[0].mainTexture.width );
 			Assert.Same( Plane.PlaneVramGameObject.transform, bg.GraphicBaseGameObject.transform.parent );
 			Graphics.CommandPosition( "bg 0", new Vector3( 100, 50, 0 ) );
@@ -140,8 +143,68 @@ namespace DalraDor.Tests
 			Assert.NotNull( cache.Get( "big1" ) );
 			Assert.Null( cache.Get( "big2" ) );
 			Assert.NotNull( cache.Get( "BIG3" ) );
+			// After a clear the cache takes pictures again
+			cache.Clear();
+			Graphics.CommandLoad( "cg 9", "big2" );
+			Assert.NotNull( cache.Get( "big2" ) );
 			Graphics.CommandRemove( "cg 9" );
 			Assert.Null( Manager["cg 9"] );
+		}
+
+		[Fact]
+		public void AMeshContainerCentresItsTextureAreaAndDestroysTheMeshesItLetsGo()
+		{
+			Game.Run( 1 );
+			var texture = new Texture2D( 64, 32, TextureFormat.ARGB32, false );
+			var mesh = new CsGraphicMeshContainer();
+			Assert.True( mesh.CreateFromTexture( texture, new Rect( 0, 0, 64, 32 ) ) );
+			var first = mesh.modelMesh;
+			// The right half: a 32x32 quad around the origin, as its bounds say
+			Assert.True( mesh.CreateFromTexture( texture, new Rect( 32, 0, 32, 32 ) ) );
+			Assert.True( first == null );
+			Assert.Equal( new Vector3( -16, -16, 0 ), mesh.modelMesh.vertices[0] );
+			Assert.Equal( 0.5f, mesh.modelMesh.uv[0].x );
+
+			var packing = new CsGraphicMeshPacking();
+			packing.AddMesh( 0, 0f, mesh );
+			Assert.Equal( new Rect( 0, 0, 64, 32 ), packing.GetBoundingBox() );
+			packing.updateMesh = false;
+			packing.RerelaseMesh( 0 );
+			Assert.True( packing.updateMesh );
+			var last = mesh.modelMesh;
+			mesh.Dispose();
+			Assert.True( last == null );
+
+			// A disposed container that the collector finalizes tells its owner on the main loop's next frame
+			DropDisposedContainer( packing );
+			packing.updateMesh = false;
+			System.GC.Collect();
+			System.GC.WaitForPendingFinalizers();
+			Assert.False( packing.updateMesh );
+			Game.Run( 1 );
+			Assert.True( packing.updateMesh );
+			packing.Dispose();
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
+		static void DropDisposedContainer( CsGraphicMeshPacking owner )
+		{
+			var container = new CsGraphicMeshContainer();
+			owner.AddMesh( 1, 0f, container );
+			owner.RerelaseMesh( 1 );
+			container.Dispose();
+			CsLayerId.GetLayerList( LayerType.Graphic );   // the list lets go of disposed layers
+		}
+
+		[Fact]
+		public void ACgGroupCountsAPictureRegisteredWithoutItsTrailingZeroKeys()
+		{
+			Game.Run( 1 );
+			OpenPackage( ("table/cgtest.lst", System.Text.Encoding.UTF8.GetBytes( "[cgt]\ncgt01,1,0\ncgt02\n" )) );
+			var table = new ImageRegistTable();
+			table.LoadTable( "cgtest.lst" );
+			table.RegistFile( "cgt01,1" );
+			Assert.Equal( 1, table.GetRegistCount( "cgt" ) );
 		}
 	
 		// A .dat package with the given files, opened beside the game folder
