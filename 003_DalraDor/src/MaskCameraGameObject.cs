@@ -28,6 +28,16 @@ namespace DalraDor
         }
 
         /// <summary>
+        /// The render texture was created with new and is not owned by the GameObject, so it is
+        /// released here.
+        /// </summary>
+        private void OnDestroy()
+        {
+            RenderTexture.Release();
+            Destroy(RenderTexture);
+        }
+
+        /// <summary>
         /// Turning off after the render means the camera draws one frame per SetDraw or SetWipe,
         /// not every frame.
         /// </summary>

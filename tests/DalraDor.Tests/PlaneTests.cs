@@ -189,6 +189,17 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void AMaskReleasesItsRenderTextureWithItsLayerSet()
+		{
+			Game.Run( 1 );
+			var set = new CsLayerSet( "test", DalraDorMain.Instance.transform );
+			var texture = set.Mask.RenderTexture;
+			set.RootLayer.Dispose();
+			Assert.False( texture.IsCreated() );
+			Assert.True( texture == null );
+		}
+
+		[Fact]
 		public void PushedPlaneStatusIsRestoredOnceByPop()
 		{
 			Vram();
