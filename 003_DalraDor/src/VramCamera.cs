@@ -53,6 +53,8 @@ namespace DalraDor
 
         private void OnDestroy()
         {
+            RenderTexture.Release();
+            Destroy(RenderTexture);
         }
 
         /// <summary>
