@@ -50,5 +50,18 @@ namespace DalraDor.Tests
 			layer.Dispose();
 			Assert.True( row.IsDispose );
 		}
+
+		[Fact]
+		public void ATextDestroysItsMaterialOnAFontChangeAndOnDispose()
+		{
+			Game.Run( 1 );
+			var text = new TextMeshProText();
+			var material = text.TextGameObject.textMeshPro.material;
+			text.TextGameObject.SetFont( TextMeshProFontManager.Instance.DefaultFont );
+			Assert.True( material == null );
+			material = text.TextGameObject.textMeshPro.material;
+			text.Dispose();
+			Assert.True( material == null );
+		}
 	}
 }

@@ -19,6 +19,8 @@ namespace DalraDor.Text
 
         MeshRenderer meshRenderer;
 
+        UnityEngine.Material textMaterial;
+
         #endregion
 
         #region インタフェース
@@ -33,7 +35,7 @@ namespace DalraDor.Text
 
         public void Dispose()
         {
-
+            Destroy(textMaterial);
         }
 
         /// <summary>
@@ -88,8 +90,12 @@ namespace DalraDor.Text
             // 使用するシェーダーを読み込む
             var shader = Shader.Find("TextMeshPro/Mobile/Distance Field");
 
-            // マテリアルを生成してシェーダをセット
-            var textMaterial = new UnityEngine.Material(shader);
+            // マテリアルを生成してシェーダをセット (前のマテリアルは破棄する)
+            if (textMaterial != null)
+            {
+                Destroy(textMaterial);
+            }
+            textMaterial = new UnityEngine.Material(shader);
 
             // 初期カラーは白
             textMaterial.color = new Color(1, 1, 1, 1);
