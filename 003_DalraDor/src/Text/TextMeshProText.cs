@@ -91,7 +91,7 @@ namespace DalraDor.Text
         {
             isEnable = flag;
 
-            TextGameObject.SetActive(false);
+            TextGameObject.SetActive(flag);
         }
 
         /// <summary>
