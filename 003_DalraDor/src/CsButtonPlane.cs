@@ -15,12 +15,12 @@ namespace DalraDor
         }
 
         /// <summary>
-        /// The finalizer calls Dispose. The isDispose check in Dispose stops the object from being
-        /// destroyed twice.
+        /// The finalizer hands Dispose to the main loop (FinalizeQueue). The isDispose check in
+        /// Dispose stops the object from being destroyed twice.
         /// </summary>
         ~CsButtonPlane()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         public override void Dispose()

@@ -61,7 +61,7 @@ namespace DalraDor
 
         ~CsCapturePlane()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         public override void Dispose()

@@ -29,7 +29,7 @@ namespace DalraDor
 
         ~CsColorPlane()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         public override void Dispose()

@@ -16,7 +16,7 @@ namespace DalraDor
 
 		~CsLayer()
 		{
-			Dispose();
+			FinalizeQueue.Add(Dispose);
 		}
 
 		public override void Dispose()

@@ -34,7 +34,7 @@ namespace DalraDor
 
 		~CsPlane()
 		{
-			Dispose();
+			FinalizeQueue.Add(Dispose);
 		}
 
 		public override void Dispose()

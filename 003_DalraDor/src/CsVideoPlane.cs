@@ -23,7 +23,7 @@ namespace DalraDor
 
 		~CsVideoPlane()
 		{
-			Dispose();
+			FinalizeQueue.Add(Dispose);
 		}
 
 		public override void Dispose()

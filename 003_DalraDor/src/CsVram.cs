@@ -29,7 +29,7 @@ namespace DalraDor
 
         ~CsVram()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         public string KeyName { get; private set; } = null;

@@ -47,7 +47,7 @@ namespace DalraDor
 
 		~NovelLayer()
 		{
-			Dispose();
+			FinalizeQueue.Add(Dispose);
 		}
 
 		public override void Dispose()

@@ -43,7 +43,7 @@ namespace DalraDor.Text
 
         ~FontText()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
         
         /// <summary>

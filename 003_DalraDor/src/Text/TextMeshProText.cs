@@ -54,7 +54,7 @@ namespace DalraDor.Text
 
         ~TextMeshProText()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         #region  メンバ関数
