@@ -54,6 +54,7 @@ namespace DalraDor.Particle.Cs2Particle
 		public void Dispose()
 		{
 			UnityEngine.Object.Destroy( this.gameObject );
+			UnityEngine.Object.Destroy( material );
 		}
 
 		private void Start()
