@@ -244,9 +244,9 @@ namespace DalraDor
             text.Add("[PlaneManager]");
 
             // Entries are listed only for planes that exist right now.
-            foreach (var it in saveBuffer.DataBuffer)
+            foreach (var name in keys)
             {
-                string[] Keys = it.Key.Split(':');
+                string[] Keys = name.Split(':');
                 if (Keys.Length == 2)
                 {
                     string key = Keys[0];
@@ -254,10 +254,10 @@ namespace DalraDor
                     CsPlaneBase plane = this[key];
                     if (plane != null)
                     {
-                        SaveBuffer sb = SaveBuffer.FromByteArray(it.Value);
+                        SaveBuffer sb = SaveBuffer.FromByteArray(saveBuffer.DataBuffer[name]);
                         if (sb != null)
                         {
-                            text.Add(it.Key);
+                            text.Add(name);
                             sb.OnDebugDataProcess(plane, text);
                         }
                     }
