@@ -54,7 +54,7 @@ namespace DalraDor.Text
 
         ~TextMeshProText()
         {
-            Dispose();
+            FinalizeQueue.Add(Dispose);
         }
 
         #region  メンバ関数
@@ -91,7 +91,7 @@ namespace DalraDor.Text
         {
             isEnable = flag;
 
-            TextGameObject.SetActive(false);
+            TextGameObject.SetActive(flag);
         }
 
         /// <summary>
