@@ -43,9 +43,11 @@ namespace DalraDor.Module.DalraDor2 {
         }
 
         public override void Exec(float deltaTime) {
-            // In jump mode the flow pops at once, without setting alpha or visibility.
+            // In jump mode the flow pops at once, leaving the window opaque and shown or hidden.
             if (cs2Data.novelCommand.modeJump) {
                 // フェードスキップ
+                cs2Data.messageWindow.SetAlpha(255);
+                cs2Data.messageWindow.Show(targetShow);
                 flowManager.PopFlow();
                 return;
             }
