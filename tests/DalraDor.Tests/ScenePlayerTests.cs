@@ -87,6 +87,14 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void AFlipAfterThePositionLeavesThePositionAndThePlaneAsWithoutIt()
+		{
+			string game = Game.CopySampleWithScene( "*start\ncg 1 cg01 300 50 3 \\v\n@1\n>hold\n" );
+			var (_, output) = Game.Player( game, 60, NewSave(), Title );
+			Assert.Contains( "PlaneVramMask : pl 3 (640, -360, 0)\n        Graphic : cg 1 (300, -50, 370)", output.Replace( "\r", "" ) );   // on plane 3
+		}
+
+		[Fact]
 		public void AutoModeReadSkipKeySkipAndJumpGoOnByThemselves()
 		{
 			string auto = Play( 300, NewSave(), Button( 40, "AUTO" ) );

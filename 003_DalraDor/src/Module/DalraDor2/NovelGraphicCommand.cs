@@ -1266,7 +1266,7 @@ namespace DalraDor.Module.DalraDor2
 			int num2 = paramLength - 1;
 			if (num != -1)
 			{
-				num2 = num;
+				num2 = num - 1;
 			}
 			string[] spos = null;
 			if (num2 > 0)
