@@ -35,5 +35,14 @@ namespace DalraDor.Tests
 			var (_, output) = Game.Player( game, 30, Path.Combine( game, "save" ), ToScene02[0] );
 			Assert.Contains( "(video op) (-340, 160, ", output );   // 300, 200 from the screen's centre (640, 360), y up
 		}
+
+		[Fact]
+		public void PlayAndVolWithoutANumberTakeZero()
+		{
+			string game = Game.CopySampleWithScene( "*start\npl 2 video op\npl 2 vcom play\npl 2 vcom vol\n>Movie.\n\n" );
+			var (_, output) = Game.Player( game, 30, Path.Combine( game, "save" ), ToScene02[0] );
+			Assert.DoesNotContain( "Exception", output );
+			Assert.Contains( "(video op) (-640, 360, -7000) [video file:", output );   // play 0: for ever
+		}
 	}
 }

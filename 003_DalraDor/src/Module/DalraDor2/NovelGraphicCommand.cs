@@ -1718,7 +1718,7 @@ namespace DalraDor.Module.DalraDor2
 
 		/// <summary>
 		/// Subcommands are "play n", "stop" and "vol p". Any other word does nothing. The volume is
-		/// a percentage, so 50 becomes 0.5.
+		/// a percentage, so 50 becomes 0.5. A missing number is 0.
 		/// </summary>
 		public NovelCommandModel CommandVcom()
 		{
@@ -1763,11 +1763,11 @@ namespace DalraDor.Module.DalraDor2
 					}
 					else
 					{
-						number = SingletonClass<VariableData>.Instance.GetParamInt(0, array[0]);
+						number = SingletonClass<VariableData>.Instance.GetParamInt(0, array.Length > 0 ? array[0] : null);
 						csVideoPlane.PlayVideo(number);
 						return;
 					}
-					number = SingletonClass<VariableData>.Instance.GetParamInt(0, array[0]);
+					number = SingletonClass<VariableData>.Instance.GetParamInt(0, array.Length > 0 ? array[0] : null);
 					float volume = (float)number / 100f;
 					csVideoPlane.SetVolume(volume);
 				}
