@@ -1411,15 +1411,15 @@ namespace DalraDor.Module.DalraDor2
                             // replaces it.
                             cs2Data.globalMotionManager.TerminateParticle(index);
                             string effename = s_action;
-                            string scriptname = GetStringParam(3, "");
+                            string scriptname = particleParam.Length > 1 ? GetStringParam(particleParam[1]) : "";
                             int framecount = SingletonClass<VariableData>.Instance.GetParamInt(0, particleParam[2]);
                             int maxParticle = SingletonClass<VariableData>.Instance.GetParamInt(0, particleParam[3]);
                             int emitpoints = SingletonClass<VariableData>.Instance.GetParamInt(0, particleParam[4]);
                             // Effect values start at param 7, after the index, effect, script,
                             // frames, max count and emit points. For "particle3 0 snow s 60 100 4
-                            // 1 2", paramLength is 9 and the values are 1 and 2. At most 32 are
-                            // read.
-                            int param_cnt = paramLength - 6 - 1;
+                            // 1 2", particleParam holds 7 and the values are 1 and 2. At most 32
+                            // are read.
+                            int param_cnt = particleParam.Length - 5;
                             float[] effectparm = new float[32];
                             if (0 < param_cnt)
                             {
@@ -1739,7 +1739,7 @@ namespace DalraDor.Module.DalraDor2
         public NovelCommandModel CommandEmoinfo_getinfo()
         {
             NovelCommandModel model = CreateModel();
-            if (8 <= paramLength)
+            if (9 <= paramLength)
             {
                 string name = GetStringParam(1);
                 string s_sizeid = GetStringParam(2);
@@ -1785,7 +1785,7 @@ namespace DalraDor.Module.DalraDor2
         public NovelCommandModel CommandEmoinfo_getoffset()
         {
             NovelCommandModel model = CreateModel();
-            if (5 <= paramLength)
+            if (6 <= paramLength)
             {
                 string s_chid = GetStringParam(1);
                 string s_posid = GetStringParam(2);
