@@ -287,9 +287,10 @@ namespace DalraDor
 		public void EraseInitNode( int routeindex, int step )
 		{
 			int searchInit = this.SearchInitNodeIndex(routeindex, step);
+			// A pair recorded while InitializeList was empty: every node is later.
 			if (searchInit == -1)
 			{
-				return;
+				searchInit = 0;
 			}
 			// Removes the found node and every later one.
 			if (searchInit < InitializeList.Count)

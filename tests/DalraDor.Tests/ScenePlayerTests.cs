@@ -146,6 +146,15 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void AReturnThroughTheLogTakesTheValuesOfThePassItShowed()
+		{
+			string game = Game.CopySampleWithScene( "*start\nframeon\n@1\n>one\n\n*start.1\ninitialize_header\nstr 1 $str1x\n@1\n>two $str1\n\n" );
+			// Back to "one" before the initialize point, on to "two xx", then back to "two" through the log
+			var (_, output) = Game.Player( game, 190, NewSave(), Title, "50 " + Page, "70 key UpArrow", "80 key UpArrow", "90 " + Page, "120 " + Page, "140 key UpArrow", "150 " + Page );
+			Assert.Contains( Text( "two xx" ), output );
+		}
+
+		[Fact]
 		public void ShownPicturesAndReadPagesAreKeptInTheGlobalSave()
 		{
 			string save = NewSave();
