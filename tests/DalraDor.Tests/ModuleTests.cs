@@ -24,12 +24,21 @@ namespace DalraDor.Tests
 			ModuleManager.Instance.Add( module );
 			Game.Run( 2 );
 			Assert.Equal( 2, module.Updates );
+			// Each module's data is kept under its type's name, beside the scene module's
 			var save = ModuleManager.Instance.OnModuleSave();
-			Assert.Equal( new byte[] { 1 }, save.Folders["module"].Streams["flag"] );
+			var own = save.Folders[typeof( SaveModule ).FullName];
+			Assert.Equal( new byte[] { 1 }, own.Streams["flag"] );
 			ModuleManager.Instance.OnModuleLoad( save );
-			Assert.Same( save.Folders["module"], module.Loaded );
-			ModuleManager.Instance.OnModuleGlobalLoad( ModuleManager.Instance.OnModuleGlobalSave() );
+			Assert.Same( own, module.Loaded );
+			var global = ModuleManager.Instance.OnModuleGlobalSave();
+			Assert.True( global.Folders[typeof( ModuleDalraDor2 ).FullName].Streams.ContainsKey( "quick" ) );
+			ModuleManager.Instance.OnModuleGlobalLoad( global );
 			Assert.Equal( new byte[] { 2 }, module.GlobalLoaded.Streams["seen"] );
+			// A save from when every module wrote the folder "module" is still handed over
+			var old = new StreamFolder();
+			old.AddFolder( "module", own );
+			ModuleManager.Instance.OnModuleLoad( old );
+			Assert.Same( own, module.Loaded );
 		}
 	}
 }

@@ -91,7 +91,7 @@ namespace DalraDor.Module {
                 if (module.Value.Module is IModuleSave iModuleSave) {
                     StreamFolder save = new StreamFolder();
                     iModuleSave.OnModuleSave(save);
-                    res.AddFolder("module", save);
+                    res.AddFolder(module.Key.FullName, save);
                 }
             }
             if (res.Folders.Count > 0) {
@@ -101,13 +101,13 @@ namespace DalraDor.Module {
         }
 
         /// <summary>
-        /// moduleFolder must be non-null. Each save module is handed the child folder named
-        /// "module".
+        /// moduleFolder must be non-null. Each save module is handed the child folder named by its
+        /// type's full name, or the folder "module" of a save written when all modules shared it.
         /// </summary>
         public void OnModuleLoad(StreamFolder moduleFolder) {
             foreach (var module in moduleList) {
                 if (module.Value.Module is IModuleSave iModuleSave) {
-                    if (moduleFolder.Folders.TryGetValue("module", out StreamFolder load)) {
+                    if (moduleFolder.Folders.TryGetValue(module.Key.FullName, out StreamFolder load) || moduleFolder.Folders.TryGetValue("module", out load)) {
                         iModuleSave.OnModuleLoad(load);
                     }
                 }
@@ -123,7 +123,7 @@ namespace DalraDor.Module {
                 if (module.Value.Module is IModuleGlobalSave iModuleGlobalSave) {
                     StreamFolder save = new StreamFolder();
                     iModuleGlobalSave.OnModuleGlobalSave(save);
-                    res.AddFolder("module", save);
+                    res.AddFolder(module.Key.FullName, save);
                 }
             }
             if (res.Folders.Count > 0) {
@@ -134,12 +134,12 @@ namespace DalraDor.Module {
 
         /// <summary>
         /// moduleFolder must be non-null. Each global-save module is handed the child folder named
-        /// "module".
+        /// by its type's full name, or the folder "module" of a save written when all modules shared it.
         /// </summary>
         public void OnModuleGlobalLoad(StreamFolder moduleFolder) {
             foreach (var module in moduleList) {
                 if (module.Value.Module is IModuleGlobalSave iGlobalSave) {
-                    if (moduleFolder.Folders.TryGetValue("module", out StreamFolder load)) {
+                    if (moduleFolder.Folders.TryGetValue(module.Key.FullName, out StreamFolder load) || moduleFolder.Folders.TryGetValue("module", out load)) {
                         iGlobalSave.OnModuleGlobalLoad(load);
                     }
                 }
