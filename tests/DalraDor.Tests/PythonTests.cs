@@ -42,5 +42,16 @@ namespace DalraDor.Tests
 			python.LoadWithExecute( "def fail():\n    raise ValueError('bad')" );
 			Assert.Equal( "bad", Assert.ThrowsAny<Exception>( () => python.CallAction( "fail" ) ).Message );
 		}
+
+		[Fact]
+		public void AFunctionTheScriptDoesNotDefineIsLoggedAndGivesNothing()
+		{
+			var python = new PythonInstance();
+			python.LoadWithExecute( "x = 1" );
+			Assert.Null( python.GetFunction<int, int>( "twice" ) );
+			string log = Logged( () => python.CallAction( "missing" ) );
+			Assert.Contains( "Python Action [missing] is null", log );
+			Assert.Equal( 0, python.CallFunction<int>( "missing" ) );
+		}
 	}
 }

@@ -254,53 +254,53 @@ namespace DalraDor.Script
 		public Action GetAction( string functionName )
 		{
 			// The Python object is converted to the requested delegate type, so arguments and
-			// results are converted on each call.
-			return Engine.Operations.GetMember<Action>( Scope, functionName );
+			// results are converted on each call. A name the script does not define gives null.
+			return Scope.TryGetVariable( functionName, out Action function ) ? function : null;
 		}
 
 		public Action<T1> GetAction<T1>( string functionName )
 		{
-			return Engine.Operations.GetMember<Action<T1>>( Scope, functionName );
+			return Scope.TryGetVariable( functionName, out Action<T1> function ) ? function : null;
 		}
 
 		public Action<T1, T2> GetAction<T1, T2>( string functionName )
 		{
-			return Engine.Operations.GetMember<Action<T1, T2>>( Scope, functionName );
+			return Scope.TryGetVariable( functionName, out Action<T1, T2> function ) ? function : null;
 		}
 
 		public Action<T1, T2, T3> GetAction<T1, T2, T3>( string functionName )
 		{
-			return Engine.Operations.GetMember<Action<T1, T2, T3>>( Scope, functionName );
+			return Scope.TryGetVariable( functionName, out Action<T1, T2, T3> function ) ? function : null;
 		}
 
 		public Action<T1, T2, T3, T4> GetAction<T1, T2, T3, T4>( string functionName )
 		{
-			return Engine.Operations.GetMember<Action<T1, T2, T3, T4>>( Scope, functionName );
+			return Scope.TryGetVariable( functionName, out Action<T1, T2, T3, T4> function ) ? function : null;
 		}
 		
 		public Func<T0> GetFunction<T0>( string functionName )
 		{
-			return Engine.Operations.GetMember<Func<T0>>( Scope, functionName );
+			return Scope.TryGetVariable( functionName, out Func<T0> function ) ? function : null;
 		}
 
 		public Func<T0, T1> GetFunction<T0, T1>( string functionName )
 		{
-			return Engine.Operations.GetMember<Func<T0, T1>>( Scope, functionName );
+			return Scope.TryGetVariable( functionName, out Func<T0, T1> function ) ? function : null;
 		}
 
 		public Func<T0, T1, T2> GetFunction<T0, T1, T2>( string functionName )
 		{
-			return Engine.Operations.GetMember<Func<T0, T1, T2>>( Scope, functionName );
+			return Scope.TryGetVariable( functionName, out Func<T0, T1, T2> function ) ? function : null;
 		}
 
 		public Func<T0, T1, T2, T3> GetFunction<T0, T1, T2, T3>( string functionName )
 		{
-			return Engine.Operations.GetMember<Func<T0, T1, T2, T3>>( Scope, functionName );
+			return Scope.TryGetVariable( functionName, out Func<T0, T1, T2, T3> function ) ? function : null;
 		}
 		
 		public Func<T0, T1, T2, T3, T4> GetFunction<T0, T1, T2, T3, T4>( string functionName )
 		{
-			return Engine.Operations.GetMember<Func<T0, T1, T2, T3, T4>>( Scope, functionName );
+			return Scope.TryGetVariable( functionName, out Func<T0, T1, T2, T3, T4> function ) ? function : null;
 		}
 #endregion
 	}
