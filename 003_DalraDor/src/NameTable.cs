@@ -178,6 +178,10 @@ namespace DalraDor
 		{
 			string prefix = this.GetEx(tbl, 0);
 			string face = this.GetEx(tbl, 1);
+			if (face == null)
+			{
+				return null;
+			}
 
 			return this._ConvertToFace(filename, prefix, face);
 		}

@@ -61,8 +61,7 @@ namespace DalraDor
 			string ret = "";
 
 			// Each "$str" plus the digits after it is replaced. Example: "A$str12B" with 12 set to
-			// "x" gives "AxB". A "$str" with no digit after it makes int.Parse throw
-			// FormatException.
+			// "x" gives "AxB". A "$str" with no digit after it is kept as written.
 			while ((st = src.IndexOf("$str", pos)) != -1)
 			{
 				if (pos < st)
@@ -81,6 +80,12 @@ namespace DalraDor
 						break;
 					}
 					tbl_str += c;
+				}
+				if (tbl_str.Length == 0)
+				{
+					ret += "$str";
+					pos = st + 4;
+					continue;
 				}
 				int tbl = int.Parse(tbl_str);
 

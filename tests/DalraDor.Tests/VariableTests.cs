@@ -1,4 +1,3 @@
-using System;
 using DalraDor.Value;
 using Xunit;
 
@@ -55,7 +54,7 @@ namespace DalraDor.Tests
 			Assert.Equal( "name=Alice!", strings.Convert( "name=$str12!" ) );
 			strings.SetVariable( 12, null );
 			Assert.Equal( "name=!", strings.Convert( "name=$str12!" ) );
-			Assert.Throws<FormatException>( () => strings.Convert( "$str" ) );
+			Assert.Equal( "$strength", strings.Convert( "$strength" ) );   // no number: kept
 		}
 	}
 }
