@@ -87,6 +87,14 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void AFlipAfterThePositionLeavesThePositionAndThePlaneAsWithoutIt()
+		{
+			string game = Game.CopySampleWithScene( "*start\ncg 1 cg01 300 50 3 \\v\n@1\n>hold\n" );
+			var (_, output) = Game.Player( game, 60, NewSave(), Title );
+			Assert.Contains( "PlaneVramMask : pl 3 (640, -360, 0)\n        Graphic : cg 1 (300, -50, 370)", output.Replace( "\r", "" ) );   // on plane 3
+		}
+
+		[Fact]
 		public void AutoModeReadSkipKeySkipAndJumpGoOnByThemselves()
 		{
 			string auto = Play( 300, NewSave(), Button( 40, "AUTO" ) );
@@ -135,6 +143,15 @@ namespace DalraDor.Tests
 			Assert.Contains( "bgroom", back );
 			string voice = Play( 150, save, "50 " + Page, "130 key UpArrow", Button( 140, "VOICE" ) );
 			Assert.Contains( "[audio v01", voice );
+		}
+
+		[Fact]
+		public void AReturnThroughTheLogTakesTheValuesOfThePassItShowed()
+		{
+			string game = Game.CopySampleWithScene( "*start\nframeon\n@1\n>one\n\n*start.1\ninitialize_header\nstr 1 $str1x\n@1\n>two $str1\n\n" );
+			// Back to "one" before the initialize point, on to "two xx", then back to "two" through the log
+			var (_, output) = Game.Player( game, 190, NewSave(), Title, "50 " + Page, "70 key UpArrow", "80 key UpArrow", "90 " + Page, "120 " + Page, "140 key UpArrow", "150 " + Page );
+			Assert.Contains( Text( "two xx" ), output );
 		}
 
 		[Fact]
