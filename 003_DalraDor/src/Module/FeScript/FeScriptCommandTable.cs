@@ -105,7 +105,9 @@ namespace DalraDor.Module.FeScript {
             get {
                 if (instance == null) {
                     lock (syncObj) {
-                        instance = new T();
+                        if (instance == null) {
+                            instance = new T();
+                        }
                     }
                 }
                 return instance;
