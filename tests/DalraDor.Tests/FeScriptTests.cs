@@ -125,6 +125,24 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void AColourBoxCloneTakesTheSizeAndTheBorrowedGraphicAndLeavesItsOwnBorrowedOneAlive()
+		{
+			var fes = Start( "t_clone", Plane + "CIMAGE c[3] PL SIZE\n=c[0] pl[0] 40,30\n=c[1] pl[0] 0,0\n=c[2] pl[0] 0,0\nwait 100000\n" );
+			var c = fes.FindObjects( "c" ).Cast<FeScriptObjectCImage>().ToArray();
+			var borrowed = c[0].csGraphic;
+			c[1].Clone( c[0] );
+			Assert.Equal( new Vector2( 40, 30 ), c[1].GetBoundingBox().size );   // the source's box, not its own 0,0
+			c[2].ReferenceImage( borrowed );
+			c[1].Clone( c[2] );   // c[1] shares the borrowed graphic and moves it
+			c[1].Status.Position = new Vector3( 7, 9, 0 );
+			c[1].ApplyStatus();
+			Assert.Equal( new Vector3( 7, 9, 0 ), borrowed.Status.Position );
+			c[2].Clone( c[0] );   // c[2] only unlinks the graphic it borrowed
+			Assert.NotNull( borrowed.BaseGameObject );
+			fes.scriptTask.EndTask();
+		}
+
+		[Fact]
 		public void ExecfesRunsAChildBesideItsParentUntilEndfesOrItsExit()
 		{
 			var fes = Start( "t_parent", "execfes t_child 4 5\nwait 3\nendfes\nwait 2\nexecfes t_quit\nwait 100000\n" );

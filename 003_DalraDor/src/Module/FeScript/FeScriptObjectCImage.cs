@@ -432,6 +432,7 @@ namespace DalraDor.Module.FeScript
             Plane = src.Plane;
             baseType = src.baseType;
             Priority = src.Priority;
+            Size = src.Size;
             enableKeyPosition = src.enableKeyPosition;
             keyPosition = src.keyPosition;
             imageColor = src.imageColor;
@@ -439,16 +440,14 @@ namespace DalraDor.Module.FeScript
             modeMask = src.modeMask;
             // The same ImageFlipAttribute instance is shared with src.
             imageAttribute = src.imageAttribute;
-            if (csGraphic != null)
-            {
-                csGraphic.Dispose();
-                csGraphic = null;
-            }
+            // An owned graphic is disposed, a borrowed one only unlinked.
+            ReleaseImage();
 
             modeReference = src.modeReference;
             if (modeReference)
             {
                 csGraphic = src.csGraphic;
+                csObject = csGraphic;
             }
             else
             {
