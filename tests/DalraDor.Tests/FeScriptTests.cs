@@ -114,12 +114,13 @@ namespace DalraDor.Tests
 			foreach( var line in new[] { "snd sndtbl 0 bgm01 1", "snd sndtbl 1 se01 0", "snd sndtbl 2 v01 1", "snd setid 1", "snd getid p$330", "snd next", "snd getid p$331",
 				"snd repeat 1", "snd next", "snd getid p$332", "ch max p$333", "ch max p$334 0", "ch max p$335 5",
 				"sl page 0 10", "sl pos 15", "sl getpos p$336", "sc page 0 100 30", "sc pos 90", "sc getpos p$337", "im setid 2", "im getid p$338",
-				"pn ptype NORM 1", "pn dispid 1 1", "pn setsave 0 0 0" } )
+				"pn ptype NORM 1", "pn ptype NORM 2", "pn dispid 1 1", "pn dispid 1 [2]", "pn setsave 0 0 0" } )
 			{
 				fes.PlayCommand( line );
 			}
 			Assert.Equal( new[] { 2, 2, 0, 1, 2, 0, 10, 70, 2 }, new[] { 330, 331, 332, 333, 334, 335, 336, 337, 338 }.Select( fes.GetGlobalVariable ) );
 			Assert.True( fes.objectManager.GetObject( "pn[0]:1", 0 ).Status.IsDisplay );   // the panel's cell 1, shown
+			Assert.True( fes.objectManager.GetObject( "pn[0]:2", 0 ).Status.IsDisplay );   // and cell 2, named as the range [2]
 			fes.PlayCommand( "snd stop" );
 			fes.scriptTask.EndTask();
 		}

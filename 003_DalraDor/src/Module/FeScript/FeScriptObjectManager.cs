@@ -884,7 +884,7 @@ namespace DalraDor.Module.FeScript
             {
                 string s = "";
                 int p = 1;
-                while (p < id.Length && id[p] != 0 && id[p] != '-')
+                while (p < id.Length && id[p] != 0 && id[p] != '-' && id[p] != ']')
                 {
                     s = s + id[p];
                     p++;
