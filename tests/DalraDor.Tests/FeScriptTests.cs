@@ -144,6 +144,22 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void APanelHidesTheTextOfACellNotShownAndDisposesTheGraphicsHandedOverForIt()
+		{
+			var fes = Start( "t_panel", Plane + "SAVEPANEL tp[1] FILE PL\n=tp[0] savepanel.atx pl[0]\nwait 100000\n" );
+			fes.PlayCommand( "tp ptype SSTR 4 DATE_Y 14 4 -1" );
+			fes.PlayCommand( "tp setsave 0 0 0" );
+			Game.Run( 1 );
+			Assert.Null( GameObject.Find( "tp[0]:4[0]" ) );   // no dispid shows cell 4
+			var tp = (FeScriptObjectPanel)fes.FindObjects( "tp" )[0];
+			var thumbnail = new CsGraphicAtrasTexture();
+			tp.SetProp_Image( 1, thumbnail, true );
+			fes.objectManager.DeleteObject( tp );
+			Assert.Null( thumbnail.BaseGameObject );
+			fes.scriptTask.EndTask();
+		}
+
+		[Fact]
 		public void ExecfesRunsAChildBesideItsParentUntilEndfesOrItsExit()
 		{
 			var fes = Start( "t_parent", "execfes t_child 4 5\nwait 3\nendfes\nwait 2\nexecfes t_quit\nwait 100000\n" );

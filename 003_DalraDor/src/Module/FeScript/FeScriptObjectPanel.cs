@@ -99,6 +99,15 @@ namespace DalraDor.Module.FeScript
 
         public override void Dispose()
         {
+            // Graphics handed over with auto-delete are disposed with the panel.
+            foreach ( var prop in mapProp.Values )
+            {
+                if ( prop.autodel && prop.cg != null )
+                {
+                    prop.cg.Dispose();
+                    prop.cg = null;
+                }
+            }
             base.Dispose();
         }
 
@@ -449,6 +458,7 @@ namespace DalraDor.Module.FeScript
             str2.SkipScroll();
             str2.SetFeed( prop.line, prop.line_h );
             str2.Status.IsDisplay = listDisp.Contains( id );
+            str2.ApplyStatus();
 
             return true;
         }
