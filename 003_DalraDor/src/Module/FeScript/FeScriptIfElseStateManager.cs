@@ -51,14 +51,14 @@ namespace DalraDor.Module.FeScript
                 var stateMap = new Dictionary<int, int>();
                 // Add throws on a duplicate key, so each label name must be listed only once.
                 this.IfElseState.Add(blockName, stateMap);
-                this.ProcessIf(0, 0, stateMap);
+                this.ProcessIf(-1, 0, stateMap);
             }
 
             this.labelBlocks.ImportCurrent(bk_current);
         }
 
         /// <summary>
-        /// start is the line of the open if or else, or 0 at label level. The return value is the
+        /// start is the line of the open if or else, or -1 at label level. The return value is the
         /// line where the scan stopped, so the caller resumes after it.
         /// </summary>
         private int ProcessIf(int start, int current, Dictionary<int, int> labelState)
@@ -105,11 +105,15 @@ namespace DalraDor.Module.FeScript
                             return current;
                         }
                     case "endif":
-                        // The open line already has a target, so this endif closes no block. It is
-                        // logged and skipped.
-                        if (labelState.ContainsKey(start))
+                        // At label level, or when the open line already has a target, this endif
+                        // closes no block. It is logged and skipped; at label level the scan goes on.
+                        if (start < 0 || labelState.ContainsKey(start))
                         {
                             Debug.LogError(string.Format("不正な endif があるようです : {0} : {1}", this.labelBlocks.CurrentBlockName, this.labelBlocks.TextCount));
+                            if (start < 0)
+                            {
+                                continue;
+                            }
                             return current;
                         }
                         labelState.Add(start, current);
