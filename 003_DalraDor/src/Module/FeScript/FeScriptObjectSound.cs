@@ -17,7 +17,7 @@ namespace DalraDor.Module.FeScript
         protected bool isLoop;                        // ループ再生フラグ
         public bool isPlay { get; protected set; }        // 再生中プロパティー
         /// <summary>
-        /// Dispose closes the sound only when this is set, and Play passes its inverse to
+        /// Dispose closes a playing sound only when this is set, and Play passes its inverse to
         /// AudioManager.Play.
         /// </summary>
         protected bool endStop = false;                     // 終了すると止まるフラグ
@@ -184,9 +184,9 @@ namespace DalraDor.Module.FeScript
             // 鳴動停止
             if (soundID != 0)
             {
-                // Without endStop the ID is dropped without Close, leaving the sound with
-                // AudioManager.
-                if (endStop)
+                // Without endStop a playing sound is left to AudioManager, which closes it at its
+                // end. A sound never played is closed here.
+                if (endStop || !isPlay)
                 {
                     AudioManager.Instance.Close(soundID);
                 }
