@@ -3,6 +3,7 @@ using System.Linq;
 using DalraDor.Config;
 using DalraDor.Controller;
 using DalraDor.File;
+using DalraDor.Module.FeScript;
 using DalraDor.Sound;
 using E7.Introloop;
 using UnityEngine;
@@ -223,6 +224,15 @@ namespace DalraDor.Tests
 			string output = Scene( 40, "bgm 0 bgm01\nse 0 loop se01\nse 1 loop se01\nwait 5\nbgm\nse 1" );
 			Assert.DoesNotContain( "[introloop bgm01", output );
 			Assert.Single( output.Split( '\n' ), l => l.Contains( "[audio se01" ) );
+		}
+
+		[Fact]
+		public void ASoundTableWithNothingToPlayPlaysNothing()
+		{
+			var fes = FeScriptTests.Start( "t_sndtable", "SNDTABLE empty[1] SIZE\n=empty[0] 0,0\nSNDTABLE off[1] SIZE\n=off[0] 2,0\nwait 100000\n" );
+			foreach( var line in new[] { "empty play", "empty getid p$339", "off sndtbl 0 bgm01 0", "off sndtbl 1 se01 0", "off setid 0", "off play" } ) fes.PlayCommand( line );
+			Assert.False( ( (FeScriptObjectSound)fes.FindObjects( "off" )[0] ).isPlay );
+			fes.scriptTask.EndTask();
 		}
 	}
 }

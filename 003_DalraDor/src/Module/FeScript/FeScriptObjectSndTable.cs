@@ -173,6 +173,12 @@ namespace DalraDor.Module.FeScript
                     Shuffle(-1);
                 }
 
+                // An empty table, or one with no enabled slot (nowIndex -1), has nothing to play.
+                if (nowIndex < 0 || nowIndex >= tableSize)
+                {
+                    return;
+                }
+
                 Load(soundTable[playIndexList[nowIndex]].file);
             }
 
@@ -447,8 +453,8 @@ namespace DalraDor.Module.FeScript
             {
                 return 0;
             }
-            // -1 means no enabled slot was found, and 0 is returned then.
-            if (nowIndex < 0)
+            // -1 means no enabled slot was found, and 0 is returned then, as for an empty table.
+            if (nowIndex < 0 || nowIndex >= tableSize)
             {
                 return 0;
             }
