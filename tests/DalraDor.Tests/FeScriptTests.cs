@@ -160,6 +160,26 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
+		public void TheVoiceDuckingOfAChannelAtVolumeZeroKeepsItsRatio()
+		{
+			var fes = Start( "t_sndconf", "wait 100000\n" );
+			var sound = DalraDor.Config.ConfigData.Instance.Sound;
+			float volume = sound.GetVolume( "se" ), ratio = sound.GetVoicePlayingRatio( "se" );
+			try
+			{
+				fes.PlayCommand( "setsndconfex 0 volume se" );
+				fes.PlayCommand( "setsndconfex 40 voicebgm se" );
+				Assert.Equal( ratio, sound.GetVoicePlayingRatio( "se" ) );   // no ratio gives 40 at volume 0
+			}
+			finally
+			{
+				sound.SetVolume( "se", volume );
+				sound.SetVoicePlayingRatio( "se", ratio );
+				fes.scriptTask.EndTask();
+			}
+		}
+
+		[Fact]
 		public void ExecfesRunsAChildBesideItsParentUntilEndfesOrItsExit()
 		{
 			var fes = Start( "t_parent", "execfes t_child 4 5\nwait 3\nendfes\nwait 2\nexecfes t_quit\nwait 100000\n" );

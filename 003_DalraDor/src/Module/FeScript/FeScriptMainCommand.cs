@@ -2113,7 +2113,8 @@ namespace DalraDor.Module.FeScript
 					// The ratio is stored relative to the current volume, so that getsndconfex
 					// "voicebgm" (volume * ratio * 100) returns the number set here. With a volume
 					// of 0.8 and a value of 40, the ratio is 0.5, and reading it back gives 0.8 *
-					// 0.5 * 100 = 40.
+					// 0.5 * 100 = 40. At volume 0 no ratio gives that number, and the ratio is kept.
+					if (sound.GetVolume(voiceBgm) == 0) break;
 					float targetVolume2 = ((float)outputNo / 100) / sound.GetVolume(voiceBgm);
 					sound.SetVoicePlayingRatio(voiceBgm, targetVolume2);
 					break;
