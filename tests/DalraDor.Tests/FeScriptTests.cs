@@ -114,14 +114,69 @@ namespace DalraDor.Tests
 			foreach( var line in new[] { "snd sndtbl 0 bgm01 1", "snd sndtbl 1 se01 0", "snd sndtbl 2 v01 1", "snd setid 1", "snd getid p$330", "snd next", "snd getid p$331",
 				"snd repeat 1", "snd next", "snd getid p$332", "ch max p$333", "ch max p$334 0", "ch max p$335 5",
 				"sl page 0 10", "sl pos 15", "sl getpos p$336", "sc page 0 100 30", "sc pos 90", "sc getpos p$337", "im setid 2", "im getid p$338",
-				"pn ptype NORM 1", "pn dispid 1 1", "pn setsave 0 0 0" } )
+				"pn ptype NORM 1", "pn ptype NORM 2", "pn dispid 1 1", "pn dispid 1 [2]", "pn setsave 0 0 0" } )
 			{
 				fes.PlayCommand( line );
 			}
 			Assert.Equal( new[] { 2, 2, 0, 1, 2, 0, 10, 70, 2 }, new[] { 330, 331, 332, 333, 334, 335, 336, 337, 338 }.Select( fes.GetGlobalVariable ) );
 			Assert.True( fes.objectManager.GetObject( "pn[0]:1", 0 ).Status.IsDisplay );   // the panel's cell 1, shown
+			Assert.True( fes.objectManager.GetObject( "pn[0]:2", 0 ).Status.IsDisplay );   // and cell 2, named as the range [2]
 			fes.PlayCommand( "snd stop" );
 			fes.scriptTask.EndTask();
+		}
+
+		[Fact]
+		public void AColourBoxCloneTakesTheSizeAndTheBorrowedGraphicAndLeavesItsOwnBorrowedOneAlive()
+		{
+			var fes = Start( "t_clone", Plane + "CIMAGE c[3] PL SIZE\n=c[0] pl[0] 40,30\n=c[1] pl[0] 0,0\n=c[2] pl[0] 0,0\nwait 100000\n" );
+			var c = fes.FindObjects( "c" ).Cast<FeScriptObjectCImage>().ToArray();
+			var borrowed = c[0].csGraphic;
+			c[1].Clone( c[0] );
+			Assert.Equal( new Vector2( 40, 30 ), c[1].GetBoundingBox().size );   // the source's box, not its own 0,0
+			c[2].ReferenceImage( borrowed );
+			c[1].Clone( c[2] );   // c[1] shares the borrowed graphic and moves it
+			c[1].Status.Position = new Vector3( 7, 9, 0 );
+			c[1].ApplyStatus();
+			Assert.Equal( new Vector3( 7, 9, 0 ), borrowed.Status.Position );
+			c[2].Clone( c[0] );   // c[2] only unlinks the graphic it borrowed
+			Assert.NotNull( borrowed.BaseGameObject );
+			fes.scriptTask.EndTask();
+		}
+
+		[Fact]
+		public void APanelHidesTheTextOfACellNotShownAndDisposesTheGraphicsHandedOverForIt()
+		{
+			var fes = Start( "t_panel", Plane + "SAVEPANEL tp[1] FILE PL\n=tp[0] savepanel.atx pl[0]\nwait 100000\n" );
+			fes.PlayCommand( "tp ptype SSTR 4 DATE_Y 14 4 -1" );
+			fes.PlayCommand( "tp setsave 0 0 0" );
+			Game.Run( 1 );
+			Assert.Null( GameObject.Find( "tp[0]:4[0]" ) );   // no dispid shows cell 4
+			var tp = (FeScriptObjectPanel)fes.FindObjects( "tp" )[0];
+			var thumbnail = new CsGraphicAtrasTexture();
+			tp.SetProp_Image( 1, thumbnail, true );
+			fes.objectManager.DeleteObject( tp );
+			Assert.Null( thumbnail.BaseGameObject );
+			fes.scriptTask.EndTask();
+		}
+
+		[Fact]
+		public void TheVoiceDuckingOfAChannelAtVolumeZeroKeepsItsRatio()
+		{
+			var fes = Start( "t_sndconf", "wait 100000\n" );
+			var sound = DalraDor.Config.ConfigData.Instance.Sound;
+			float volume = sound.GetVolume( "se" ), ratio = sound.GetVoicePlayingRatio( "se" );
+			try
+			{
+				fes.PlayCommand( "setsndconfex 0 volume se" );
+				fes.PlayCommand( "setsndconfex 40 voicebgm se" );
+				Assert.Equal( ratio, sound.GetVoicePlayingRatio( "se" ) );   // no ratio gives 40 at volume 0
+			}
+			finally
+			{
+				sound.SetVolume( "se", volume );
+				sound.SetVoicePlayingRatio( "se", ratio );
+				fes.scriptTask.EndTask();
+			}
 		}
 
 		[Fact]
