@@ -43,6 +43,8 @@ namespace DalraDor.Tests
 		[InlineData( "pos 10 20", "Position", "(10.0, 20.0, 0.0)" )]
 		[InlineData( "pri 7", "Anchor", "(0.0, 0.0, 7.0)" )]
 		[InlineData( "blend 128", "Color", "255 255 255 128" )]
+		[InlineData( "arot2 0 314", "Rotate", "(3.1, 0.0, 0.0)" )]
+		[InlineData( "ascale3 0 200 50", "Scale", "(2.0, 0.5, 1.0)" )]
 		public void OneShotMotionsReachTheirEndAndStop( string line, string field, string expected )
 		{
 			var status = new CommonVisualStatusSet();
@@ -164,6 +166,18 @@ namespace DalraDor.Tests
 			Assert.Contains( "Graphic : cg 0 (100, -200, 400)", output );
 			Assert.Contains( "Graphic : cg 1 (300, -60, 370)", output );
 			Assert.Contains( "PlaneBase : pl 1 (-580, 360, 0)", output );   // half of the loop's 120
+		}
+
+		[Fact]
+		public void MotionsOfNoTimeEndAtTheirEndInAScene()
+		{
+			string game = Game.CopySampleWithScene( "*start\nbg 0 bgroom\nbgm 0 bgm01\ncg 0 cg01\nwait 1\n"
+				+ "cg 0 pos 50 50\ncg 0 amove1 0 300 60\npl 1 mcmovest 0 100\nbgm 0 end 0\nwait 600\n" );
+			var (code, output) = Game.Player( game, 30, Path.Combine( game, "save" ), "1 click 640 320" );
+			Assert.Equal( 0, code );
+			Assert.Contains( "Graphic : cg 0 (300, -60, 400)", output );
+			Assert.Contains( "PlaneBase : pl 1 (-540, 360, 0)", output );
+			Assert.DoesNotContain( "introloop bgm01", output );
 		}
 
 		[Theory]

@@ -379,7 +379,7 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = nowTime / EndTime;
+			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			// 1.5707964f = ToRadian(90)
 			var start = Mathf.PI / 2f;
@@ -502,7 +502,7 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = nowTime / EndTime;
+			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			var start = Mathf.PI;
 			var end = Mathf.PI / 2f;
@@ -601,7 +601,7 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = nowTime / EndTime;
+			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			var start = Mathf.PI;
 			var end = 0f;
@@ -882,7 +882,7 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = nowTime / EndTime;
+			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			// 1.5707964f = ToRadian(90)
 			var start = Mathf.PI / 2f;
@@ -961,7 +961,7 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = nowTime / EndTime;
+			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			var start = Mathf.PI;
 			var end = Mathf.PI / 2f;
@@ -1031,7 +1031,7 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = nowTime / EndTime;
+			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			var start = Mathf.PI;
 			var end = 0f;

@@ -48,7 +48,7 @@ namespace DalraDor.Motion
 		{
 			// Mathf.Lerp clamps t to [0, 1]. For example, a start volume of 0.8, EndTime 2 and
 			// nowTime 0.5 give 0.8 * 0.75 = 0.6.
-			TargetSoundStatus.Volume = Mathf.Lerp ( StartVolume , EndVolume , nowTime / EndTime );
+			TargetSoundStatus.Volume = Mathf.Lerp ( StartVolume , EndVolume , EndTime == 0f ? 1f : nowTime / EndTime );
 			// Reaching zero asks for the sound to be closed. This happens at the end of the fade,
 			// or on the first update if the start volume is already 0.
 			if ( TargetSoundStatus.Volume <= 0.0f )

@@ -49,7 +49,7 @@ namespace DalraDor.Motion
 		{
 			// Mathf.Lerp clamps t to [0, 1]. For example, fading from 100 to 20 percent over 2 s
 			// gives 0.6 at 1 s.
-			TargetSoundStatus.Volume = Mathf.Lerp ( StartVolume , EndVolume , nowTime / EndTime );
+			TargetSoundStatus.Volume = Mathf.Lerp ( StartVolume , EndVolume , EndTime == 0f ? 1f : nowTime / EndTime );
 		}
 
 		#endregion

@@ -21,7 +21,7 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = nowTime / EndTime;
+			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			// 1.5707964f = ToRadian(90)
 			var start = Mathf.PI / 2f;

@@ -21,7 +21,7 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = nowTime / EndTime;
+			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			var start = Mathf.PI;
 			var end = Mathf.PI / 2f;

@@ -43,7 +43,7 @@ namespace DalraDor.Motion
 			// each cycle.
 			nowTime = CsMotion.Modulo(nowTime, EndTime);
 
-			var pos = Vector3.Lerp(Vector3.zero, this.DeltaPosition, nowTime / this.EndTime);
+			var pos = Vector3.Lerp(Vector3.zero, this.DeltaPosition, this.EndTime == 0f ? 1f : nowTime / this.EndTime);
 
 			// Integer division truncates toward zero, so each axis snaps to a multiple of Step on
 			// the zero side. For example, with Step 4, a rounded 10 becomes 8 and a rounded -10
