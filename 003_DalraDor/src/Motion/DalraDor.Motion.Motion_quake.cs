@@ -132,7 +132,7 @@ namespace DalraDor.Motion
 				if ( prm.Length >= 1 )
 				{
 					node.time = CalculateParamFloatAt ( 0.0f , prm[0] );
-					if ( (int)node.time < 0 )
+					if ( node.time < 0.0f )
 					{
 						node.time = 0.0f;
 					}

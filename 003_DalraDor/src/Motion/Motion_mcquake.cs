@@ -95,9 +95,8 @@ namespace DalraDor.Motion
 				if (1 <= pp.Length)
 				{
 					node.time = this.CalculateParamFloatAt(0f, pp[0]);
-					// The cast truncates toward zero, so only values of -1 or less are clamped. A
-					// time between -1 and 0 passes unchanged.
-					if ((int)node.time < 0)
+					// A negative time, a fraction of a frame below 0 included, is clamped to 0.
+					if (node.time < 0f)
 					{
 						node.time = 0;
 					}
