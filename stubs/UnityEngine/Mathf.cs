@@ -31,12 +31,6 @@ namespace UnityEngine
 			return a + ( b - a ) * Clamp( t, 0f, 1f );
 		}
 
-		// Natural logarithm
-		public static float Log( float f )
-		{
-			return (float)Math.Log( f );
-		}
-
 		public static float Log10( float f )
 		{
 			return (float)Math.Log10( f );
