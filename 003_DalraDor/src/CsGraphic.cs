@@ -709,12 +709,7 @@ namespace DalraDor
 			// which a colour or video plane's KeyName ("pl pl 0 (color)") is not.
 			if (linkPlane != null)
 			{
-				string planeKey = linkPlane.KeyName;
-				foreach (string key in KeyManager<PlaneManager, CsPlaneBase>.Instance.Keys)
-				{
-					if (KeyManager<PlaneManager, CsPlaneBase>.Instance[key] == linkPlane)
-						planeKey = key;
-				}
+				string planeKey = KeyManager<PlaneManager, CsPlaneBase>.Instance.KeyOf(linkPlane) ?? linkPlane.KeyName;
 				saveBuffer.SetString(strLinkPlane, planeKey);
 			}
 			saveBuffer.SetInt(strOrderPriority, orderPriority);

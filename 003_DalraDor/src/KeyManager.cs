@@ -75,14 +75,23 @@ namespace DalraDor
 
 		public bool Remove(TItem item)
 		{
+			string key = KeyOf(item);
+			return key != null && objectList.Remove(key);
+		}
+
+		/// <summary>
+		/// The key item is stored under, or null.
+		/// </summary>
+		public string KeyOf(TItem item)
+		{
 			foreach (var pair in objectList)
 			{
 				if (pair.Value == item)
 				{
-					return objectList.Remove(pair.Key);
+					return pair.Key;
 				}
 			}
-			return false;
+			return null;
 		}
 	}
 }
