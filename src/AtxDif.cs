@@ -74,10 +74,10 @@ namespace DalraDor
 			foreach (var name in atxFileInfo.Names) {
 				var lblName = name.Item1;
 				// Per-name flip attribute, passed together with the file-wide imageFlipAttribute.
-				int filpAttr = name.Item2;
+				int flipAttr = name.Item2;
 
 				// Create mesh from image.
-				var atxMesh = new AtxMesh(atxImage, lblName, filpAttr, atxFileInfo.imageFlipAttribute);
+				var atxMesh = new AtxMesh(atxImage, lblName, flipAttr, atxFileInfo.imageFlipAttribute);
 				atxMeshList.Add(atxMesh);
 
 				// Set the origin.
