@@ -363,7 +363,7 @@ public class FileManager : SingletonClass<FileManager>
 		if( subInfo == null )
 		{
 			// DateTime.MinValue marks that no matching prefix was found.
-			return DateTime.MinValue;;
+			return DateTime.MinValue;
 		}
 
 		var path = subInfo.path + '/' + filename;
