@@ -47,8 +47,7 @@ namespace DalraDor.File
 			if( Data == null ) return null;	// 失敗時は null
 			// MemoryStream wraps Data without copying it, so writes through the stream change this
 			// file's buffer.
-			Stream stream = new MemoryStream( Data );
-			return stream;
+			return new MemoryStream( Data );
 		}
 
 		//	バイト情報を返す

@@ -79,8 +79,7 @@ namespace DalraDor.File
 			try
 			{
 				// The caller owns the returned FileStream and must dispose it.
-				FileStream stream = System.IO.File.OpenRead( fullpath );
-				return stream;
+				return System.IO.File.OpenRead( fullpath );
 			}
 			catch
 			{
@@ -143,8 +142,7 @@ namespace DalraDor.File
 		//	実際のパスに変換
 		public string ToFullPath()
 		{
-			string path = BaseFolder + "/" + Filename;
-			return path;
+			return BaseFolder + "/" + Filename;
 		}
 
 		IEnumerator GetAudio()

@@ -31,8 +31,7 @@ namespace DalraDor.File
 		/// </summary>
 		public void GetFileList( string dir, ref HashSet<string> list, bool searchChild )
 		{
-			var work = GetFileList( dir, searchChild );
-			list.UnionWith( work );
+			list.UnionWith( GetFileList( dir, searchChild ) );
 		}
 		//	ディレクトリ一覧を返す
 		public abstract HashSet<string> GetDirectoryList( string dir, bool searchChild );
@@ -41,8 +40,7 @@ namespace DalraDor.File
 		/// </summary>
 		public void GetDirectoryList( string dir, ref HashSet<string> list, bool searchChild )
 		{
-			var work = GetDirectoryList( dir, searchChild );
-			list.UnionWith( work );
+			list.UnionWith( GetDirectoryList( dir, searchChild ) );
 		}
 
 		//	時間情報を取得する

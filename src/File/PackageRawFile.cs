@@ -66,8 +66,7 @@ namespace DalraDor.File
                 if ( System.IO.File.Exists( checkPath ) == true )
                 {
                     checkPath = Folder + "/" + checkFolder;
-                    File file = new FileRaw( checkPath , filename );
-                    return file;
+                    return new FileRaw( checkPath , filename );
                 }
             }
 
