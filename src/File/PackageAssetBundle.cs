@@ -66,10 +66,10 @@ namespace DalraDor.File
                     //それをベースディレクトリにする。
                     if ( baseFolder.Length == 0 )
                     {
-                        string[] test = rawpath.Split( '/' );
-                        if ( test.Length >= 3 )
+                        string[] folders = rawpath.Split( '/' );
+                        if ( folders.Length >= 3 )
                         {
-                            baseFolder = test[0] + "/" + test[1] + "/" + test[2] + "/";
+                            baseFolder = folders[0] + "/" + folders[1] + "/" + folders[2] + "/";
                         }
                     }
 
@@ -94,9 +94,9 @@ namespace DalraDor.File
                     // for a folder that was never registered.
                     MakeFolder( rawpath );
 
-                    string fullpath  = Path.GetFileName( filename );        //ファイル名取得
+                    string name  = Path.GetFileName( filename );        //ファイル名取得
                     HashSet<string> filelist = fileList[rawpath];
-                    filelist.Add( Path.GetFileName( fullpath ) );
+                    filelist.Add( Path.GetFileName( name ) );
                 }
 
                 //バージョンファイルが存在する場合はバージョン番号を設定する（vup.10134
@@ -316,7 +316,7 @@ namespace DalraDor.File
         /// <returns>探したファイルのリスト</returns>
         public override HashSet<string> GetDirectoryList( string dir , bool searchChild )
         {
-            HashSet<string> fileList = new HashSet<string>();
+            HashSet<string> directoryList = new HashSet<string>();
 
             // Children are always gathered, then filtered. Each result is relative to dir: for dir
             // "bgm", "bgm/town/a" gives "town/a". With searchChild false, only folders directly in
@@ -330,19 +330,19 @@ namespace DalraDor.File
                 {
                     if ( checkFolder.Length > dir.Length )
                     {
-                        fileList.Add( string.Join( "/" , dirs , depth , dirs.Length - depth ) );
+                        directoryList.Add( string.Join( "/" , dirs , depth , dirs.Length - depth ) );
                     }
                 }
                 else
                 {
                     if ( checkFolder.Length > dir.Length && dirs.Length == depth + 1 )
                     {
-                        fileList.Add( dirs[depth] );
+                        directoryList.Add( dirs[depth] );
                     }
                 }
             }
 
-            return fileList;
+            return directoryList;
         }
 
         /// <summary>

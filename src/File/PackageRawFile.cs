@@ -264,7 +264,7 @@ namespace DalraDor.File
         /// <returns>探したファイルのリスト</returns>
         public override HashSet<string> GetDirectoryList( string dir , bool searchChild )
         {
-            HashSet<string> fileList = new HashSet<string>();
+            HashSet<string> directoryList = new HashSet<string>();
 
             List<string> folderList = new List<string>();
             // Each result is relative to dir. With searchChild false, only folders directly in dir
@@ -279,19 +279,19 @@ namespace DalraDor.File
                 {
                     if ( checkFolder.Length > dir.Length )
                     {
-                        fileList.Add( String.Join( "/" , dirs , depth , dirs.Length - depth ) );
+                        directoryList.Add( String.Join( "/" , dirs , depth , dirs.Length - depth ) );
                     }
                 }
                 else
                 {
                     if ( checkFolder.Length > dir.Length && dirs.Length == depth + 1 )
                     {
-                        fileList.Add( dirs[depth] );
+                        directoryList.Add( dirs[depth] );
                     }
                 }
             }
 
-            return fileList;
+            return directoryList;
         }
 
 

@@ -346,7 +346,7 @@ namespace DalraDor.File
 
         public override HashSet<string> GetDirectoryList( string dir , bool searchChild )
         {
-            HashSet<string> fileList = new HashSet<string>();
+            HashSet<string> directoryList = new HashSet<string>();
 
             // Children are always gathered. Each result is relative to dir, and searchChild false
             // keeps only folders directly in dir.
@@ -359,19 +359,19 @@ namespace DalraDor.File
                 {
                     if ( checkFolder.Length > dir.Length )
                     {
-                        fileList.Add( string.Join( "/" , dirs , depth , dirs.Length - depth ) );
+                        directoryList.Add( string.Join( "/" , dirs , depth , dirs.Length - depth ) );
                     }
                 }
                 else
                 {
                     if ( checkFolder.Length > dir.Length && dirs.Length == depth + 1 )
                     {
-                        fileList.Add( dirs[depth] );
+                        directoryList.Add( dirs[depth] );
                     }
                 }
             }
 
-            return fileList;
+            return directoryList;
         }
 
         private string NormalizePath( string org )
