@@ -133,9 +133,9 @@ namespace DalraDor
         /// </summary>
         public bool ReadVideo(string fileName)
         {
-            bool flag = SingletonClass<File.FileManager>.Instance.ReadVideo("MOVIE", fileName, videoPlayer);
+            bool isRead = SingletonClass<File.FileManager>.Instance.ReadVideo("MOVIE", fileName, videoPlayer);
 
-            if (flag == true)
+            if (isRead == true)
             {
                 isOpen = true;
 
@@ -147,7 +147,7 @@ namespace DalraDor
                 isOpen = false;
             }
 
-            return flag;
+            return isRead;
         }
 
         /// <summary>
