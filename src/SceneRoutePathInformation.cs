@@ -189,9 +189,7 @@ namespace DalraDor
 			}
 
 			// index counts from the newest entry: 0 is the current scene and Count-1 the oldest.
-			int apichg = RouteQueue.Count - index - 1;
-
-			return RouteQueue[apichg];
+			return RouteQueue[RouteQueue.Count - index - 1];
 		}
 
 		#endregion
