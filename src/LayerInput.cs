@@ -176,7 +176,7 @@ namespace DalraDor
 
 			// 0 is KeyCode.None. With several keys down, the result follows the dictionary's
 			// enumeration order.
-			return 0;
+			return KeyCode.None;
 		}
 
 		/// <summary>
