@@ -246,10 +246,10 @@ namespace DalraDor
             // Entries are listed only for planes that exist right now.
             foreach (var name in keys)
             {
-                string[] Keys = name.Split(':');
-                if (Keys.Length == 2)
+                string[] parts = name.Split(':');
+                if (parts.Length == 2)
                 {
-                    string key = Keys[0];
+                    string key = parts[0];
 
                     CsPlaneBase plane = this[key];
                     if (plane != null)
