@@ -134,9 +134,9 @@ namespace DalraDor
                 updateColor.b = color.b * tone.b / 255.0f;
                 updateColor.a = color.a / 255.0f;
                 AtxImageGameObject.SetColor(updateColor);
-                bool flag;
-                GetUpdateDisplay(out flag);
-                AtxImageGameObject.Enable(flag);
+                bool display;
+                GetUpdateDisplay(out display);
+                AtxImageGameObject.Enable(display);
                 AtxImageGameObject.Invalidate();
                 // Both the old and the new visual status are marked, so the area the image left
                 // and the area it now covers are both refreshed.
