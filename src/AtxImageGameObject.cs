@@ -250,9 +250,9 @@ namespace DalraDor
             ApplyMaterials();
         }
 
-        public void Enable(bool flag)
+        public void Enable(bool enable)
         {
-            gameObject.SetActive(flag);
+            gameObject.SetActive(enable);
         }
 
         public void SetRenderingOrder(int order)
