@@ -594,29 +594,29 @@ namespace DalraDor
 			if (plane == null)
 				return Rect.zero;
 
-			Vector3 scale = Vector3.zero;
+			Vector3 origin = Vector3.zero;
 			Vector2 planeVramMaskSize = Vector2.zero;
 
 			// With no mask object the size stays zero and the rect collapses to a point at the
 			// plane's origin.
 			if (plane.PlaneVramMaskGameObject != null)
 			{
-				scale = plane.PlaneVramMaskGameObject.gameObject.transform.localToWorldMatrix.MultiplyPoint(scale);
+				origin = plane.PlaneVramMaskGameObject.gameObject.transform.localToWorldMatrix.MultiplyPoint(origin);
 				planeVramMaskSize = plane.PlaneVramMaskGameObject.gameObject.transform.localScale;
 			}
 			else if (plane is CsFesPlane fesPlane && fesPlane.PlaneFesVramMaskGameObject != null)
 			{
-				scale = fesPlane.PlaneFesVramMaskGameObject.gameObject.transform.localToWorldMatrix.MultiplyPoint(scale);
+				origin = fesPlane.PlaneFesVramMaskGameObject.gameObject.transform.localToWorldMatrix.MultiplyPoint(origin);
 				planeVramMaskSize = fesPlane.PlaneFesVramMaskGameObject.gameObject.transform.localScale;
 			}
 
 			// The mask's origin is taken as its centre and its local scale as its size, so the
 			// rect runs from half a size left and down of it: origin (0,0) with scale (1280,720)
 			// gives (-640,-360,1280,720).
-			scale.x -= planeVramMaskSize.x / 2f;
-			scale.y += planeVramMaskSize.y / 2f;
+			origin.x -= planeVramMaskSize.x / 2f;
+			origin.y += planeVramMaskSize.y / 2f;
 
-			Rect rect = new Rect(scale.x, scale.y - planeVramMaskSize.y, planeVramMaskSize.x, planeVramMaskSize.y);
+			Rect rect = new Rect(origin.x, origin.y - planeVramMaskSize.y, planeVramMaskSize.x, planeVramMaskSize.y);
 			return rect;
 		}
 
