@@ -616,8 +616,7 @@ namespace DalraDor
 			origin.x -= planeVramMaskSize.x / 2f;
 			origin.y += planeVramMaskSize.y / 2f;
 
-			Rect rect = new Rect(origin.x, origin.y - planeVramMaskSize.y, planeVramMaskSize.x, planeVramMaskSize.y);
-			return rect;
+			return new Rect(origin.x, origin.y - planeVramMaskSize.y, planeVramMaskSize.x, planeVramMaskSize.y);
 		}
 
 		public void ChangeGameObjectSibling(int sibling)

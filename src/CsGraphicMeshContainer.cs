@@ -433,8 +433,7 @@ namespace DalraDor
             pos.z = updateAnchor.z;
             if (ParentLayer != null)
             {
-                DalraDor.Status.CommonVisualStatus layerStatus = ParentLayer.Status;
-                pos += layerStatus.Position;
+                pos += ParentLayer.Status.Position;
             }
 
             // The order is translate, then rotate about z, y and x, then scale. Vertices are

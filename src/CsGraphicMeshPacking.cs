@@ -168,8 +168,7 @@ namespace DalraDor
 
         private void UnionBoundingBox(CsGraphicMeshContainer mesh)
         {
-            Rect meshBoundingBox = mesh.GetBoundingBox();
-            boundingBox = boundingBox.Union(meshBoundingBox);
+            boundingBox = boundingBox.Union(mesh.GetBoundingBox());
         }
 
         /// <summary>

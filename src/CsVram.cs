@@ -95,8 +95,7 @@ namespace DalraDor
 
             SetVramSize();
 
-            WorldMapManager manager = WorldMapManager.Instance;
-            manager.Vram.Add(this);
+            WorldMapManager.Instance.Vram.Add(this);
         }
 
         private void DestroyObject()
