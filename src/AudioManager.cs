@@ -214,8 +214,7 @@ namespace DalraDor
 			if (channelMap.ContainsKey(id) == false) {
 				return false;
 			}
-			SoundNode n = channelMap[id];
-			return IsPlay(n);
+			return IsPlay(channelMap[id]);
 		}
 
 		private bool IsPlay(SoundNode sn)
@@ -280,8 +279,7 @@ namespace DalraDor
 			float vol = sn.volume * sn.configVolume;
 			sn.realVolume = vol;
 			if (sn.mixerID != null) {
-				float decibel = VolumeToDecibel(vol);
-				audioMixer.SetFloat(sn.mixerID, decibel);
+				audioMixer.SetFloat(sn.mixerID, VolumeToDecibel(vol));
 			} else if (sn.audioSource != null) {
 				sn.audioSource.volume = vol;
 			}
@@ -314,15 +312,13 @@ namespace DalraDor
 				return;
 			}
 
-			SoundNode sn = channelMap[id];
-			ApplyConfig(sn);
+			ApplyConfig(channelMap[id]);
 		}
 
 		private void ApplyConfig()
 		{
 			foreach (KeyValuePair<int, SoundNode> item in channelMap) {
-				SoundNode n = channelMap[item.Key];
-				ApplyConfig(n);
+				ApplyConfig(channelMap[item.Key]);
 			}
 		}
 
@@ -448,8 +444,7 @@ namespace DalraDor
 
 				// A muted category goes down to the mixer floor.
 				float vol = soundConfig.GetMute(tag) ? 0f : soundConfig.GetVolume(tag);
-				float decibel = VolumeToDecibel(vol);
-				audioMixer.SetFloat(info.node.mixer, decibel);
+				audioMixer.SetFloat(info.node.mixer, VolumeToDecibel(vol));
 			}
 		}
 
