@@ -77,12 +77,12 @@ namespace DalraDor.Sound
 		{
 			string fileName = name.ToLower();
 			// Returns null for a key that is not open, and adds no reference.
-			string spriteName = MakeSoundName( fileName, id );
+			string soundName = MakeSoundName( fileName, id );
 
 			SoundFile resource = null;
-			if( soundList.ContainsKey( spriteName ) )
+			if( soundList.ContainsKey( soundName ) )
 			{
-				resource = soundList[ spriteName ];
+				resource = soundList[ soundName ];
 			}
 
 			return resource;
