@@ -41,10 +41,10 @@ namespace DalraDor.Sound
 				// [ 24 - 20 ] : name( zero-padding )...
 				// [ 44 - 04 ] : loopStart( msec )...
 
-				int ateLength = soundTag.Length;
+				int dataLength = soundTag.Length;
 				// Each record is 24 bytes: a 20-byte zero-padded UTF-8 name, then a 4-byte loop
 				// start in milliseconds.
-				for( int position = 0; position < ateLength; position += 24 )
+				for( int position = 0; position < dataLength; position += 24 )
 				{
 					int strLength = 0;
 					for( int j = position ; j < position + 20 && soundTag[j] != 0 ; ++j ) ++strLength;
