@@ -124,19 +124,19 @@ namespace DalraDor.Sound
 		{
 			// Each call grows the array by one and appends a copy of slot 0. After two calls the
 			// length is 3: index 0 is the original, and 1 and 2 are copies. Slot 0 must be loaded.
-			AudioClipLoader[] array = new AudioClipLoader[ audioClipLoader.Length + 1 ];
+			AudioClipLoader[] loaders = new AudioClipLoader[ audioClipLoader.Length + 1 ];
 
 			for( int i = 0; i < audioClipLoader.Length; i += 1 )
 			{
-				array[ i ] = audioClipLoader[ i ];
+				loaders[ i ] = audioClipLoader[ i ];
 			}
 
 			// クローンを作成.
-			int last = array.Length - 1;
-			array[ last ] = array[ 0 ].Duplicate();
+			int last = loaders.Length - 1;
+			loaders[ last ] = loaders[ 0 ].Duplicate();
 
 			// 配列を入れ替える.
-			audioClipLoader = array;
+			audioClipLoader = loaders;
 		}
 
 		/// <summary>
