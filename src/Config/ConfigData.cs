@@ -170,10 +170,7 @@ namespace DalraDor.Config
 
 				// ウインドウサイズの調整
 				// 製作時と実行環境のアスペクト比が異なったら調整する必要がある
-				current = Screen.currentResolution;
-				float currentWidth = current.width;
-				current = Screen.currentResolution;
-				var current_aspect = currentWidth / current.height;
+				var current_aspect = (float)current.width / current.height;
 				// Example: a 1280x720 game (aspect about 1.778) on a 2560x1080 screen (about 2.37)
 				// takes height 1080 and width 1080*1.778+0.5, which gives 1920. On a 1024x768
 				// screen it takes width 1024 and height 576.
@@ -182,14 +179,12 @@ namespace DalraDor.Config
 				if(gameWindow_aspect < current_aspect)
 				{
 					// 作成環境より横長いので高さを基準とする
-					current = Screen.currentResolution;
 					Graphic.WindowHeight = current.height;
 					Graphic.WindowWidth = (int)((float)current.height * gameWindow_aspect + 0.5f);
 				}
 				else
 				{
 					// 作成環境より縦長いので幅を基準とする
-					current = Screen.currentResolution;
 					Graphic.WindowWidth = current.width;
 					Graphic.WindowHeight = (int)((float)current.width / gameWindow_aspect + 0.5f);
 				}
