@@ -74,8 +74,7 @@ namespace DalraDor.Controller
 			}
 
 
-			var time = soundSystem.GetElapsedTime(sound.soundID);
-			return time;
+			return soundSystem.GetElapsedTime(sound.soundID);
 		}
 
 		// 更新

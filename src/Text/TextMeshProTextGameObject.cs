@@ -76,8 +76,7 @@ namespace DalraDor.Text
         /// </summary>
         void InitializeTextMeshPro()
         {
-            var textmesh = gameObject.AddComponent<TMPro.TextMeshPro>();
-            textMeshPro = textmesh;
+            textMeshPro = gameObject.AddComponent<TMPro.TextMeshPro>();
             InitializeMaterial();
         }
 

@@ -352,8 +352,7 @@ namespace DalraDor.Particle.Cs2Particle
 		float PlanePriorityToZ( float pri )
 		{
 			
-			float a = 65000 - pri;
-			return a / 100.0f; 
+			return (65000 - pri) / 100.0f; 
 		}
 		
 		public void UpdateAttachPlaneStatus(Vector3 anchor , Vector3 position , bool disp)
