@@ -73,7 +73,7 @@ namespace DalraDor.Script
 		public float rand( float start, float end )
 		{
 			// The float Range includes both ends.
-			return UnityEngine.Random.Range( start, end ); ;
+			return UnityEngine.Random.Range( start, end );
 		}
 	}
 
