@@ -739,10 +739,10 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var end = EndTime - (EndTime - nowTime);
+			var elapsed = EndTime - (EndTime - nowTime);
 
 			// A zero EndTime jumps straight to the end angle instead of dividing by zero.
-			var per = EndTime == 0f ? 1f : end / EndTime;
+			var per = EndTime == 0f ? 1f : elapsed / EndTime;
 
 			// Angles are already in radians here, because Initialize multiplies them by ToRadian.
 			var radR = (EndAngle - StartAngle) * per + StartAngle;
@@ -757,7 +757,7 @@ namespace DalraDor.Motion
 			// delta.z is used only for depth scaling. EndPosition.z never leaves 0, so the
 			// projection input is delta.z. EndScale tracks the scale already applied, starting at
 			// 1.
-			var end1 = GetProjectionScale(delta.z - EndPosition.z) - EndScale;
+			var scaleDelta = GetProjectionScale(delta.z - EndPosition.z) - EndScale;
 
 			// z is cleared so that depth changes scale only and never moves the target along z.
 			delta.z = 0f;
@@ -766,9 +766,9 @@ namespace DalraDor.Motion
 			EndPosition += pos;
 
 			// Only x and y of Scale receive the increment.
-			var scale = new Vector3(end1, end1, 0f);
+			var scale = new Vector3(scaleDelta, scaleDelta, 0f);
 			TargetStatus.Scale += scale;
-			EndScale += end1;
+			EndScale += scaleDelta;
 		}
 
 		/// <summary>
