@@ -71,21 +71,21 @@ namespace DalraDor.Motion
 				return false;
 			}
 
-			var swfMin = 0;
-			var swfMax = 0;
-			var swfVel = 0;
-			if (1 <= argc) { swfMin = this.CalculateParamIntAt(0, param[0]); }
-			if (2 <= argc) { swfMax = this.CalculateParamIntAt(0, param[1]); }
-			if (3 <= argc) { swfVel = this.CalculateParamIntAt(0, param[2]); }
+			var periodX = 0;
+			var periodY = 0;
+			var periodZ = 0;
+			if (1 <= argc) { periodX = this.CalculateParamIntAt(0, param[0]); }
+			if (2 <= argc) { periodY = this.CalculateParamIntAt(0, param[1]); }
+			if (3 <= argc) { periodZ = this.CalculateParamIntAt(0, param[2]); }
 
 			// Common multiple of the integer periods, taken before conversion. For example,
 			// periods 2, 3 and 4 give 12.
-			var totalChange = CsMotion.GetLcm(swfMin, swfMax);
-			totalChange = CsMotion.GetLcm(totalChange, swfVel);
-			this.loopTime = this.ConvertTime(totalChange);
-			this.RotTime.x = this.ConvertTime(swfMin);
-			this.RotTime.y = this.ConvertTime(swfMax);
-			this.RotTime.z = this.ConvertTime(swfVel);
+			var loopFrames = CsMotion.GetLcm(periodX, periodY);
+			loopFrames = CsMotion.GetLcm(loopFrames, periodZ);
+			this.loopTime = this.ConvertTime(loopFrames);
+			this.RotTime.x = this.ConvertTime(periodX);
+			this.RotTime.y = this.ConvertTime(periodY);
+			this.RotTime.z = this.ConvertTime(periodZ);
 
 			this.StartRotate = this.TargetStatus.Rotate;
 			this.EndRotate = Vector3.zero;
