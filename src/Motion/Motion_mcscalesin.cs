@@ -64,24 +64,24 @@ namespace DalraDor.Motion
 				this.Param[i].min = this.Param[i].max = 1.0f;
 			}
 
-			var swf = new int[3];
+			var periods = new int[3];
 			for (var i = 0; i < 3; i++)
 			{
-				swf[i] = 0;
+				periods[i] = 0;
 				if (i < param.Length)
 				{
-					swf[i] = this.CalculateParamIntAt(0, param[i]);
+					periods[i] = this.CalculateParamIntAt(0, param[i]);
 				}
 			}
 
 			// Common multiple of the integer periods, so wrapping at loopTime keeps every axis in
 			// phase.
-			var totalChange = CsMotion.GetLcm(swf[0], swf[1]);
-			totalChange = CsMotion.GetLcm(totalChange, swf[2]);
-			this.loopTime = this.ConvertTime(totalChange);
-			this.Param[0].time = this.ConvertTime(swf[0]);
-			this.Param[1].time = this.ConvertTime(swf[1]);
-			this.Param[2].time = this.ConvertTime(swf[2]);
+			var loopFrames = CsMotion.GetLcm(periods[0], periods[1]);
+			loopFrames = CsMotion.GetLcm(loopFrames, periods[2]);
+			this.loopTime = this.ConvertTime(loopFrames);
+			this.Param[0].time = this.ConvertTime(periods[0]);
+			this.Param[1].time = this.ConvertTime(periods[1]);
+			this.Param[2].time = this.ConvertTime(periods[2]);
 			for (var i = 0; i < 3; i++)
 			{
 				if (3 + i < param.Length)
