@@ -54,8 +54,6 @@ namespace DalraDor.Motion
 		/// <param name="param">コマンドで指定された動作パラメータ配列</param>
 		protected override bool Initialize(string[] param)
 		{
-			var cnt = param.Length;
-
 			var org = this.TargetStatus.Scale;
 			for (var i = 0; i < 3; i++)
 			{
