@@ -65,13 +65,13 @@ namespace DalraDor.Motion
                 i--;
 
             var t = nowTime - splineData[i].x[0];
-            var powT = t * t;
-            var finalT = t * t * t;
+            var t2 = t * t;
+            var t3 = t * t * t;
             var addRot = new Vector3
                 (
-                    splineData[i].y[0] + splineData[i].b[0] * t + splineData[i].c[0] * powT + splineData[i].d[0] * finalT,
-                    splineData[i].y[1] + splineData[i].b[1] * t + splineData[i].c[1] * powT + splineData[i].d[1] * finalT,
-                    splineData[i].y[2] + splineData[i].b[2] * t + splineData[i].c[2] * powT + splineData[i].d[2] * finalT
+                    splineData[i].y[0] + splineData[i].b[0] * t + splineData[i].c[0] * t2 + splineData[i].d[0] * t3,
+                    splineData[i].y[1] + splineData[i].b[1] * t + splineData[i].c[1] * t2 + splineData[i].d[1] * t3,
+                    splineData[i].y[2] + splineData[i].b[2] * t + splineData[i].c[2] * t2 + splineData[i].d[2] * t3
                 );
             // EndRotate holds the total this motion has added so far. Adding only the difference
             // keeps changes other code makes to Rotate.
