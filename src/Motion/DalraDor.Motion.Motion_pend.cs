@@ -66,10 +66,10 @@ namespace DalraDor.Motion
 		{
 			// This is the swing period handed to TriWave. For example, EndTime 2 s with Repeat 4
 			// gives 2 * 2 / 4 = 1.0.
-			float nextTime = EndTime * 2.0f / Repeat;
+			float period = EndTime * 2.0f / Repeat;
 			// TriWave's result is scaled by π/2 and then passed through sine, so each axis of
 			// Rotate acts as the swing amplitude.
-			float w = TriWave ( nowTime , nextTime ) * ( Mathf.PI * 0.5f );
+			float w = TriWave ( nowTime , period ) * ( Mathf.PI * 0.5f );
 			Vector3 tmp = Rotate;
 
 			tmp.x *= Mathf.Sin ( w );
@@ -77,10 +77,10 @@ namespace DalraDor.Motion
 			tmp.z *= Mathf.Sin ( w );
 			// EndRotate holds the rotation this motion has added so far. Only the change since the
 			// last call is applied, so rotation set by other sources on the same status is kept.
-			Vector3 diffPos = tmp - EndRotate;
+			Vector3 diffRot = tmp - EndRotate;
 
-			TargetStatus.Rotate += diffPos;
-			EndRotate += diffPos;
+			TargetStatus.Rotate += diffRot;
+			EndRotate += diffRot;
 		}
 
 		#endregion
