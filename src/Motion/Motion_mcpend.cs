@@ -42,8 +42,8 @@ namespace DalraDor.Motion
 			var reptime = this.EndTime * 2f / this.Repeat;
 			// The triangle value is scaled by π/2 before Sin, so it sets the angle fed to the
 			// sine.
-			var time = CsMotion.TriWave(nowTime, reptime) * (Mathf.PI / 2f);
-			var diff = this.Rotate * Mathf.Sin(time) - this.EndRotate;
+			var angle = CsMotion.TriWave(nowTime, reptime) * (Mathf.PI / 2f);
+			var diff = this.Rotate * Mathf.Sin(angle) - this.EndRotate;
 
 			this.TargetStatus.Rotate += diff;
 			this.EndRotate = this.EndRotate + diff;
