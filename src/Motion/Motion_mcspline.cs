@@ -33,13 +33,13 @@ namespace DalraDor.Motion
 		/// <remarks>1 frameに1度on updateから呼び出される.</remarks>
 		protected override void Lerp(float nowTime)
 		{
-			var argc = this.splineData.Length;
+			var knotCount = this.splineData.Length;
 			// After the first pass, time is held in [m, 2m), where m is the time of the middle
-			// knot (argc - 1) / 2. For example, 5 knots use knot 2.
+			// knot (knotCount - 1) / 2. For example, 5 knots use knot 2.
 			if (this.EndTime <= nowTime)
 			{
-				nowTime = CsMotion.Modulo(nowTime, this.splineData[(argc - 1) / 2].x[0]);
-				nowTime += this.splineData[(argc - 1) / 2].x[0];
+				nowTime = CsMotion.Modulo(nowTime, this.splineData[(knotCount - 1) / 2].x[0]);
+				nowTime += this.splineData[(knotCount - 1) / 2].x[0];
 			}
 
 			var index = 0;
