@@ -379,12 +379,12 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
+			var per = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			// 1.5707964f = ToRadian(90)
 			var start = Mathf.PI / 2f;
 			var end = 0f;
-			var value = Mathf.Lerp(start, end, cs);
+			var value = Mathf.Lerp(start, end, per);
 			var pos = new Vector3();
 			// This gives a curve from 0 to 1 that starts fast and eases out. At half time the
 			// angle is π/4, so x = cos(π/4) ≈ 0.707 of DeltaPosition.x.
@@ -393,7 +393,7 @@ namespace DalraDor.Motion
 			// 4.712389f = ToRadian(270)
 			start = Mathf.PI;
 			end = Mathf.PI * 3f / 2f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			// sin runs from 0 to -1 and is negated, so y follows the same curve as x. At half time
 			// y ≈ 0.707 of DeltaPosition.y.
 			pos.y = -(Mathf.Sin(value) - Mathf.Sin(start)) * DeltaPosition.y;
@@ -401,7 +401,7 @@ namespace DalraDor.Motion
 			// 1.5707964f = ToRadian(90)
 			start = Mathf.PI / 2f;
 			end = 0f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.z = (Mathf.Cos(value) - Mathf.Cos(start)) * DeltaPosition.z;
 
 			// EndPosition holds the offset this motion has already added. Only the change since
@@ -502,11 +502,11 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
+			var per = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			var start = Mathf.PI;
 			var end = Mathf.PI / 2f;
-			var value = Mathf.Lerp(start, end, cs);
+			var value = Mathf.Lerp(start, end, per);
 			var pos = new Vector3();
 			// cos runs from -1 to 0, and subtracting cos(π) shifts this to 0 to 1, starting slow.
 			// At half time the angle is 3π/4, so x ≈ 0.293 of DeltaPosition.x.
@@ -514,13 +514,13 @@ namespace DalraDor.Motion
 
 			start = Mathf.PI / 2f;
 			end = Mathf.PI;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			// This is 1 - sin, which runs from 0 to 1 along the same slow-start curve as x.
 			pos.y = -(Mathf.Sin(value) - Mathf.Sin(start)) * DeltaPosition.y;
 
 			start = Mathf.PI;
 			end = Mathf.PI / 2f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.z = (Mathf.Cos(value) - Mathf.Cos(start)) * DeltaPosition.z;
 
 			var delta = pos - EndPosition;
@@ -601,11 +601,11 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
+			var per = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			var start = Mathf.PI;
 			var end = 0f;
-			var value = Mathf.Lerp(start, end, cs);
+			var value = Mathf.Lerp(start, end, per);
 			var pos = new Vector3();
 			// cos runs from -1 to 1, and after the shift and the 0.5 factor this runs from 0 to 1.
 			// At half time the angle is π/2, so x = 0.5 of DeltaPosition.x, with slow ends and a
@@ -614,14 +614,14 @@ namespace DalraDor.Motion
 
 			start = Mathf.PI / 2f;
 			end = Mathf.PI * 3f / 2f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			// This is 1 - sin over π/2 to 3π/2, which spans 0 to 2, and the 0.5 factor brings it
 			// back to 0 to 1.
 			pos.y = -(Mathf.Sin(value) - Mathf.Sin(start)) * DeltaPosition.y * 0.5f;
 
 			start = Mathf.PI;
 			end = 0f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.z = (Mathf.Cos(value) - Mathf.Cos(start)) * DeltaPosition.z * 0.5f;
 
 			var delta = pos - EndPosition;
@@ -882,12 +882,12 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
+			var per = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			// 1.5707964f = ToRadian(90)
 			var start = Mathf.PI / 2f;
 			var end = 0f;
-			var value = Mathf.Lerp(start, end, cs);
+			var value = Mathf.Lerp(start, end, per);
 			var pos = new Vector3();
 			// This uses the same fast-start curve as the move version. At half time x ≈ 0.707 of
 			// DeltaRotate.x.
@@ -896,13 +896,13 @@ namespace DalraDor.Motion
 			// 4.712389f = ToRadian(270)
 			start = Mathf.PI;
 			end = Mathf.PI * 3f / 2f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.y = -(Mathf.Sin(value) - Mathf.Sin(start)) * DeltaRotate.y;
 
 			// 1.5707964f = ToRadian(90)
 			start = Mathf.PI / 2f;
 			end = 0f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.z = (Mathf.Cos(value) - Mathf.Cos(start)) * DeltaRotate.z;
 
 			// EndRotate holds the rotation this motion has already added, so each frame adds only
@@ -961,11 +961,11 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
+			var per = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			var start = Mathf.PI;
 			var end = Mathf.PI / 2f;
-			var value = Mathf.Lerp(start, end, cs);
+			var value = Mathf.Lerp(start, end, per);
 			var pos = new Vector3();
 			// This uses the same slow-start curve as the move version. At half time x ≈ 0.293 of
 			// DeltaRotate.x.
@@ -973,12 +973,12 @@ namespace DalraDor.Motion
 
 			start = Mathf.PI / 2f;
 			end = Mathf.PI;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.y = -(Mathf.Sin(value) - Mathf.Sin(start)) * DeltaRotate.y;
 
 			start = Mathf.PI;
 			end = Mathf.PI / 2f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.z = (Mathf.Cos(value) - Mathf.Cos(start)) * DeltaRotate.z;
 
 			var delta = pos - EndRotate;
@@ -1031,11 +1031,11 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
+			var per = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			var start = Mathf.PI;
 			var end = 0f;
-			var value = Mathf.Lerp(start, end, cs);
+			var value = Mathf.Lerp(start, end, per);
 			var pos = new Vector3();
 			// This uses the same slow-start, slow-end curve as the move version. At half time x =
 			// 0.5 of DeltaRotate.x.
@@ -1043,12 +1043,12 @@ namespace DalraDor.Motion
 
 			start = Mathf.PI / 2f;
 			end = Mathf.PI * 3f / 2f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.y = -(Mathf.Sin(value) - Mathf.Sin(start)) * DeltaRotate.y * 0.5f;
 
 			start = Mathf.PI;
 			end = 0f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.z = (Mathf.Cos(value) - Mathf.Cos(start)) * DeltaRotate.z * 0.5f;
 
 			var delta = pos - EndRotate;

@@ -21,12 +21,12 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
+			var per = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			// 1.5707964f = ToRadian(90)
 			var start = Mathf.PI / 2f;
 			var end = 0f;
-			var value = Mathf.Lerp(start, end, cs);
+			var value = Mathf.Lerp(start, end, per);
 			var pos = new Vector3();
 			// This uses the same fast-start curve as the move and arot versions. At half time x ≈ 0.707 of
 			// DeltaScale.x.
@@ -35,13 +35,13 @@ namespace DalraDor.Motion
 			// 4.712389f = ToRadian(270)
 			start = Mathf.PI;
 			end = Mathf.PI * 3f / 2f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.y = -(Mathf.Sin(value) - Mathf.Sin(start)) * DeltaScale.y;
 
 			// 1.5707964f = ToRadian(90)
 			start = Mathf.PI / 2f;
 			end = 0f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.z = (Mathf.Cos(value) - Mathf.Cos(start)) * DeltaScale.z;
 
 			// EndScale holds the scale this motion has already added, so each frame adds only

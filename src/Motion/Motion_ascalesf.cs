@@ -21,11 +21,11 @@ namespace DalraDor.Motion
 
 		protected override void Lerp(float nowTime)
 		{
-			var cs = EndTime == 0f ? 1f : nowTime / EndTime;
+			var per = EndTime == 0f ? 1f : nowTime / EndTime;
 
 			var start = Mathf.PI;
 			var end = Mathf.PI / 2f;
-			var value = Mathf.Lerp(start, end, cs);
+			var value = Mathf.Lerp(start, end, per);
 			var pos = new Vector3();
 			// This uses the same slow-start curve as the move and arot versions. At half time x ≈ 0.293 of
 			// DeltaScale.x.
@@ -33,12 +33,12 @@ namespace DalraDor.Motion
 
 			start = Mathf.PI / 2f;
 			end = Mathf.PI;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.y = -(Mathf.Sin(value) - Mathf.Sin(start)) * DeltaScale.y;
 
 			start = Mathf.PI;
 			end = Mathf.PI / 2f;
-			value = Mathf.Lerp(start, end, cs);
+			value = Mathf.Lerp(start, end, per);
 			pos.z = (Mathf.Cos(value) - Mathf.Cos(start)) * DeltaScale.z;
 
 			var delta = pos - EndScale;
