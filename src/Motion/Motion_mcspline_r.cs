@@ -36,14 +36,14 @@ namespace DalraDor.Motion
         /// </summary>
         protected override void Lerp(float nowTime)
         {
-            var max = splineData.Length;
+            var knotCount = splineData.Length;
             // Past the end, time wraps by the middle knot's time and then shifts up by it, so
             // looping replays from that knot instead of from the start. With 5 knots the middle
             // index is (5-1)/2 = 2.
             if (nowTime >= EndTime)
             {
-                nowTime = Modulo(nowTime, splineData[(max - 1) / 2].x[0]);
-                nowTime += splineData[(max - 1) / 2].x[0];
+                nowTime = Modulo(nowTime, splineData[(knotCount - 1) / 2].x[0]);
+                nowTime += splineData[(knotCount - 1) / 2].x[0];
             }
 
             var i = 0;

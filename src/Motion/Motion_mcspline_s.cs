@@ -35,13 +35,13 @@ namespace DalraDor.Motion
         /// </summary>
         protected override void Lerp(float nowTime)
         {
-            var max = splineData.Length;
-            // Wrapping uses the middle knot, index (max-1)/2, as both the period and the offset,
+            var knotCount = splineData.Length;
+            // Wrapping uses the middle knot, index (knotCount-1)/2, as both the period and the offset,
             // so later loops start from that knot.
             if (nowTime >= EndTime)
             {
-                nowTime = Modulo(nowTime, splineData[(max - 1) / 2].x[0]);
-                nowTime += splineData[(max - 1) / 2].x[0];
+                nowTime = Modulo(nowTime, splineData[(knotCount - 1) / 2].x[0]);
+                nowTime += splineData[(knotCount - 1) / 2].x[0];
             }
 
             var i = 0;
