@@ -1101,9 +1101,9 @@ namespace DalraDor.Module.FeScript
 		public WaitStatus Command_setconf(FeScriptPlayer fesCommand, List<FeScriptObject> objects, CommandParam param)
 		{
 			if (param.Length < 3) return emptyWaitStatus;
-			// Despite its name, argument 1 is the value to apply. Non-zero means true for the flag
+			// Argument 1 is the value to apply. Non-zero means true for the flag
 			// settings.
-			int outputNo = param.GetInt(1);
+			int value = param.GetInt(1);
 			string type = param.GetString(2);
 
 			var config = ConfigData.Instance;
@@ -1118,55 +1118,55 @@ namespace DalraDor.Module.FeScript
 					// The cast to uint makes the shift logical, so a packed color that read as
 					// negative still yields its top byte. For -939524096 the uint is 3355443200,
 					// and shifting right by 24 gives 200.
-					uint colorAlpha = (uint)outputNo >> 24;
+					uint colorAlpha = (uint)value >> 24;
 					config.Text.MessageWindowAlpha = (int)colorAlpha;
 					break;
 
 				case "messpd":
-					config.Text.MessageScrollSpeed = outputNo;
+					config.Text.MessageScrollSpeed = value;
 					break;
 
 				case "autospd":
-					config.Text.AutoModeSpeed = outputNo;
+					config.Text.AutoModeSpeed = value;
 					break;
 				case "contvoice":
-					config.Text.StopPcmNextMessage = outputNo == 0 ? true : false;
+					config.Text.StopPcmNextMessage = value == 0 ? true : false;
 					break;
 
 				case "fullskip":
-					config.Text.EnableSkipUnreadMessage = outputNo == 0 ? false : true;
+					config.Text.EnableSkipUnreadMessage = value == 0 ? false : true;
 					break;
 
 				case "stillread":
-					config.Text.SkipScrollReadMessage = outputNo == 0 ? false : true;
+					config.Text.SkipScrollReadMessage = value == 0 ? false : true;
 					break;
 
 				case "contauto":
-					config.Text.ContinueAutoAfterSelected = outputNo == 0 ? false : true;
+					config.Text.ContinueAutoAfterSelected = value == 0 ? false : true;
 					break;
 
 				case "contskip":
-					config.Text.ContinueSkipAfterSelected = outputNo == 0 ? false : true;
+					config.Text.ContinueSkipAfterSelected = value == 0 ? false : true;
 					break;
 
 				case "waitpcm":
-					config.Text.WaitPcmAtAuto = outputNo == 0 ? false : true;
+					config.Text.WaitPcmAtAuto = value == 0 ? false : true;
 					break;
 
 				case "autocur":
-					config.Effect.CursorAutoMove = outputNo == 0 ? false : true;
+					config.Effect.CursorAutoMove = value == 0 ? false : true;
 					break;
 
 				case "autodel":
-					config.Effect.CursorAutoHide = outputNo == 0 ? false : true;
+					config.Effect.CursorAutoHide = value == 0 ? false : true;
 					break;
 
 				case "dorama":
-					config.Effect.EnableDramaticMode = outputNo == 0 ? false : true;
+					config.Effect.EnableDramaticMode = value == 0 ? false : true;
 					break;
 
 				case "effcut":
-					config.Effect.SkipScreenEffect = outputNo == 0 ? false : true;
+					config.Effect.SkipScreenEffect = value == 0 ? false : true;
 					break;
 			}
 
@@ -2080,7 +2080,7 @@ namespace DalraDor.Module.FeScript
 		public WaitStatus Command_setsndconfex(FeScriptPlayer fesCommand, List<FeScriptObject> objects, CommandParam param)
 		{
 			if (param.Length < 3) return emptyWaitStatus;
-			int outputNo = param.GetInt(1);
+			int value = param.GetInt(1);
 			string type = param.GetString(2);
 
 			var sound = ConfigData.Instance.Sound;
@@ -2091,20 +2091,20 @@ namespace DalraDor.Module.FeScript
 					if (param.Length < 4) break;
 					string targetVolume = param.GetString(3);
 					// Script values are percentages, so 75 is stored as 0.75.
-					sound.SetVolume(targetVolume, (float)outputNo / 100);
+					sound.SetVolume(targetVolume, (float)value / 100);
 					break;
 
 				case "play":
 				case "sysplay":
 					if (param.Length < 4) break;
 					string soundPlay = param.GetString(3);
-					sound.SetPlay(soundPlay, outputNo == 0 ? false : true);
+					sound.SetPlay(soundPlay, value == 0 ? false : true);
 					break;
 
 				case "mute":
 					if (param.Length < 4) break;
 					string soundMute = param.GetString(3);
-					sound.SetMute(soundMute, outputNo == 0 ? false : true);
+					sound.SetMute(soundMute, value == 0 ? false : true);
 					break;
 
 				case "voicebgm": // BGMによるボイス音量の下げ幅
@@ -2115,7 +2115,7 @@ namespace DalraDor.Module.FeScript
 					// of 0.8 and a value of 40, the ratio is 0.5, and reading it back gives 0.8 *
 					// 0.5 * 100 = 40. At volume 0 no ratio gives that number, and the ratio is kept.
 					if (sound.GetVolume(voiceBgm) == 0) break;
-					float targetVolume2 = ((float)outputNo / 100) / sound.GetVolume(voiceBgm);
+					float targetVolume2 = ((float)value / 100) / sound.GetVolume(voiceBgm);
 					sound.SetVoicePlayingRatio(voiceBgm, targetVolume2);
 					break;
 
@@ -2126,7 +2126,7 @@ namespace DalraDor.Module.FeScript
 					{
 						targetVolumeId[i] = param.GetInt(i + 3);
 					}
-					sound.SetVolume(targetVolumeId, (float)outputNo / 100);
+					sound.SetVolume(targetVolumeId, (float)value / 100);
 					break;
 
 				case "play_id":
@@ -2137,7 +2137,7 @@ namespace DalraDor.Module.FeScript
 					{
 						playId[i] = param.GetInt(i + 3);
 					}
-					sound.SetPlay(playId, outputNo == 0 ? false : true);
+					sound.SetPlay(playId, value == 0 ? false : true);
 					break;
 
 				case "mute_id":
@@ -2147,7 +2147,7 @@ namespace DalraDor.Module.FeScript
 					{
 						muteId[i] = param.GetInt(i + 3);
 					}
-					sound.SetMute(muteId, outputNo == 0 ? false : true);
+					sound.SetMute(muteId, value == 0 ? false : true);
 					break;
 
 				case "reset":
