@@ -2115,8 +2115,8 @@ namespace DalraDor.Module.FeScript
 					// of 0.8 and a value of 40, the ratio is 0.5, and reading it back gives 0.8 *
 					// 0.5 * 100 = 40. At volume 0 no ratio gives that number, and the ratio is kept.
 					if (sound.GetVolume(voiceBgm) == 0) break;
-					float targetVolume2 = ((float)value / 100) / sound.GetVolume(voiceBgm);
-					sound.SetVoicePlayingRatio(voiceBgm, targetVolume2);
+					float ratio = ((float)value / 100) / sound.GetVolume(voiceBgm);
+					sound.SetVoicePlayingRatio(voiceBgm, ratio);
 					break;
 
 				case "volume_id":
