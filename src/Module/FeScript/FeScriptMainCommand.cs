@@ -806,16 +806,16 @@ namespace DalraDor.Module.FeScript
 			{
 				int begin = param.GetInt(1, 0);
 				int end = param.GetInt(2, 0);
-				int hoge = param.GetInt(3, 0);
+				int firstValue = param.GetInt(3, 0);
 
-				// The variables from begin to end - 1 receive a shuffled run of hoge, hoge + 1 and
-				// so on. For example, begin 10, end 13 and hoge 1 put 1, 2 and 3 into variables 10
-				// to 12 in random order. end must be greater than begin.
+				// The variables from begin to end - 1 receive a shuffled run of firstValue,
+				// firstValue + 1 and so on. For example, begin 10, end 13 and firstValue 1 put 1, 2
+				// and 3 into variables 10 to 12 in random order. end must be greater than begin.
 				int count = end - begin;
 				int[] table = new int[count];
 				for(int i = 0; i < count; i++)
 				{
-					table[i] = i + hoge;
+					table[i] = i + firstValue;
 				}
 				// 1000 random pair swaps give the shuffle. It is not a uniform permutation, and
 				// every value still appears exactly once.
