@@ -1531,17 +1531,17 @@ namespace DalraDor.Module.FeScript
 					// If an argument is absent, the defaults are 30 frames and 45000. If an
 					// argument is present but does not parse, the fallbacks are 30 and 10.
 					float frame = 30;
-					float second = 45000;
+					float priority = 45000;
 					if (param.Length >= 2)
 					{
 						frame = param.GetInt(1, 30);
 					}
 					if (param.Length >= 3)
 					{
-						second = param.GetInt(2, 10);
+						priority = param.GetInt(2, 10);
 					}
 					obj.SetFrame(frame);
-					obj.Start(second);
+					obj.Start(priority);
 				}
 			}
 
@@ -1561,7 +1561,7 @@ namespace DalraDor.Module.FeScript
 					// This uses the same defaults as rdraw, shifted by one argument because
 					// argument 1 is the wipe graphic.
 					float frame = 30;
-					float second = 45000;
+					float priority = 45000;
 
 					string wipeGraphic = null;
 					if (param.Length >= 2)
@@ -1575,10 +1575,10 @@ namespace DalraDor.Module.FeScript
 					}
 					if (param.Length >= 4)
 					{
-						second = param.GetInt(3, 10);
+						priority = param.GetInt(3, 10);
 					}
 					obj.SetFrame(frame);
-					obj.Start(second, wipeGraphic);
+					obj.Start(priority, wipeGraphic);
 				}
 			}
 			return emptyWaitStatus;
