@@ -76,8 +76,7 @@ namespace DalraDor.Module.FeScript
             base.SetInitializeParam(head, param);
             for (int i = 0; i < head.Count && i < param.Count; i++)
             {
-                InitializeHead h = head[i];
-                switch (h)
+                switch (head[i])
                 {
                     case InitializeHead.ENABLE:
                         IsEnable = param[i].paramBool;

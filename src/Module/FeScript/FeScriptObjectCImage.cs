@@ -91,8 +91,7 @@ namespace DalraDor.Module.FeScript
             // Stops at the shorter list, so heads without a matching param are ignored.
             for (int i = 0; i < head.Count && i < param.Count; i++)
             {
-                InitializeHead h = head[i];
-                switch (h)
+                switch (head[i])
                 {
                     case InitializeHead.POSISION:
                         Status.Position = param[i].paramVector2;

@@ -203,8 +203,7 @@ namespace DalraDor.Module.FeScript
             {
                 int id = kvp.Key;
                 var P = kvp.Value;
-                var pt = P.type;
-                switch (pt)
+                switch (P.type)
                 {
                     case PanelType.NORMAL:
                         {
@@ -260,8 +259,7 @@ namespace DalraDor.Module.FeScript
                             string str_buff = "";
                             int buff = 0;
                             bool flg = false;
-                            var stype = P.stype;
-                            switch (stype)
+                            switch (P.stype)
                             {
                                 case SavePanelType.FLAG:
                                     {
