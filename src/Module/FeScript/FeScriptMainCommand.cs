@@ -2448,8 +2448,7 @@ namespace DalraDor.Module.FeScript
 							args = new string[length];
 							for (int i = 0; i < length; i++)
 							{
-								string temp = GlobalData.Instance.stringVariable.GetVariable(startInt + i);
-								args[i] = temp;
+								args[i] = GlobalData.Instance.stringVariable.GetVariable(startInt + i);
 							}
 						}
 

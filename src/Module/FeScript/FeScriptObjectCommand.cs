@@ -18,8 +18,6 @@ namespace DalraDor.Module.FeScript
 		{
 			base._Initialize();
 
-			FeScriptObjectCommand _this = this;
-
 			// Maps each subcommand name to its handler. Dictionary.Add throws on a duplicate key,
 			// so each name may appear only once in this table.
 			Dictionary<string,FeScriptCommandDelegate> table = new Dictionary<string, FeScriptCommandDelegate>();
@@ -218,7 +216,7 @@ namespace DalraDor.Module.FeScript
 
 			table.Add("userimage", SubCommand_userimage);
 
-			_this.FeScriptCommands = table;
+			FeScriptCommands = table;
 		}
 
 		public WaitStatus SubCommand_Motion(FeScriptPlayer fesCommand, List<FeScriptObject> objects, CommandParam param)
