@@ -221,7 +221,7 @@ namespace DalraDor.Module.FeScript
                     FeScriptObjectPlane FePl = Plane as FeScriptObjectPlane;
                     if (FePl != null)
                     {
-                        CsPlane csPl = FePl.GetPlane() as CsPlane;
+                        CsPlane csPl = FePl.GetPlane();
                         if (csPl != null)
                         {
                             csGraphic.SetLinkPlane(csPl);

@@ -170,7 +170,7 @@ namespace DalraDor.Module.FeScript
                     var parent = GetAttachPlane() as FeScriptObjectPlane;
                     if ( parent != null )
                     {
-                        var plane = parent.GetPlane() as CsPlane;
+                        var plane = parent.GetPlane();
                         if ( plane != null )
                         {
                             plane.Invalidate();
