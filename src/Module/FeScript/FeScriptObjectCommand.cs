@@ -831,11 +831,11 @@ namespace DalraDor.Module.FeScript
 					break;
 				case FeScriptObjectPanel.PanelType.IMAGEOBJ:
 					string _panelObject;
-					int _panelSaveCount;
+					int _panelObjectDim;
 					string panelObjectName = param.GetString(3);
-					fesCommand.objectManager.GetObjectName(panelObjectName, out _panelObject, out _panelSaveCount);
+					fesCommand.objectManager.GetObjectName(panelObjectName, out _panelObject, out _panelObjectDim);
 					prop.obj = _panelObject;
-					prop.dim = _panelSaveCount;
+					prop.dim = _panelObjectDim;
 					break;
 				case FeScriptObjectPanel.PanelType.STRING:
 					prop.line = 1;
@@ -876,11 +876,11 @@ namespace DalraDor.Module.FeScript
 					break;
 				case FeScriptObjectPanel.PanelType.NUMBER_O:
 					string _panelObject2;
-					int _panelSaveCount2;
+					int _panelObjectDim2;
 					string panelObjectName2 = param.GetString(3);
-					fesCommand.objectManager.GetObjectName(panelObjectName2, out _panelObject2, out _panelSaveCount2);
+					fesCommand.objectManager.GetObjectName(panelObjectName2, out _panelObject2, out _panelObjectDim2);
 					prop.obj = _panelObject2;
-					prop.dim = _panelSaveCount2;
+					prop.dim = _panelObjectDim2;
 					FeScriptObjectSavePanel.GetPTypeParam(param.GetString(4), ref prop);
 					break;
 			}
