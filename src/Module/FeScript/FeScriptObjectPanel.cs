@@ -419,27 +419,27 @@ namespace DalraDor.Module.FeScript
 
             // 文字列描画オブジェクトを生成してプロパティに登録
             string objName = MakeChildObjectName( id );
-            var str2 = objectManager.GetObject( objName, 0 ) as FeScriptObjectString;
-            if ( str2 == null )
+            var objstr = objectManager.GetObject( objName, 0 ) as FeScriptObjectString;
+            if ( objstr == null )
             {
                 // 新規で生成
                 objectManager.CreateObject( FeScriptObject.ObjectType.STRING, objName, 1 );
-                str2 = objectManager.GetObject( objName, 0 ) as FeScriptObjectString;
-                if ( str2 == null ) return false;
-                str2.Priority = zindex - GetOrgPriority( id ) / 10f;
-                str2.Initialize();
-                str2.SetPriority( str2.Priority );
-                prop.objstr = str2;
+                objstr = objectManager.GetObject( objName, 0 ) as FeScriptObjectString;
+                if ( objstr == null ) return false;
+                objstr.Priority = zindex - GetOrgPriority( id ) / 10f;
+                objstr.Initialize();
+                objstr.SetPriority( objstr.Priority );
+                prop.objstr = objstr;
                 prop.boundingbox = GetChildBoundingBox( id );
 
                 // The text object is parented to the plane, not to the panel.
-                str2.SetParentObject( Plane );
-                str2.SetMargin( 0, 0, 0, 0 );
-                str2.EnableRubi( false );
+                objstr.SetParentObject( Plane );
+                objstr.SetMargin( 0, 0, 0, 0 );
+                objstr.EnableRubi( false );
             }
             else
             {
-                str2.Clear();
+                objstr.Clear();
             }
 
             // パラメータから描画矩形を計算
@@ -447,18 +447,18 @@ namespace DalraDor.Module.FeScript
             // The resolution offset is subtracted on x but added on y.
             orgpos.x = -orgpos.x + csGraphic.Status.Position.x + prop.boundingbox.xMin;
             orgpos.y = orgpos.y + csGraphic.Status.Position.y + prop.boundingbox.yMin;
-            str2.SetPosition( orgpos );
-            str2.SetFontSize( prop.strsize );
+            objstr.SetPosition( orgpos );
+            objstr.SetFontSize( prop.strsize );
             Rect bbx = prop.boundingbox;
             // The position is already set, so the text area keeps only the box size.
             bbx.position = Vector2.zero;
-            str2.SetTextArea( bbx );
-            str2.SetText( str );
-            str2.Draw();
-            str2.SkipScroll();
-            str2.SetFeed( prop.line, prop.line_h );
-            str2.Status.IsDisplay = listDisp.Contains( id );
-            str2.ApplyStatus();
+            objstr.SetTextArea( bbx );
+            objstr.SetText( str );
+            objstr.Draw();
+            objstr.SkipScroll();
+            objstr.SetFeed( prop.line, prop.line_h );
+            objstr.Status.IsDisplay = listDisp.Contains( id );
+            objstr.ApplyStatus();
 
             return true;
         }
