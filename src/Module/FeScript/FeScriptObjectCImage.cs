@@ -190,8 +190,7 @@ namespace DalraDor.Module.FeScript
                 var atx = GetAtx();
                 if (atx != null)
                 {
-                    var anc = atx.AtxImageGameObject.anchor;
-                    Status.Anchor = anc;
+                    Status.Anchor = atx.AtxImageGameObject.anchor;
                 }
             }
             isAttachParent = false;//現状常にプレーンに対して描画

@@ -129,8 +129,7 @@ namespace DalraDor.Module.FeScript
                 // Scene objects take their anchor from the image's own offset.
                 if ( baseType == BaseType.Scene && cg.AtxImageGameObject != null )
                 {
-                    Vector3 offset = cg.AtxImageGameObject.imageOffset;
-                    Status.Anchor = offset;
+                    Status.Anchor = cg.AtxImageGameObject.imageOffset;
                 }
 
                 if ( csGraphic != null )

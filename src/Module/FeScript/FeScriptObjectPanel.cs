@@ -250,9 +250,8 @@ namespace DalraDor.Module.FeScript
 
                 iimg.SetParentObject( this );
                 iimg.SetPlane( Plane );
-                Vector3 pos = Status.Position;
                 // 親オブジェクトの座標は所属プレーンに対して適用されている
-                iimg.Status.Position = pos;
+                iimg.Status.Position = Status.Position;
                 iimg.Priority = GetPriority( id );
                 iimg.SetPriority();
                 iimg.Status.IsDisplay = listDisp.Contains( id );
