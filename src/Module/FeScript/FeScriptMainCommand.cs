@@ -1710,8 +1710,7 @@ namespace DalraDor.Module.FeScript
 		{
 			if (param.Length >= 2)
 			{
-				string input = param.GetString(1);
-				Debug.Log(input);
+				Debug.Log(param.GetString(1));
 			}
 			return emptyWaitStatus;
 		}

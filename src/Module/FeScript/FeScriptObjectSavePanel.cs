@@ -241,8 +241,7 @@ namespace DalraDor.Module.FeScript
                             pos.z = GetOrgPriority(id);
                             // A plain IMAGE thumbnail uses offsets 0,0. IMAGE_SCALE passes dx, dy
                             // instead.
-                            var csgb = saveData.GetThumbnail(0, 0);
-                            SetProp_Image(id, csgb, true);
+                            SetProp_Image(id, saveData.GetThumbnail(0, 0), true);
                         }
                         break;
 
@@ -371,8 +370,7 @@ namespace DalraDor.Module.FeScript
                                         pos.z = GetOrgPriority(id);
 
                                         //セーブデータからサムネイル用のイメージを取得
-                                        var csgb = saveData.GetThumbnail(P.dx, P.dy);
-                                        SetProp_Image(id, csgb, true);
+                                        SetProp_Image(id, saveData.GetThumbnail(P.dx, P.dy), true);
                                     }
                                     break;
 
