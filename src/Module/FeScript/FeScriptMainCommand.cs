@@ -806,16 +806,16 @@ namespace DalraDor.Module.FeScript
 			{
 				int begin = param.GetInt(1, 0);
 				int end = param.GetInt(2, 0);
-				int hoge = param.GetInt(3, 0);
+				int firstValue = param.GetInt(3, 0);
 
-				// The variables from begin to end - 1 receive a shuffled run of hoge, hoge + 1 and
-				// so on. For example, begin 10, end 13 and hoge 1 put 1, 2 and 3 into variables 10
-				// to 12 in random order. end must be greater than begin.
+				// The variables from begin to end - 1 receive a shuffled run of firstValue,
+				// firstValue + 1 and so on. For example, begin 10, end 13 and firstValue 1 put 1, 2
+				// and 3 into variables 10 to 12 in random order. end must be greater than begin.
 				int count = end - begin;
 				int[] table = new int[count];
 				for(int i = 0; i < count; i++)
 				{
-					table[i] = i + hoge;
+					table[i] = i + firstValue;
 				}
 				// 1000 random pair swaps give the shuffle. It is not a uniform permutation, and
 				// every value still appears exactly once.
@@ -1101,9 +1101,9 @@ namespace DalraDor.Module.FeScript
 		public WaitStatus Command_setconf(FeScriptPlayer fesCommand, List<FeScriptObject> objects, CommandParam param)
 		{
 			if (param.Length < 3) return emptyWaitStatus;
-			// Despite its name, argument 1 is the value to apply. Non-zero means true for the flag
+			// Argument 1 is the value to apply. Non-zero means true for the flag
 			// settings.
-			int outputNo = param.GetInt(1);
+			int value = param.GetInt(1);
 			string type = param.GetString(2);
 
 			var config = ConfigData.Instance;
@@ -1118,55 +1118,55 @@ namespace DalraDor.Module.FeScript
 					// The cast to uint makes the shift logical, so a packed color that read as
 					// negative still yields its top byte. For -939524096 the uint is 3355443200,
 					// and shifting right by 24 gives 200.
-					uint colorAlpha = (uint)outputNo >> 24;
+					uint colorAlpha = (uint)value >> 24;
 					config.Text.MessageWindowAlpha = (int)colorAlpha;
 					break;
 
 				case "messpd":
-					config.Text.MessageScrollSpeed = outputNo;
+					config.Text.MessageScrollSpeed = value;
 					break;
 
 				case "autospd":
-					config.Text.AutoModeSpeed = outputNo;
+					config.Text.AutoModeSpeed = value;
 					break;
 				case "contvoice":
-					config.Text.StopPcmNextMessage = outputNo == 0 ? true : false;
+					config.Text.StopPcmNextMessage = value == 0 ? true : false;
 					break;
 
 				case "fullskip":
-					config.Text.EnableSkipUnreadMessage = outputNo == 0 ? false : true;
+					config.Text.EnableSkipUnreadMessage = value == 0 ? false : true;
 					break;
 
 				case "stillread":
-					config.Text.SkipScrollReadMessage = outputNo == 0 ? false : true;
+					config.Text.SkipScrollReadMessage = value == 0 ? false : true;
 					break;
 
 				case "contauto":
-					config.Text.ContinueAutoAfterSelected = outputNo == 0 ? false : true;
+					config.Text.ContinueAutoAfterSelected = value == 0 ? false : true;
 					break;
 
 				case "contskip":
-					config.Text.ContinueSkipAfterSelected = outputNo == 0 ? false : true;
+					config.Text.ContinueSkipAfterSelected = value == 0 ? false : true;
 					break;
 
 				case "waitpcm":
-					config.Text.WaitPcmAtAuto = outputNo == 0 ? false : true;
+					config.Text.WaitPcmAtAuto = value == 0 ? false : true;
 					break;
 
 				case "autocur":
-					config.Effect.CursorAutoMove = outputNo == 0 ? false : true;
+					config.Effect.CursorAutoMove = value == 0 ? false : true;
 					break;
 
 				case "autodel":
-					config.Effect.CursorAutoHide = outputNo == 0 ? false : true;
+					config.Effect.CursorAutoHide = value == 0 ? false : true;
 					break;
 
 				case "dorama":
-					config.Effect.EnableDramaticMode = outputNo == 0 ? false : true;
+					config.Effect.EnableDramaticMode = value == 0 ? false : true;
 					break;
 
 				case "effcut":
-					config.Effect.SkipScreenEffect = outputNo == 0 ? false : true;
+					config.Effect.SkipScreenEffect = value == 0 ? false : true;
 					break;
 			}
 
@@ -1531,17 +1531,17 @@ namespace DalraDor.Module.FeScript
 					// If an argument is absent, the defaults are 30 frames and 45000. If an
 					// argument is present but does not parse, the fallbacks are 30 and 10.
 					float frame = 30;
-					float second = 45000;
+					float priority = 45000;
 					if (param.Length >= 2)
 					{
 						frame = param.GetInt(1, 30);
 					}
 					if (param.Length >= 3)
 					{
-						second = param.GetInt(2, 10);
+						priority = param.GetInt(2, 10);
 					}
 					obj.SetFrame(frame);
-					obj.Start(second);
+					obj.Start(priority);
 				}
 			}
 
@@ -1561,7 +1561,7 @@ namespace DalraDor.Module.FeScript
 					// This uses the same defaults as rdraw, shifted by one argument because
 					// argument 1 is the wipe graphic.
 					float frame = 30;
-					float second = 45000;
+					float priority = 45000;
 
 					string wipeGraphic = null;
 					if (param.Length >= 2)
@@ -1575,10 +1575,10 @@ namespace DalraDor.Module.FeScript
 					}
 					if (param.Length >= 4)
 					{
-						second = param.GetInt(3, 10);
+						priority = param.GetInt(3, 10);
 					}
 					obj.SetFrame(frame);
-					obj.Start(second, wipeGraphic);
+					obj.Start(priority, wipeGraphic);
 				}
 			}
 			return emptyWaitStatus;
@@ -1710,8 +1710,7 @@ namespace DalraDor.Module.FeScript
 		{
 			if (param.Length >= 2)
 			{
-				string input = param.GetString(1);
-				Debug.Log(input);
+				Debug.Log(param.GetString(1));
 			}
 			return emptyWaitStatus;
 		}
@@ -2080,7 +2079,7 @@ namespace DalraDor.Module.FeScript
 		public WaitStatus Command_setsndconfex(FeScriptPlayer fesCommand, List<FeScriptObject> objects, CommandParam param)
 		{
 			if (param.Length < 3) return emptyWaitStatus;
-			int outputNo = param.GetInt(1);
+			int value = param.GetInt(1);
 			string type = param.GetString(2);
 
 			var sound = ConfigData.Instance.Sound;
@@ -2091,20 +2090,20 @@ namespace DalraDor.Module.FeScript
 					if (param.Length < 4) break;
 					string targetVolume = param.GetString(3);
 					// Script values are percentages, so 75 is stored as 0.75.
-					sound.SetVolume(targetVolume, (float)outputNo / 100);
+					sound.SetVolume(targetVolume, (float)value / 100);
 					break;
 
 				case "play":
 				case "sysplay":
 					if (param.Length < 4) break;
 					string soundPlay = param.GetString(3);
-					sound.SetPlay(soundPlay, outputNo == 0 ? false : true);
+					sound.SetPlay(soundPlay, value == 0 ? false : true);
 					break;
 
 				case "mute":
 					if (param.Length < 4) break;
 					string soundMute = param.GetString(3);
-					sound.SetMute(soundMute, outputNo == 0 ? false : true);
+					sound.SetMute(soundMute, value == 0 ? false : true);
 					break;
 
 				case "voicebgm": // BGMによるボイス音量の下げ幅
@@ -2115,8 +2114,8 @@ namespace DalraDor.Module.FeScript
 					// of 0.8 and a value of 40, the ratio is 0.5, and reading it back gives 0.8 *
 					// 0.5 * 100 = 40. At volume 0 no ratio gives that number, and the ratio is kept.
 					if (sound.GetVolume(voiceBgm) == 0) break;
-					float targetVolume2 = ((float)outputNo / 100) / sound.GetVolume(voiceBgm);
-					sound.SetVoicePlayingRatio(voiceBgm, targetVolume2);
+					float ratio = ((float)value / 100) / sound.GetVolume(voiceBgm);
+					sound.SetVoicePlayingRatio(voiceBgm, ratio);
 					break;
 
 				case "volume_id":
@@ -2126,7 +2125,7 @@ namespace DalraDor.Module.FeScript
 					{
 						targetVolumeId[i] = param.GetInt(i + 3);
 					}
-					sound.SetVolume(targetVolumeId, (float)outputNo / 100);
+					sound.SetVolume(targetVolumeId, (float)value / 100);
 					break;
 
 				case "play_id":
@@ -2137,7 +2136,7 @@ namespace DalraDor.Module.FeScript
 					{
 						playId[i] = param.GetInt(i + 3);
 					}
-					sound.SetPlay(playId, outputNo == 0 ? false : true);
+					sound.SetPlay(playId, value == 0 ? false : true);
 					break;
 
 				case "mute_id":
@@ -2147,7 +2146,7 @@ namespace DalraDor.Module.FeScript
 					{
 						muteId[i] = param.GetInt(i + 3);
 					}
-					sound.SetMute(muteId, outputNo == 0 ? false : true);
+					sound.SetMute(muteId, value == 0 ? false : true);
 					break;
 
 				case "reset":
@@ -2448,8 +2447,7 @@ namespace DalraDor.Module.FeScript
 							args = new string[length];
 							for (int i = 0; i < length; i++)
 							{
-								string temp = GlobalData.Instance.stringVariable.GetVariable(startInt + i);
-								args[i] = temp;
+								args[i] = GlobalData.Instance.stringVariable.GetVariable(startInt + i);
 							}
 						}
 

@@ -91,8 +91,7 @@ namespace DalraDor.Module.FeScript
             // Stops at the shorter list, so heads without a matching param are ignored.
             for (int i = 0; i < head.Count && i < param.Count; i++)
             {
-                InitializeHead h = head[i];
-                switch (h)
+                switch (head[i])
                 {
                     case InitializeHead.POSISION:
                         Status.Position = param[i].paramVector2;
@@ -191,8 +190,7 @@ namespace DalraDor.Module.FeScript
                 var atx = GetAtx();
                 if (atx != null)
                 {
-                    var anc = atx.AtxImageGameObject.anchor;
-                    Status.Anchor = anc;
+                    Status.Anchor = atx.AtxImageGameObject.anchor;
                 }
             }
             isAttachParent = false;//現状常にプレーンに対して描画
@@ -222,7 +220,7 @@ namespace DalraDor.Module.FeScript
                     FeScriptObjectPlane FePl = Plane as FeScriptObjectPlane;
                     if (FePl != null)
                     {
-                        CsPlane csPl = FePl.GetPlane() as CsPlane;
+                        CsPlane csPl = FePl.GetPlane();
                         if (csPl != null)
                         {
                             csGraphic.SetLinkPlane(csPl);

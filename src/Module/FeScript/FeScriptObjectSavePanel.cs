@@ -203,8 +203,7 @@ namespace DalraDor.Module.FeScript
             {
                 int id = kvp.Key;
                 var P = kvp.Value;
-                var pt = P.type;
-                switch (pt)
+                switch (P.type)
                 {
                     case PanelType.NORMAL:
                         {
@@ -242,8 +241,7 @@ namespace DalraDor.Module.FeScript
                             pos.z = GetOrgPriority(id);
                             // A plain IMAGE thumbnail uses offsets 0,0. IMAGE_SCALE passes dx, dy
                             // instead.
-                            var csgb = saveData.GetThumbnail(0, 0);
-                            SetProp_Image(id, csgb, true);
+                            SetProp_Image(id, saveData.GetThumbnail(0, 0), true);
                         }
                         break;
 
@@ -260,8 +258,7 @@ namespace DalraDor.Module.FeScript
                             string str_buff = "";
                             int buff = 0;
                             bool flg = false;
-                            var stype = P.stype;
-                            switch (stype)
+                            switch (P.stype)
                             {
                                 case SavePanelType.FLAG:
                                     {
@@ -373,8 +370,7 @@ namespace DalraDor.Module.FeScript
                                         pos.z = GetOrgPriority(id);
 
                                         //セーブデータからサムネイル用のイメージを取得
-                                        var csgb = saveData.GetThumbnail(P.dx, P.dy);
-                                        SetProp_Image(id, csgb, true);
+                                        SetProp_Image(id, saveData.GetThumbnail(P.dx, P.dy), true);
                                     }
                                     break;
 
