@@ -1042,16 +1042,16 @@ namespace DalraDor.Module.DalraDor2
 			{
 				return CommandGraphicAllClear();
 			}
-			int num;
+			int top;
 			if (IsCommand(param[1]))
 			{
-				int num2 = this.graphicType.MaxCount();
-				keys = new string[num2];
-				for (int i = 0; i < num2; i++)
+				int count = this.graphicType.MaxCount();
+				keys = new string[count];
+				for (int i = 0; i < count; i++)
 				{
 					keys[i] = i.ToString();
 				}
-				num = 1;
+				top = 1;
 			}
 			else
 			{
@@ -1065,13 +1065,13 @@ namespace DalraDor.Module.DalraDor2
 					}
 					return null;
 				}
-				num = 2;
+				top = 2;
 			}
-			this.param = new string[param.Length - num];
+			this.param = new string[param.Length - top];
 			paramLength = this.param.Length;
-			Array.Copy(param, num, this.param, 0, paramLength);
+			Array.Copy(param, top, this.param, 0, paramLength);
 			// General commands are tried before the type-specific tables.
-			if (TryGetCommand(param[num]))
+			if (TryGetCommand(param[top]))
 			{
 				CallCommand(base.NovelCommand, this.param, out model);
 				return model;
