@@ -1243,7 +1243,7 @@ namespace DalraDor.Module.DalraDor2
 
 		/// <summary>
 		/// Loads file param[0] into the first key only. The first argument starting with a
-		/// backslash is a flip attribute; num2 limits how many of param[1..3] become position
+		/// backslash is a flip attribute; argumentCount limits how many of param[1..3] become position
 		/// values. For "bg01 100 200 0 3" this gives motion "pos 100 200 0" and the plane from "3".
 		/// </summary>
 		public NovelCommandModel CommandLoad()
@@ -1254,37 +1254,37 @@ namespace DalraDor.Module.DalraDor2
 			GraphicType graphicType = this.graphicType;
 			string key = GetGraphicKeyParam(graphicType, 0);
 			string fileName = param[0];
-			int num = -1;
+			int flipIndex = -1;
 			for (int i = 0; i < paramLength; i++)
 			{
 				if (param[i][0] == '\\')
 				{
-					num = i;
+					flipIndex = i;
 					break;
 				}
 			}
-			int num2 = paramLength - 1;
-			if (num != -1)
+			int argumentCount = paramLength - 1;
+			if (flipIndex != -1)
 			{
-				num2 = num - 1;
+				argumentCount = flipIndex - 1;
 			}
 			string[] spos = null;
-			if (num2 > 0)
+			if (argumentCount > 0)
 			{
-				if (num2 >= 3)
+				if (argumentCount >= 3)
 				{
 					spos = new string[4];
 					spos[1] = param[1];
 					spos[2] = param[2];
 					spos[3] = param[3];
 				}
-				else if (num2 >= 2)
+				else if (argumentCount >= 2)
 				{
 					spos = new string[3];
 					spos[1] = param[1];
 					spos[2] = param[2];
 				}
-				else if (num2 >= 1)
+				else if (argumentCount >= 1)
 				{
 					spos = new string[2];
 					spos[1] = param[1];
@@ -1293,21 +1293,21 @@ namespace DalraDor.Module.DalraDor2
 				{
 					spos[0] = "pos";
 				}
-				// The plane key comes from param[4], or from param[3] when num2 is exactly 3.
-				if (num2 >= 4)
+				// The plane key comes from param[4], or from param[3] when argumentCount is exactly 3.
+				if (argumentCount >= 4)
 				{
 					planeKey = GetPlaneKeyParam(param[4]);
 				}
-				else if (num2 >= 3)
+				else if (argumentCount >= 3)
 				{
 					planeKey = GetPlaneKeyParam(param[3]);
 				}
 			}
-			if (num != -1)
+			if (flipIndex != -1)
 			{
 				flipAttribute = new ImageFlipAttribute();
 				// An unreadable flip argument is dropped, and the image loads without a flip.
-				if (!flipAttribute.Set(param[num]))
+				if (!flipAttribute.Set(param[flipIndex]))
 				{
 					flipAttribute = null;
 				}
