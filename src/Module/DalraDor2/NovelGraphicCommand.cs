@@ -1018,8 +1018,7 @@ namespace DalraDor.Module.DalraDor2
 		private List<string> GetConvertKeyList()
 		{
 			List<string> list = new List<string>();
-			string[] array = keys;
-			foreach (string key in array)
+			foreach (string key in keys)
 			{
 				list.Add(graphicManager.GetKeyString(graphicType, key));
 			}
@@ -1645,8 +1644,7 @@ namespace DalraDor.Module.DalraDor2
 			}
 			novelCommandModel.Action = delegate
 			{
-				string[] array = keys;
-				foreach (string key in array)
+				foreach (string key in keys)
 				{
 					// Keys without a readable trailing plane index are skipped.
 					if (GetPlaneKeyIndex(key) >= 0)
@@ -1792,8 +1790,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						graphicController.CommandPl(key, planeKey);
 					}
@@ -1819,8 +1816,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						cameraController.CommandMotion(key, motionParam);
 					}
@@ -1830,8 +1826,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						graphicController.CommandMotion(key, motionParam);
 					}
@@ -1841,8 +1836,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						planeController.CommandMotion(key, motionParam);
 					}
@@ -1862,8 +1856,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						cameraController.CommandStop(key);
 					}
@@ -1873,8 +1866,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						graphicController.CommandStop(key);
 					}
@@ -1884,8 +1876,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						planeController.CommandStop(key);
 					}
@@ -1925,8 +1916,7 @@ namespace DalraDor.Module.DalraDor2
 			NovelCommandModel novelCommandModel = CreateModel();
 			novelCommandModel.Action = delegate
 			{
-				string[] array = keys;
-				foreach (string key in array)
+				foreach (string key in keys)
 				{
 					ValueData data = SingletonClass<VariableData>.Instance.Data;
 					string key2 = ExpansionVariableKey(key);
@@ -1978,8 +1968,7 @@ namespace DalraDor.Module.DalraDor2
 			NovelCommandModel novelCommandModel = CreateModel();
 			novelCommandModel.Action = delegate
 			{
-				string[] array = keys;
-				foreach (string key in array)
+				foreach (string key in keys)
 				{
 					string key2 = ExpansionVariableKey(key);
 					graphicController.CommandAttpos(key2, id, out var x, out var y);
