@@ -979,12 +979,12 @@ namespace DalraDor.Module.DalraDor2
 		/// </summary>
 		private int GetPlaneKeyIndex(string key)
 		{
-			string[] array = key.Split(' ');
-			if (array.Length == 0)
+			string[] words = key.Split(' ');
+			if (words.Length == 0)
 			{
 				return -1;
 			}
-			return SingletonClass<VariableData>.Instance.GetParamInt(-1, array[array.Length - 1]);
+			return SingletonClass<VariableData>.Instance.GetParamInt(-1, words[words.Length - 1]);
 		}
 
 		private string GetGraphicKeyParam(GraphicType graphicType, int index)
@@ -1731,10 +1731,10 @@ namespace DalraDor.Module.DalraDor2
 			}
 			string key = GetPlaneKeyParam(0);
 			// Holds the arguments that follow the subcommand.
-			string[] array = new string[paramLength - 2];
+			string[] arguments = new string[paramLength - 2];
 			for (int i = 0; i < paramLength - 2; i++)
 			{
-				array[i] = GetStringParam(i + 2);
+				arguments[i] = GetStringParam(i + 2);
 			}
 			NovelCommandModel novelCommandModel = CreateModel();
 			novelCommandModel.Action = delegate
@@ -1761,11 +1761,11 @@ namespace DalraDor.Module.DalraDor2
 					}
 					else
 					{
-						number = SingletonClass<VariableData>.Instance.GetParamInt(0, array.Length > 0 ? array[0] : null);
+						number = SingletonClass<VariableData>.Instance.GetParamInt(0, arguments.Length > 0 ? arguments[0] : null);
 						csVideoPlane.PlayVideo(number);
 						return;
 					}
-					number = SingletonClass<VariableData>.Instance.GetParamInt(0, array.Length > 0 ? array[0] : null);
+					number = SingletonClass<VariableData>.Instance.GetParamInt(0, arguments.Length > 0 ? arguments[0] : null);
 					float volume = (float)number / 100f;
 					csVideoPlane.SetVolume(volume);
 				}
