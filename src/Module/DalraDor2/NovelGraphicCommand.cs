@@ -1336,7 +1336,7 @@ namespace DalraDor.Module.DalraDor2
 					if (settone && graphicManager[key].enableAutoTone)
 					{
 						IReadOnlyList<string> typeKeys = graphicManager.GetTypeKeys(GraphicType.Cg);
-						Color tone2 = new Color((float)(int)tone.r / 100f, (float)(int)tone.g / 100f, (float)(int)tone.b / 100f, (float)(int)tone.a / 100f);
+						Color tone2 = new Color(tone.r / 100f, tone.g / 100f, tone.b / 100f, tone.a / 100f);
 						foreach (string item in typeKeys)
 						{
 							graphicController.CommandPreTone(item, tone2);
@@ -1366,7 +1366,7 @@ namespace DalraDor.Module.DalraDor2
 						if (settone && csGraphic.enableAutoTone)
 						{
 							IReadOnlyList<string> typeKeys2 = graphicManager.GetTypeKeys(GraphicType.Cg);
-							Color tone3 = new Color((float)(int)tone.r / 100f, (float)(int)tone.g / 100f, (float)(int)tone.b / 100f, (float)(int)tone.a / 100f);
+							Color tone3 = new Color(tone.r / 100f, tone.g / 100f, tone.b / 100f, tone.a / 100f);
 							foreach (string item2 in typeKeys2)
 							{
 								graphicController.CommandPreTone(item2, tone3);
@@ -1518,10 +1518,10 @@ namespace DalraDor.Module.DalraDor2
 			{
 				string stringParam = GetStringParam(1);
 				cs2Data.bgToneTable.GetFromTable(stringParam, out var table);
-				tone.r = (float)(int)table.r * 0.01f;
-				tone.g = (float)(int)table.g * 0.01f;
-				tone.b = (float)(int)table.b * 0.01f;
-				tone.a = (float)(int)table.a * 0.01f;
+				tone.r = table.r * 0.01f;
+				tone.g = table.g * 0.01f;
+				tone.b = table.b * 0.01f;
+				tone.a = table.a * 0.01f;
 			}
 			else
 			{
@@ -1766,7 +1766,7 @@ namespace DalraDor.Module.DalraDor2
 						return;
 					}
 					number = SingletonClass<VariableData>.Instance.GetParamInt(0, arguments.Length > 0 ? arguments[0] : null);
-					float volume = (float)number / 100f;
+					float volume = number / 100f;
 					csVideoPlane.SetVolume(volume);
 				}
 			};
