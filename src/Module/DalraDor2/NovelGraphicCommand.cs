@@ -1330,8 +1330,7 @@ namespace DalraDor.Module.DalraDor2
 					graphicController.CommandPreLoad(key, fileName, flipAttribute);
 					if (spos != null)
 					{
-						string text = string.Join(" ", spos);
-						graphicController.CommandMotion(key, text);
+						graphicController.CommandMotion(key, string.Join(" ", spos));
 					}
 					if (settone && graphicManager[key].enableAutoTone)
 					{
@@ -1360,8 +1359,7 @@ namespace DalraDor.Module.DalraDor2
 					{
 						if (spos != null)
 						{
-							string text2 = string.Join(" ", spos);
-							graphicController.CommandMotion(key, text2);
+							graphicController.CommandMotion(key, string.Join(" ", spos));
 						}
 						if (settone && csGraphic.enableAutoTone)
 						{
