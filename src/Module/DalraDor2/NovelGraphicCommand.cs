@@ -1335,10 +1335,10 @@ namespace DalraDor.Module.DalraDor2
 					if (settone && graphicManager[key].enableAutoTone)
 					{
 						IReadOnlyList<string> typeKeys = graphicManager.GetTypeKeys(GraphicType.Cg);
-						Color tone2 = new Color(tone.r / 100f, tone.g / 100f, tone.b / 100f, tone.a / 100f);
+						Color toneColor = new Color(tone.r / 100f, tone.g / 100f, tone.b / 100f, tone.a / 100f);
 						foreach (string item in typeKeys)
 						{
-							graphicController.CommandPreTone(item, tone2);
+							graphicController.CommandPreTone(item, toneColor);
 						}
 					}
 					if (planeKey != null)
@@ -1363,11 +1363,11 @@ namespace DalraDor.Module.DalraDor2
 						}
 						if (settone && csGraphic.enableAutoTone)
 						{
-							IReadOnlyList<string> typeKeys2 = graphicManager.GetTypeKeys(GraphicType.Cg);
-							Color tone3 = new Color(tone.r / 100f, tone.g / 100f, tone.b / 100f, tone.a / 100f);
-							foreach (string item2 in typeKeys2)
+							IReadOnlyList<string> typeKeys = graphicManager.GetTypeKeys(GraphicType.Cg);
+							Color toneColor = new Color(tone.r / 100f, tone.g / 100f, tone.b / 100f, tone.a / 100f);
+							foreach (string item in typeKeys)
 							{
-								graphicController.CommandPreTone(item2, tone3);
+								graphicController.CommandPreTone(item, toneColor);
 							}
 						}
 						if (planeKey != null)
