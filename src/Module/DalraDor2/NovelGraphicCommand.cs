@@ -1917,8 +1917,7 @@ namespace DalraDor.Module.DalraDor2
 				foreach (string key in keys)
 				{
 					ValueData data = SingletonClass<VariableData>.Instance.Data;
-					string key2 = ExpansionVariableKey(key);
-					graphicController.CommandAttr(key2, id, out var x, out var y, out var width, out var height, out var color);
+					graphicController.CommandAttr(ExpansionVariableKey(key), id, out var x, out var y, out var width, out var height, out var color);
 					if (varX != -1)
 					{
 						data.IntVariable[varX] = x;
@@ -1968,8 +1967,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				foreach (string key in keys)
 				{
-					string key2 = ExpansionVariableKey(key);
-					graphicController.CommandAttpos(key2, id, out var x, out var y);
+					graphicController.CommandAttpos(ExpansionVariableKey(key), id, out var x, out var y);
 					ValueData data = SingletonClass<VariableData>.Instance.Data;
 					if (varX != -1)
 					{
