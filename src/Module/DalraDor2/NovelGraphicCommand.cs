@@ -1576,8 +1576,7 @@ namespace DalraDor.Module.DalraDor2
 					}
 					// Depth comes from the plane index: planes sit 1000 apart starting at 5000, so
 					// index 2 gets z = 7000.
-					float a = planeKeyIndex * 1000 + 5000;
-					Vector3 pos = new Vector3(0f, 0f, a);
+					Vector3 pos = new Vector3(0f, 0f, planeKeyIndex * 1000 + 5000);
 					Vector3 rot = new Vector3(0f, 0f, 0f);
 					planeController.InsertDefaultParam(key, pos, rot);
 				}
@@ -1704,8 +1703,7 @@ namespace DalraDor.Module.DalraDor2
 					{
 						cs2Data.layerGroup.Add(plane);
 					}
-					float a = planeKeyIndex * 1000 + 5000;
-					Vector3 pos = new Vector3(0f, 0f, a);
+					Vector3 pos = new Vector3(0f, 0f, planeKeyIndex * 1000 + 5000);
 					planeController.InsertDefaultParam(key, pos, def);
 				}
 			};
