@@ -1002,12 +1002,12 @@ namespace DalraDor.Module.DalraDor2
 		/// </summary>
 		private string GetGraphicKeyParam(GraphicType graphicType, string key)
 		{
-			int paramInt = SingletonClass<VariableData>.Instance.GetParamInt(-1, key);
-			if (paramInt < 0 || paramInt >= cs2Data.GraphicCount)
+			int slot = SingletonClass<VariableData>.Instance.GetParamInt(-1, key);
+			if (slot < 0 || slot >= cs2Data.GraphicCount)
 			{
 				return null;
 			}
-			return graphicManager.GetKeyString(graphicType, paramInt);
+			return graphicManager.GetKeyString(graphicType, slot);
 		}
 
 		/// <summary>
