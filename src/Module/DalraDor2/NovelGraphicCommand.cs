@@ -1159,19 +1159,19 @@ namespace DalraDor.Module.DalraDor2
 		private NovelCommandModel CommandGraphic()
 		{
 			NovelCommandModel model = null;
-			string text = param[0];
-			if (TryGetGraphicCommand(text))
+			string word = param[0];
+			if (TryGetGraphicCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
 			}
-			if (TryGetCommand(text))
+			if (TryGetCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
 			}
-			// IsOK tells whether this read succeeded; only then is the text a colour.
-			uint paramColor = (uint)SingletonClass<VariableData>.Instance.GetParamInt(0, text);
+			// IsOK tells whether this read succeeded; only then is the word a colour.
+			uint paramColor = (uint)SingletonClass<VariableData>.Instance.GetParamInt(0, word);
 			if (SingletonClass<VariableData>.Instance.IsOK)
 			{
 				return CommandColorImage(paramColor);
@@ -1186,18 +1186,18 @@ namespace DalraDor.Module.DalraDor2
 		private NovelCommandModel CommandPlane()
 		{
 			NovelCommandModel model = null;
-			string text = param[0];
-			if (TryGetPlaneCommand(text))
+			string word = param[0];
+			if (TryGetPlaneCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
 			}
-			if (TryGetCommand(text))
+			if (TryGetCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
 			}
-			uint paramColor = (uint)SingletonClass<VariableData>.Instance.GetParamInt(0, text);
+			uint paramColor = (uint)SingletonClass<VariableData>.Instance.GetParamInt(0, word);
 			if (SingletonClass<VariableData>.Instance.IsOK)
 			{
 				return CommandColorPlane(paramColor);
@@ -1211,13 +1211,13 @@ namespace DalraDor.Module.DalraDor2
 		private NovelCommandModel CommandCs2Camera()
 		{
 			NovelCommandModel model = null;
-			string text = param[0];
-			if (TryGetCameraCommand(text))
+			string word = param[0];
+			if (TryGetCameraCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
 			}
-			if (TryGetCommand(text))
+			if (TryGetCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
