@@ -1134,7 +1134,7 @@ namespace DalraDor.Module.DalraDor2
                     List<int> intVar = new List<int>();
                     VariableSet globalVariable = SingletonClass<GlobalData>.Instance.globalVariableSet;
                     // Only the first 512 global integer variables are saved.
-                    for (int i = 0; i < 512; i++)
+                    for (int i = 0; i < SaveManagerCS2.LocalVariableCount; i++)
                     {
                         intVar.Add(globalVariable.intVariable[i]);
                     }
@@ -1625,7 +1625,7 @@ namespace DalraDor.Module.DalraDor2
         public NovelCommandModel CommandFesds()
         {
             int bank = GetIntParam(1, 0);
-            if ((bank < 0) || (bank >= 4))
+            if ((bank < 0) || (bank >= Cs2Data.DesyncFesMaxCount))
             {
                 return null;
             }
