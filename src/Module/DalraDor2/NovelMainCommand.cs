@@ -1127,7 +1127,7 @@ namespace DalraDor.Module.DalraDor2
                 // The label is read as "name.number". For "route.3", the key is "route" and the
                 // rewind point is 3. Labels without a dot are ignored. The second segment must be
                 // an integer, or int.Parse throws.
-                string[] labelName = cs2Player.GetLabelBlocks().CurrentBlockName.Split('.');
+                string[] labelName = cs2Player.GetLabelBlocks().CurrentBlockName.Split(Script.LabelBlocks.NameSeparator);
                 if (labelName.Length >= 2)
                 {
                     int rewindPoint = int.Parse(labelName[1]);
