@@ -1761,17 +1761,17 @@ namespace DalraDor.Module.DalraDor2
                     int varTs = SingletonClass<VariableData>.Instance.GetParamInt(0, s_varTs);
                     int varTex = SingletonClass<VariableData>.Instance.GetParamInt(0, s_varTex);
                     int code;
-                    int varX2;
-                    int varY2;
-                    string varTex2;
+                    int x;
+                    int y;
+                    string texture;
                     // X and Y go to integer variables, the code goes to the varTs variable, and
                     // the texture name goes to a string variable.
-                    this.cs2Data.emotionInfo.GetInfo(name, param_sizeid, param_ox, param_oy, out varX2, out varY2, out code, out varTex2);
+                    this.cs2Data.emotionInfo.GetInfo(name, param_sizeid, param_ox, param_oy, out x, out y, out code, out texture);
                     Variable<int> intVariable = SingletonClass<VariableData>.Instance.Data.IntVariable;
-                    intVariable[varX] = varX2;
-                    intVariable[varY] = varY2;
+                    intVariable[varX] = x;
+                    intVariable[varY] = y;
                     intVariable[varTs] = code;
-                    SingletonClass<GlobalData>.Instance.stringVariable.SetVariable(varTex, varTex2);
+                    SingletonClass<GlobalData>.Instance.stringVariable.SetVariable(varTex, texture);
                 };
                 return model;
             }
