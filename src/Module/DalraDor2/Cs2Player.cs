@@ -744,9 +744,7 @@ namespace DalraDor.Module.DalraDor2 {
 
 			RenderTexture.active = prev;
 
-			byte[] data = texture.EncodeToPNG();
-
-			cs2Data.saveThumbnail = data;
+			cs2Data.saveThumbnail = texture.EncodeToPNG();
 
 			// Only the PNG bytes are kept. The texture and the capture are released here.
 			UnityEngine.Object.Destroy(texture);
