@@ -276,7 +276,7 @@ namespace DalraDor.Module.DalraDor2 {
             NovelCommandModel model = CreateModel();
             model.Action = () => {
                 // The volume is scaled by 0.01, so 80 becomes 0.8.
-                soundController.CommandVol(key, (float)volume * 0.01f);
+                soundController.CommandVol(key, volume * 0.01f);
             };
 
             return model;
