@@ -979,12 +979,12 @@ namespace DalraDor.Module.DalraDor2
 		/// </summary>
 		private int GetPlaneKeyIndex(string key)
 		{
-			string[] array = key.Split(' ');
-			if (array.Length == 0)
+			string[] words = key.Split(' ');
+			if (words.Length == 0)
 			{
 				return -1;
 			}
-			return SingletonClass<VariableData>.Instance.GetParamInt(-1, array[array.Length - 1]);
+			return SingletonClass<VariableData>.Instance.GetParamInt(-1, words[words.Length - 1]);
 		}
 
 		private string GetGraphicKeyParam(GraphicType graphicType, int index)
@@ -1002,12 +1002,12 @@ namespace DalraDor.Module.DalraDor2
 		/// </summary>
 		private string GetGraphicKeyParam(GraphicType graphicType, string key)
 		{
-			int paramInt = SingletonClass<VariableData>.Instance.GetParamInt(-1, key);
-			if (paramInt < 0 || paramInt >= cs2Data.GraphicCount)
+			int slot = SingletonClass<VariableData>.Instance.GetParamInt(-1, key);
+			if (slot < 0 || slot >= cs2Data.GraphicCount)
 			{
 				return null;
 			}
-			return graphicManager.GetKeyString(graphicType, paramInt);
+			return graphicManager.GetKeyString(graphicType, slot);
 		}
 
 		/// <summary>
@@ -1018,8 +1018,7 @@ namespace DalraDor.Module.DalraDor2
 		private List<string> GetConvertKeyList()
 		{
 			List<string> list = new List<string>();
-			string[] array = keys;
-			foreach (string key in array)
+			foreach (string key in keys)
 			{
 				list.Add(graphicManager.GetKeyString(graphicType, key));
 			}
@@ -1042,16 +1041,16 @@ namespace DalraDor.Module.DalraDor2
 			{
 				return CommandGraphicAllClear();
 			}
-			int num;
+			int top;
 			if (IsCommand(param[1]))
 			{
-				int num2 = this.graphicType.MaxCount();
-				keys = new string[num2];
-				for (int i = 0; i < num2; i++)
+				int count = this.graphicType.MaxCount();
+				keys = new string[count];
+				for (int i = 0; i < count; i++)
 				{
 					keys[i] = i.ToString();
 				}
-				num = 1;
+				top = 1;
 			}
 			else
 			{
@@ -1065,13 +1064,13 @@ namespace DalraDor.Module.DalraDor2
 					}
 					return null;
 				}
-				num = 2;
+				top = 2;
 			}
-			this.param = new string[param.Length - num];
+			this.param = new string[param.Length - top];
 			paramLength = this.param.Length;
-			Array.Copy(param, num, this.param, 0, paramLength);
+			Array.Copy(param, top, this.param, 0, paramLength);
 			// General commands are tried before the type-specific tables.
-			if (TryGetCommand(param[num]))
+			if (TryGetCommand(param[top]))
 			{
 				CallCommand(base.NovelCommand, this.param, out model);
 				return model;
@@ -1160,19 +1159,19 @@ namespace DalraDor.Module.DalraDor2
 		private NovelCommandModel CommandGraphic()
 		{
 			NovelCommandModel model = null;
-			string text = param[0];
-			if (TryGetGraphicCommand(text))
+			string word = param[0];
+			if (TryGetGraphicCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
 			}
-			if (TryGetCommand(text))
+			if (TryGetCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
 			}
-			// IsOK tells whether this read succeeded; only then is the text a colour.
-			uint paramColor = (uint)SingletonClass<VariableData>.Instance.GetParamInt(0, text);
+			// IsOK tells whether this read succeeded; only then is the word a colour.
+			uint paramColor = (uint)SingletonClass<VariableData>.Instance.GetParamInt(0, word);
 			if (SingletonClass<VariableData>.Instance.IsOK)
 			{
 				return CommandColorImage(paramColor);
@@ -1187,18 +1186,18 @@ namespace DalraDor.Module.DalraDor2
 		private NovelCommandModel CommandPlane()
 		{
 			NovelCommandModel model = null;
-			string text = param[0];
-			if (TryGetPlaneCommand(text))
+			string word = param[0];
+			if (TryGetPlaneCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
 			}
-			if (TryGetCommand(text))
+			if (TryGetCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
 			}
-			uint paramColor = (uint)SingletonClass<VariableData>.Instance.GetParamInt(0, text);
+			uint paramColor = (uint)SingletonClass<VariableData>.Instance.GetParamInt(0, word);
 			if (SingletonClass<VariableData>.Instance.IsOK)
 			{
 				return CommandColorPlane(paramColor);
@@ -1212,13 +1211,13 @@ namespace DalraDor.Module.DalraDor2
 		private NovelCommandModel CommandCs2Camera()
 		{
 			NovelCommandModel model = null;
-			string text = param[0];
-			if (TryGetCameraCommand(text))
+			string word = param[0];
+			if (TryGetCameraCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
 			}
-			if (TryGetCommand(text))
+			if (TryGetCommand(word))
 			{
 				CallCommand(base.NovelCommand, param, out model);
 				return model;
@@ -1243,7 +1242,7 @@ namespace DalraDor.Module.DalraDor2
 
 		/// <summary>
 		/// Loads file param[0] into the first key only. The first argument starting with a
-		/// backslash is a flip attribute; num2 limits how many of param[1..3] become position
+		/// backslash is a flip attribute; argumentCount limits how many of param[1..3] become position
 		/// values. For "bg01 100 200 0 3" this gives motion "pos 100 200 0" and the plane from "3".
 		/// </summary>
 		public NovelCommandModel CommandLoad()
@@ -1254,37 +1253,37 @@ namespace DalraDor.Module.DalraDor2
 			GraphicType graphicType = this.graphicType;
 			string key = GetGraphicKeyParam(graphicType, 0);
 			string fileName = param[0];
-			int num = -1;
+			int flipIndex = -1;
 			for (int i = 0; i < paramLength; i++)
 			{
 				if (param[i][0] == '\\')
 				{
-					num = i;
+					flipIndex = i;
 					break;
 				}
 			}
-			int num2 = paramLength - 1;
-			if (num != -1)
+			int argumentCount = paramLength - 1;
+			if (flipIndex != -1)
 			{
-				num2 = num - 1;
+				argumentCount = flipIndex - 1;
 			}
 			string[] spos = null;
-			if (num2 > 0)
+			if (argumentCount > 0)
 			{
-				if (num2 >= 3)
+				if (argumentCount >= 3)
 				{
 					spos = new string[4];
 					spos[1] = param[1];
 					spos[2] = param[2];
 					spos[3] = param[3];
 				}
-				else if (num2 >= 2)
+				else if (argumentCount >= 2)
 				{
 					spos = new string[3];
 					spos[1] = param[1];
 					spos[2] = param[2];
 				}
-				else if (num2 >= 1)
+				else if (argumentCount >= 1)
 				{
 					spos = new string[2];
 					spos[1] = param[1];
@@ -1293,21 +1292,21 @@ namespace DalraDor.Module.DalraDor2
 				{
 					spos[0] = "pos";
 				}
-				// The plane key comes from param[4], or from param[3] when num2 is exactly 3.
-				if (num2 >= 4)
+				// The plane key comes from param[4], or from param[3] when argumentCount is exactly 3.
+				if (argumentCount >= 4)
 				{
 					planeKey = GetPlaneKeyParam(param[4]);
 				}
-				else if (num2 >= 3)
+				else if (argumentCount >= 3)
 				{
 					planeKey = GetPlaneKeyParam(param[3]);
 				}
 			}
-			if (num != -1)
+			if (flipIndex != -1)
 			{
 				flipAttribute = new ImageFlipAttribute();
 				// An unreadable flip argument is dropped, and the image loads without a flip.
-				if (!flipAttribute.Set(param[num]))
+				if (!flipAttribute.Set(param[flipIndex]))
 				{
 					flipAttribute = null;
 				}
@@ -1331,16 +1330,15 @@ namespace DalraDor.Module.DalraDor2
 					graphicController.CommandPreLoad(key, fileName, flipAttribute);
 					if (spos != null)
 					{
-						string text = string.Join(" ", spos);
-						graphicController.CommandMotion(key, text);
+						graphicController.CommandMotion(key, string.Join(" ", spos));
 					}
 					if (settone && graphicManager[key].enableAutoTone)
 					{
 						IReadOnlyList<string> typeKeys = graphicManager.GetTypeKeys(GraphicType.Cg);
-						Color tone2 = new Color((float)(int)tone.r / 100f, (float)(int)tone.g / 100f, (float)(int)tone.b / 100f, (float)(int)tone.a / 100f);
+						Color toneColor = new Color(tone.r / 100f, tone.g / 100f, tone.b / 100f, tone.a / 100f);
 						foreach (string item in typeKeys)
 						{
-							graphicController.CommandPreTone(item, tone2);
+							graphicController.CommandPreTone(item, toneColor);
 						}
 					}
 					if (planeKey != null)
@@ -1361,16 +1359,15 @@ namespace DalraDor.Module.DalraDor2
 					{
 						if (spos != null)
 						{
-							string text2 = string.Join(" ", spos);
-							graphicController.CommandMotion(key, text2);
+							graphicController.CommandMotion(key, string.Join(" ", spos));
 						}
 						if (settone && csGraphic.enableAutoTone)
 						{
-							IReadOnlyList<string> typeKeys2 = graphicManager.GetTypeKeys(GraphicType.Cg);
-							Color tone3 = new Color((float)(int)tone.r / 100f, (float)(int)tone.g / 100f, (float)(int)tone.b / 100f, (float)(int)tone.a / 100f);
-							foreach (string item2 in typeKeys2)
+							IReadOnlyList<string> typeKeys = graphicManager.GetTypeKeys(GraphicType.Cg);
+							Color toneColor = new Color(tone.r / 100f, tone.g / 100f, tone.b / 100f, tone.a / 100f);
+							foreach (string item in typeKeys)
 							{
-								graphicController.CommandPreTone(item2, tone3);
+								graphicController.CommandPreTone(item, toneColor);
 							}
 						}
 						if (planeKey != null)
@@ -1519,10 +1516,10 @@ namespace DalraDor.Module.DalraDor2
 			{
 				string stringParam = GetStringParam(1);
 				cs2Data.bgToneTable.GetFromTable(stringParam, out var table);
-				tone.r = (float)(int)table.r * 0.01f;
-				tone.g = (float)(int)table.g * 0.01f;
-				tone.b = (float)(int)table.b * 0.01f;
-				tone.a = (float)(int)table.a * 0.01f;
+				tone.r = table.r * 0.01f;
+				tone.g = table.g * 0.01f;
+				tone.b = table.b * 0.01f;
+				tone.a = table.a * 0.01f;
 			}
 			else
 			{
@@ -1579,8 +1576,7 @@ namespace DalraDor.Module.DalraDor2
 					}
 					// Depth comes from the plane index: planes sit 1000 apart starting at 5000, so
 					// index 2 gets z = 7000.
-					float a = planeKeyIndex * 1000 + 5000;
-					Vector3 pos = new Vector3(0f, 0f, a);
+					Vector3 pos = new Vector3(0f, 0f, planeKeyIndex * 1000 + 5000);
 					Vector3 rot = new Vector3(0f, 0f, 0f);
 					planeController.InsertDefaultParam(key, pos, rot);
 				}
@@ -1645,8 +1641,7 @@ namespace DalraDor.Module.DalraDor2
 			}
 			novelCommandModel.Action = delegate
 			{
-				string[] array = keys;
-				foreach (string key in array)
+				foreach (string key in keys)
 				{
 					// Keys without a readable trailing plane index are skipped.
 					if (GetPlaneKeyIndex(key) >= 0)
@@ -1708,8 +1703,7 @@ namespace DalraDor.Module.DalraDor2
 					{
 						cs2Data.layerGroup.Add(plane);
 					}
-					float a = planeKeyIndex * 1000 + 5000;
-					Vector3 pos = new Vector3(0f, 0f, a);
+					Vector3 pos = new Vector3(0f, 0f, planeKeyIndex * 1000 + 5000);
 					planeController.InsertDefaultParam(key, pos, def);
 				}
 			};
@@ -1733,10 +1727,10 @@ namespace DalraDor.Module.DalraDor2
 			}
 			string key = GetPlaneKeyParam(0);
 			// Holds the arguments that follow the subcommand.
-			string[] array = new string[paramLength - 2];
+			string[] arguments = new string[paramLength - 2];
 			for (int i = 0; i < paramLength - 2; i++)
 			{
-				array[i] = GetStringParam(i + 2);
+				arguments[i] = GetStringParam(i + 2);
 			}
 			NovelCommandModel novelCommandModel = CreateModel();
 			novelCommandModel.Action = delegate
@@ -1763,12 +1757,12 @@ namespace DalraDor.Module.DalraDor2
 					}
 					else
 					{
-						number = SingletonClass<VariableData>.Instance.GetParamInt(0, array.Length > 0 ? array[0] : null);
+						number = SingletonClass<VariableData>.Instance.GetParamInt(0, arguments.Length > 0 ? arguments[0] : null);
 						csVideoPlane.PlayVideo(number);
 						return;
 					}
-					number = SingletonClass<VariableData>.Instance.GetParamInt(0, array.Length > 0 ? array[0] : null);
-					float volume = (float)number / 100f;
+					number = SingletonClass<VariableData>.Instance.GetParamInt(0, arguments.Length > 0 ? arguments[0] : null);
+					float volume = number / 100f;
 					csVideoPlane.SetVolume(volume);
 				}
 			};
@@ -1792,8 +1786,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						graphicController.CommandPl(key, planeKey);
 					}
@@ -1819,8 +1812,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						cameraController.CommandMotion(key, motionParam);
 					}
@@ -1830,8 +1822,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						graphicController.CommandMotion(key, motionParam);
 					}
@@ -1841,8 +1832,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						planeController.CommandMotion(key, motionParam);
 					}
@@ -1862,8 +1852,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						cameraController.CommandStop(key);
 					}
@@ -1873,8 +1862,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						graphicController.CommandStop(key);
 					}
@@ -1884,8 +1872,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				novelCommandModel.Action = delegate
 				{
-					string[] array = keys;
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						planeController.CommandStop(key);
 					}
@@ -1925,12 +1912,10 @@ namespace DalraDor.Module.DalraDor2
 			NovelCommandModel novelCommandModel = CreateModel();
 			novelCommandModel.Action = delegate
 			{
-				string[] array = keys;
-				foreach (string key in array)
+				foreach (string key in keys)
 				{
 					ValueData data = SingletonClass<VariableData>.Instance.Data;
-					string key2 = ExpansionVariableKey(key);
-					graphicController.CommandAttr(key2, id, out var x, out var y, out var width, out var height, out var color);
+					graphicController.CommandAttr(ExpansionVariableKey(key), id, out var x, out var y, out var width, out var height, out var color);
 					if (varX != -1)
 					{
 						data.IntVariable[varX] = x;
@@ -1978,11 +1963,9 @@ namespace DalraDor.Module.DalraDor2
 			NovelCommandModel novelCommandModel = CreateModel();
 			novelCommandModel.Action = delegate
 			{
-				string[] array = keys;
-				foreach (string key in array)
+				foreach (string key in keys)
 				{
-					string key2 = ExpansionVariableKey(key);
-					graphicController.CommandAttpos(key2, id, out var x, out var y);
+					graphicController.CommandAttpos(ExpansionVariableKey(key), id, out var x, out var y);
 					ValueData data = SingletonClass<VariableData>.Instance.Data;
 					if (varX != -1)
 					{

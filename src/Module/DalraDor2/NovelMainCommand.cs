@@ -1127,14 +1127,14 @@ namespace DalraDor.Module.DalraDor2
                 // The label is read as "name.number". For "route.3", the key is "route" and the
                 // rewind point is 3. Labels without a dot are ignored. The second segment must be
                 // an integer, or int.Parse throws.
-                string[] labelName = cs2Player.GetLabelBlocks().CurrentBlockName.Split('.');
+                string[] labelName = cs2Player.GetLabelBlocks().CurrentBlockName.Split(Script.LabelBlocks.NameSeparator);
                 if (labelName.Length >= 2)
                 {
                     int rewindPoint = int.Parse(labelName[1]);
                     List<int> intVar = new List<int>();
                     VariableSet globalVariable = SingletonClass<GlobalData>.Instance.globalVariableSet;
                     // Only the first 512 global integer variables are saved.
-                    for (int i = 0; i < 512; i++)
+                    for (int i = 0; i < SaveManagerCS2.LocalVariableCount; i++)
                     {
                         intVar.Add(globalVariable.intVariable[i]);
                     }
@@ -1625,7 +1625,7 @@ namespace DalraDor.Module.DalraDor2
         public NovelCommandModel CommandFesds()
         {
             int bank = GetIntParam(1, 0);
-            if ((bank < 0) || (bank >= 4))
+            if ((bank < 0) || (bank >= Cs2Data.DesyncFesMaxCount))
             {
                 return null;
             }
@@ -1761,17 +1761,17 @@ namespace DalraDor.Module.DalraDor2
                     int varTs = SingletonClass<VariableData>.Instance.GetParamInt(0, s_varTs);
                     int varTex = SingletonClass<VariableData>.Instance.GetParamInt(0, s_varTex);
                     int code;
-                    int varX2;
-                    int varY2;
-                    string varTex2;
+                    int x;
+                    int y;
+                    string texture;
                     // X and Y go to integer variables, the code goes to the varTs variable, and
                     // the texture name goes to a string variable.
-                    this.cs2Data.emotionInfo.GetInfo(name, param_sizeid, param_ox, param_oy, out varX2, out varY2, out code, out varTex2);
+                    this.cs2Data.emotionInfo.GetInfo(name, param_sizeid, param_ox, param_oy, out x, out y, out code, out texture);
                     Variable<int> intVariable = SingletonClass<VariableData>.Instance.Data.IntVariable;
-                    intVariable[varX] = varX2;
-                    intVariable[varY] = varY2;
+                    intVariable[varX] = x;
+                    intVariable[varY] = y;
                     intVariable[varTs] = code;
-                    SingletonClass<GlobalData>.Instance.stringVariable.SetVariable(varTex, varTex2);
+                    SingletonClass<GlobalData>.Instance.stringVariable.SetVariable(varTex, texture);
                 };
                 return model;
             }
